@@ -1,0 +1,142 @@
+using Assets.SimpleAndroidNotifications;
+using SecPlayerPrefs;
+using SmartLocalization;
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Schedules local reminders while the app is in the background and clears them all when it starts
+/// or comes back to the foreground.
+/// </summary>
+public class NotificationHandler : MonoBehaviour
+{
+	private void Awake()
+	{
+		// Clears reminders left over from the last background period so they do not fire during
+		// play.
+		ClearNotifications();
+	}
+
+	private void OnApplicationPause(bool pause)
+	{
+		if (pause)
+		{
+			bool value = true;
+			if (SecurePlayerPrefs.HasKey("current_notification_mode"))
+			{
+				value = SecurePlayerPrefs.GetBool("current_notification_mode");
+			}
+			bool flag = false;
+			if (!flag)
+			{
+				return;
+			}
+			// Existing reminders are cancelled first so repeated pauses do not pile up duplicates.
+			ClearNotifications();
+			// Return reminders fire 24, 48, 96, 168 and 336 hours after the pause. The 336-hour
+			// entry is scheduled several times over.
+			AddNotification(24.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_ReturnSoon"));
+			AddNotification(48.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_ReturnSoon"));
+			AddNotification(96.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_ReturnSoon"));
+			AddNotification(168.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_ReturnSoon"));
+			AddNotification(336.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_ReturnSoon"));
+			AddNotification(336.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_ReturnSoon"));
+			AddNotification(336.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_ReturnSoon"));
+			AddNotification(336.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_ReturnSoon"));
+			AddNotification(336.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_ReturnSoon"));
+			AddNotification(336.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_ReturnSoon"));
+			AddLifeRegeneratedNotification();
+			AddUpgradeEndNotification();
+			// Achievement progress is saved on pause as well, since the app may be killed while in
+			// the background.
+			AchievementHandler.SaveAchivementProgress();
+		}
+		else
+		{
+			ClearNotifications();
+		}
+	}
+
+	/// <summary>
+	/// Schedules a reminder only when no lives are left. A missing life_count key counts as 5, so
+	/// no reminder is set.
+	/// </summary>
+	private void AddLifeRegeneratedNotification()
+	{
+		int num = 5;
+		if (SecurePlayerPrefs.HasKey("life_count"))
+		{
+			num = SecurePlayerPrefs.GetInt("life_count");
+		}
+		if (num > 0)
+		{
+			return;
+		}
+		DateTime now = DateTime.Now;
+		// The start time is stored as DateTime.ToBinary text. Without the key, the elapsed time is
+		// zero and the reminder fires in about one minute.
+		if (SecurePlayerPrefs.HasKey("life_regeneration_start_time"))
+		{
+			now = DateTime.FromBinary(Convert.ToInt64(SecurePlayerPrefs.GetString("life_regeneration_start_time")));
+		}
+		AddNotificationMin((DateTime.Now - now).TotalMinutes + 1.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_FullRom"));
+	}
+
+	/// <summary>
+	/// Scans every set and part combination, such as "ship_classicupgrade_started_at", and
+	/// schedules a reminder for the first started upgrade it finds only.
+	/// </summary>
+	private void AddUpgradeEndNotification()
+	{
+		string[] array = new string[4]
+		{
+			"classic",
+			"rome",
+			"viking",
+			"china"
+		};
+		string[] array2 = new string[7]
+		{
+			"ship_",
+			"cannon_",
+			"torpedo_",
+			"sniper_",
+			"rocket_launcher_",
+			"harpoon_",
+			"barrel_"
+		};
+		string[] array3 = array;
+		foreach (string str in array3)
+		{
+			string[] array4 = array2;
+			foreach (string str2 in array4)
+			{
+				if (SecurePlayerPrefs.HasKey(str2 + str + "upgrade_started_at"))
+				{
+					DateTime value = DateTime.FromBinary(Convert.ToInt64(SecurePlayerPrefs.GetString(str2 + str + "upgrade_started_at")));
+					AddNotificationMin((DateTime.Now - value).TotalMinutes + 1.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_UpgradeComplete"));
+					return;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// min is measured from now, and TimeSpan.FromMinutes turns it into the delay before the
+	/// reminder fires.
+	/// </summary>
+	private static void AddNotificationMin(double min, string title, string descryption)
+	{
+		NotificationManager.SendWithAppIcon(TimeSpan.FromMinutes(min), title, descryption, new Color(0f, 0.6f, 1f), NotificationIcon.Star);
+	}
+
+	private static void AddNotification(double hours, string title, string descryption)
+	{
+		NotificationManager.SendWithAppIcon(TimeSpan.FromHours(hours), title, descryption, new Color(0f, 0.6f, 1f), NotificationIcon.Star);
+	}
+
+	private static void ClearNotifications()
+	{
+		NotificationManager.CancelAll();
+	}
+}

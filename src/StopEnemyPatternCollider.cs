@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class StopEnemyPatternCollider : MonoBehaviour 
+{
+	/// <summary>
+	/// An enemy leaving this trigger is told to appear; the enemy script may sit on a parent object
+	/// of the collider.
+	/// </summary>
+	void OnTriggerExit2D(Collider2D otherCollider)
+	{
+		if(otherCollider.CompareTag("Enemy"))
+		{
+		    EnemyScript eScript = otherCollider.GetComponentInParent<EnemyScript>();
+            eScript.AppearOnOrigSizeScreen();
+		}
+	}
+}
