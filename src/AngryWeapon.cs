@@ -1,5 +1,4 @@
 using UnityEngine;
-using Spine.Unity;
 using DG.Tweening;
 using SPStudios.Tools;
 using Facebook.Unity;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Facebook.MiniJSON;
 using Facebook.Unity;
 using SPStudios.Tools;
 using UnityEngine;

@@ -15,6 +15,9 @@ using SmartLocalization;
 /// </summary>
 public class HarborScript : MonoBehaviour
 {
+    // Card type of a hull; weapon cards pass their data type instead.
+    public enum inventoryItemType { Catipult = 5 }
+
     [SerializeField]
     private EscHandlerMainMenu escHandler;
 

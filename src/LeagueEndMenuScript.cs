@@ -1,5 +1,4 @@
 using System;
-using De.Invasion.Harbor.Menu.Menus;
 using SPStudios.Tools;
 using TMPro;
 using UnityEngine;

@@ -235,7 +235,7 @@ public class LeagueTableMenu : BaseUIMenu
 		playerPlaceAndNickname.text = text + "  " + text2;
 		playerTrophies.text = num + string.Empty;
 		HighlightPlayerByIdx(nextOpponentIdx);
-		currentEntires[nextOpponentIdx].SetSelected(selected: true);
+		currentEntires[nextOpponentIdx].SetSelected(true);
 		InvokeRepeating("UpdateLeagueTimer", 0f, 1f);
 	}
 
@@ -484,8 +484,8 @@ public class LeagueTableMenu : BaseUIMenu
 			{
 				for (int j = 0; j < currentEntires.Count; j++)
 				{
-					currentEntires[j].SetSelected(selected: false);
-					currentEntires[j].SetEven(even: false);
+					currentEntires[j].SetSelected(false);
+					currentEntires[j].SetEven(false);
 				}
 			}
 			((EscHandlerMainMenu)escHandler).harborScript.UpdateShip();

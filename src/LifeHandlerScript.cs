@@ -6,7 +6,7 @@ using UnityEngine;
 using TMPro;
 using SmartLocalization;
 using SecPlayerPrefs;
-using NorvaFen.Tools;
+using SPStudios.Tools;
 using UnityEngine.UI;
 
 /// <summary>

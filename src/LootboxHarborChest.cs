@@ -224,7 +224,7 @@ public class LootboxHarborChest : MonoBehaviour {
 	}
 
 	void PlayPresentationSound() {
-		NorvaFen.Tools.Singletons.Get<SfxManager>().PlayLootboxPresentationSound();
+		SPStudios.Tools.Singletons.Get<SfxManager>().PlayLootboxPresentationSound();
 	}
 
 }

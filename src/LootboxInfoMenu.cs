@@ -90,7 +90,7 @@ public class LootboxInfoMenu : BaseUIMenu, IRewardedVideoAdListener {
 			return;
 		}
 
-		escHandler.harborUi.HideOpenLootboxInfoTutorHand ();
+		((EscHandlerMainMenu)escHandler).harborUi.HideOpenLootboxInfoTutorHand ();
 		startLootboxOpenTutorHand.gameObject.SetActive (true);
 		escHandler.TutorBlackout.SetCutoutOverUiObj (startOpenBtnRect.position, 800);
 		escHandler.TutorBlackout.Show ();
@@ -133,7 +133,7 @@ public class LootboxInfoMenu : BaseUIMenu, IRewardedVideoAdListener {
 		InventoryScript.lootboxesInventory.lootboxesList [lootboxIdx] = tmpBox;
 		InventoryScript.SaveLootboxes ();
 
-		escHandler.harborUi.RefreshLootboxes (false);
+		((EscHandlerMainMenu)escHandler).harborUi.RefreshLootboxes (false);
 
 		mAnimator.SetBool ("open_in_progress", true);
 		mAnimator.SetBool ("can_open_box", false);
@@ -186,7 +186,7 @@ public class LootboxInfoMenu : BaseUIMenu, IRewardedVideoAdListener {
 			escHandler.TutorBlackout.Hide ();
 		}
 
-		escHandler.TapOnOpenedLootboxMenu.SetLootboxIdx (lootboxIdx, EscHandlerMainMenu.InOpenLootboxTutorial);
+		((EscHandlerMainMenu)escHandler).TapOnOpenedLootboxMenu.SetLootboxIdx (lootboxIdx, EscHandlerMainMenu.InOpenLootboxTutorial);
 		// The flag makes BeforeDeactivateSelf open the tap-to-open menu once this menu has
 		// finished hiding.
 		ShowOpenLootboxAfterHide = true;
@@ -219,7 +219,7 @@ public class LootboxInfoMenu : BaseUIMenu, IRewardedVideoAdListener {
 			return;
 		}
 
-		escHandler.TapOnOpenedLootboxMenu.SetLootboxIdx (lootboxIdx, false);
+		((EscHandlerMainMenu)escHandler).TapOnOpenedLootboxMenu.SetLootboxIdx (lootboxIdx, false);
 		ShowOpenLootboxAfterHide = true;
 		Hide ();
 		escHandler.RemoveTopElementFromStack ();
@@ -257,7 +257,7 @@ public class LootboxInfoMenu : BaseUIMenu, IRewardedVideoAdListener {
 			return;
 		}
 		ShowOpenLootboxAfterHide = false;
-		escHandler.TapOnOpenedLootboxMenu.Show (false);
+		((EscHandlerMainMenu)escHandler).TapOnOpenedLootboxMenu.Show (false);
 	}
 
 }

@@ -42,12 +42,12 @@ public class LvlUpDialog : BaseUIMenu {
 	}
 
 	private void ShowNextMenu () {
-		escHandler.mapSceneMngr.ShowStuffAfterGameplay();
+		((EscHandlerMainMenu)escHandler).mapSceneMngr.ShowStuffAfterGameplay();
 	}
 
 	private void ShowRewardDialog () {
 		Hide ();
-		escHandler.Reward.Show (0, rewardAmount);
+		((EscHandlerMainMenu)escHandler).Reward.Show (0, rewardAmount);
 	}
 
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using NorvaFen.Tools;
+using SPStudios.Tools;
 
 /// <summary>
 /// Map decoration that shows as unlocked once the current league reaches UnlockAtLvl, and plays the

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SecPlayerPrefs;
 using SmartLocalization;
-using SpaceObjectsControlling;
 using DG.Tweening;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using SecPlayerPrefs;
-using SpaceObjectsControlling;
 using SPStudios.Tools;
 using UnityEngine;
 

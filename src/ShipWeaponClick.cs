@@ -70,7 +70,7 @@ public class ShipWeaponClick : MonoBehaviour
     void Trigger()
     {
         tabView.ActivateTabByIdx(slotIndex);
-        NorvaFen.Tools.Singletons.Get<SfxManager>().PlayButtonClick();
+        SPStudios.Tools.Singletons.Get<SfxManager>().PlayButtonClick();
     }
 
     bool CheckTouch(Vector3 pos)

@@ -228,7 +228,7 @@ public class ShopDialog : BaseUIMenu
             // purchase.
             try
             {
-                NorvaFen.Tools.Singletons.Get<SfxManager>().PlayPurchaseRubySound();
+                SPStudios.Tools.Singletons.Get<SfxManager>().PlayPurchaseRubySound();
                 
             }
             catch (System.Exception)
@@ -239,7 +239,7 @@ public class ShopDialog : BaseUIMenu
         {
             try
             {
-                NorvaFen.Tools.Singletons.Get<SfxManager>().PlayButtonClick();
+                SPStudios.Tools.Singletons.Get<SfxManager>().PlayButtonClick();
             }
             catch (System.Exception)
             {
@@ -261,7 +261,7 @@ public class ShopDialog : BaseUIMenu
         
         if(ruby < Constants.LootboxPrices[idx])
         {
-            NorvaFen.Tools.Singletons.Get<SfxManager>().PlayButtonClick();
+            SPStudios.Tools.Singletons.Get<SfxManager>().PlayButtonClick();
             escHandler.NotEnoughCurrency.Show("buy piastre pack" + idx);
             return;
         }
@@ -272,7 +272,7 @@ public class ShopDialog : BaseUIMenu
         AnalyticsEventsHandler.TrackCurrencySpent("Ruby", Constants.LootboxPrices[idx], "Shop", "Buy Lootbox " + idx);
         
         ((EscHandlerMainMenu)escHandler).topPanel.RefreshCurrency();
-        NorvaFen.Tools.Singletons.Get<SfxManager>().PlayPurchaseRubySound();
+        SPStudios.Tools.Singletons.Get<SfxManager>().PlayPurchaseRubySound();
 
         InventoryScript.Lootbox box = InventoryScript.Lootbox.DefaultValue();
         // Contents are given only through the comma-separated guaranteed list, with no random

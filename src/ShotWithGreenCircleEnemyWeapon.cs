@@ -1,7 +1,6 @@
 using UnityEngine;
 using QuickPool;
-using NorvaFen.Tools;
-using NorvaFen.eventorsys;
+using SPStudios.Tools;
 
 public class ShotWithGreenCircleEnemyWeapon : WeaponScript
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using NorvaFen.Tools;
+using SPStudios.Tools;
 using UnityEngine;
 using UnityEngine.UI;
 using SmartLocalization;

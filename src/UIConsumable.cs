@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using NorvaFen.Tools;
+using SPStudios.Tools;
 using System.Collections;
 
 public class UIConsumable : MonoBehaviour {

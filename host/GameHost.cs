@@ -1,0 +1,236 @@
+// The host: registers the scenes and pool prefabs, runs the frame loop and carries out the typed commands.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace Host
+{
+	public class GameHost
+	{
+		readonly TextWriter output;
+
+		public GameHost(TextWriter output)
+		{
+			this.output = output;
+		}
+
+		/// <summary>Starts the game as the phone would: a fresh engine, then the first scene.</summary>
+		public void Start(string firstScene = "InitScene")
+		{
+			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+			EngineHost.Reset();
+			EngineHost.Log = line => output.WriteLine(line);
+			Scenes.RegisterAll();
+			EngineHost.LoadSceneNow(firstScene);
+		}
+
+		public void RunCommands(TextReader input)
+		{
+			string line;
+			while ((line = input.ReadLine()) != null)
+			{
+				if (!Execute(line))
+				{
+					break;
+				}
+			}
+		}
+
+		/// <summary>Carries out one typed command; false when the player quits.</summary>
+		public bool Execute(string line)
+		{
+			string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+			{
+				return true;
+			}
+			try
+			{
+				switch (words[0].ToLowerInvariant())
+				{
+					case "wait":
+						EngineHost.Run(Number(words[1]));
+						break;
+					case "call":
+						Call(words[1], words.Skip(2).ToArray());
+						break;
+					case "tap":
+						Tap(Number(words[1]), Number(words[2]));
+						break;
+					case "drag":
+						Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), Number(words[5]));
+						break;
+					case "key":
+						Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+						EngineHost.Step();
+						break;
+					case "show":
+						output.Write(Show());
+						break;
+					case "quit":
+						return false;
+					default:
+						output.WriteLine("unknown command: " + words[0]);
+						break;
+				}
+			}
+			catch (Exception e)
+			{
+				if (e is TargetInvocationException && e.InnerException != null)
+				{
+					e = e.InnerException;
+				}
+				output.WriteLine("error: " + line.Trim() + ": " + e.GetType().Name + ": " + e.Message);
+			}
+			return true;
+		}
+
+		static float Number(string word)
+		{
+			return float.Parse(word, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>What a scene button does: the method on the active object of that type.</summary>
+		public void Call(string target, string[] args)
+		{
+			int dot = target.LastIndexOf('.');
+			Type type = FindGameType(target.Substring(0, dot));
+			string methodName = target.Substring(dot + 1);
+			UnityEngine.Object instance = UnityEngine.Object.FindObjectOfType(type);
+			MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+				.Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+				.OrderBy(m => m.GetParameters().Length - args.Length)
+				.FirstOrDefault();
+			if (method == null)
+			{
+				throw new MissingMethodException(type.Name, methodName);
+			}
+			if (!method.IsStatic && instance == null)
+			{
+				throw new InvalidOperationException("no active " + type.Name);
+			}
+			ParameterInfo[] parameters = method.GetParameters();
+			object[] values = new object[parameters.Length];
+			for (int i = 0; i < parameters.Length; i++)
+			{
+				values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
+			}
+			method.Invoke(method.IsStatic ? null : instance, values);
+		}
+
+		static object Convert(string word, Type type)
+		{
+			if (type == typeof(string))
+			{
+				return word;
+			}
+			if (type.IsEnum)
+			{
+				return Enum.Parse(type, word, true);
+			}
+			return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
+		}
+
+		public static Type FindGameType(string name)
+		{
+			Type type = Assembly.Load("Game").GetType(name);
+			if (type == null)
+			{
+				throw new TypeLoadException("no game type " + name);
+			}
+			return type;
+		}
+
+		public void Tap(float x, float y)
+		{
+			Vector2 at = new Vector2(x, y);
+			Touch(at, Vector2.zero, TouchPhase.Began);
+			Touch(at, Vector2.zero, TouchPhase.Ended);
+		}
+
+		public void Drag(Vector2 from, Vector2 to, float seconds)
+		{
+			int frames = Math.Max(1, (int)Math.Round(seconds / EngineHost.FrameTime));
+			Vector2 last = from;
+			Touch(from, Vector2.zero, TouchPhase.Began);
+			for (int i = 1; i <= frames; i++)
+			{
+				Vector2 at = Vector2.Lerp(from, to, i / (float)frames);
+				Touch(at, at - last, TouchPhase.Moved);
+				last = at;
+			}
+			Touch(to, Vector2.zero, TouchPhase.Ended);
+		}
+
+		static void Touch(Vector2 at, Vector2 delta, TouchPhase phase)
+		{
+			Touch touch = new Touch();
+			touch.fingerId = 0;
+			touch.position = at;
+			touch.deltaPosition = delta;
+			touch.deltaTime = EngineHost.FrameTime;
+			touch.phase = phase;
+			touch.tapCount = 1;
+			Input.SetTouches(touch);
+			EngineHost.Step();
+		}
+
+		/// <summary>The scene, the active menus, the texts on screen, the currencies and lives.</summary>
+		public string Show()
+		{
+			StringBuilder text = new StringBuilder();
+			text.AppendLine("scene: " + EngineHost.ActiveScene);
+			List<GameObject> objects = EngineHost.AllObjects().Where(o => o.activeInHierarchy).ToList();
+			Type menuType = Assembly.Load("Game").GetType("BaseUIMenu");
+			IEnumerable<string> menus = menuType == null ? Enumerable.Empty<string>() : objects.SelectMany(o => o.GetComponents(menuType)).Select(m => m.GetType().Name + MenuId(m));
+			text.AppendLine("menus: " + string.Join(", ", menus));
+			foreach (GameObject o in objects)
+			{
+				foreach (string shown in Texts(o))
+				{
+					if (!string.IsNullOrEmpty(shown))
+					{
+						text.AppendLine("text " + o.name + ": " + shown.Replace("\n", " "));
+					}
+				}
+			}
+			text.AppendLine(string.Format(CultureInfo.InvariantCulture, "piastres: {0}  rubies: {1}  lives: {2}  level: {3}  stars: {4}",
+				Pref("money"), Pref("ruby"), Pref("life_count"), Pref("current_avatar_lvl"), Pref("current_stars_count")));
+			return text.ToString();
+		}
+
+		static string MenuId(Component menu)
+		{
+			string id = SceneBuilder.Get(menu, "menuId") as string;
+			return string.IsNullOrEmpty(id) ? "" : "(" + id + ")";
+		}
+
+		static IEnumerable<string> Texts(GameObject o)
+		{
+			foreach (UnityEngine.UI.Text t in o.GetComponents<UnityEngine.UI.Text>())
+				if (t.enabled) yield return t.text;
+			foreach (TMPro.TMP_Text t in o.GetComponents<TMPro.TMP_Text>())
+				if (t.enabled) yield return t.text;
+			foreach (TextMesh t in o.GetComponents<TextMesh>())
+				yield return t.text;
+		}
+
+		/// <summary>A saved value as it is stored, whatever its type.</summary>
+		static string Pref(string key)
+		{
+			if (!SecPlayerPrefs.SecurePlayerPrefs.HasKey(key))
+			{
+				return "-";
+			}
+			float f = SecPlayerPrefs.SecurePlayerPrefs.GetFloat(key);
+			int i = SecPlayerPrefs.SecurePlayerPrefs.GetInt(key);
+			return f != 0 ? f.ToString(CultureInfo.InvariantCulture) : i.ToString(CultureInfo.InvariantCulture);
+		}
+	}
+}

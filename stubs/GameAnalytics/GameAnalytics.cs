@@ -1,0 +1,50 @@
+// Stand-in for the GameAnalytics SDK: records every event it is sent (nothing leaves the device).
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace GameAnalyticsSDK
+{
+	public enum GAResourceFlowType
+	{
+		Source = 1,
+		Sink = 2
+	}
+
+	public enum GAProgressionStatus
+	{
+		Start = 1,
+		Complete = 2,
+		Fail = 3
+	}
+
+	public static class GameAnalytics
+	{
+		/// <summary>Every call, in order, e.g. "design:Shared_Screenshot:3" or "resource:Source:Piastre:50:AdsDouble:double reward".</summary>
+		public static readonly List<string> Events = new List<string>();
+
+		public static void Initialize()
+		{
+			Events.Add("initialize");
+		}
+
+		public static void NewDesignEvent(string eventName)
+		{
+			Events.Add("design:" + eventName);
+		}
+
+		public static void NewDesignEvent(string eventName, float eventValue)
+		{
+			Events.Add("design:" + eventName + ":" + eventValue.ToString(CultureInfo.InvariantCulture));
+		}
+
+		public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01)
+		{
+			Events.Add("progression:" + progressionStatus + ":" + progression01);
+		}
+
+		public static void NewResourceEvent(GAResourceFlowType flowType, string currency, float amount, string itemType, string itemId)
+		{
+			Events.Add("resource:" + flowType + ":" + currency + ":" + amount.ToString(CultureInfo.InvariantCulture) + ":" + itemType + ":" + itemId);
+		}
+	}
+}
