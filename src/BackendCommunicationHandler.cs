@@ -192,6 +192,10 @@ public class BackendCommunicationHandler : MonoBehaviour
 		instance = this;
 		DontDestroyOnLoad(gameObject);
 
+		// The player's saved inventory (and on a first launch the starting hull) is loaded once at
+		// start, before any scene reads it.
+		InventoryScript.Init();
+
 		LeagueHighscorePlayers = new List<ShipSetupData>();
 		QuickFightOpponent = ShipSetupData.DefaultValue();
 		ThisLvlHighscore = new LevelHighscoreData();
@@ -552,18 +556,24 @@ public class BackendCommunicationHandler : MonoBehaviour
 		ship.Mana = UnityEngine.Random.Range(0, 16);
 
 		List<string> hulls = new List<string>();
+		List<int> weights = new List<int>();
 		foreach (string key in InventoryScript.hullsData.Keys)
 		{
 			if (InventoryScript.hullsData[key].availibleFrom <= level)
 			{
 				hulls.Add(key);
+				weights.Add(MaterialWeight(InventoryScript.hullsData[key].mat, level));
 			}
 		}
 		if (hulls.Count == 0)
 		{
-			hulls.AddRange(InventoryScript.hullsData.Keys);
+			foreach (string key in InventoryScript.hullsData.Keys)
+			{
+				hulls.Add(key);
+				weights.Add(1);
+			}
 		}
-		ship.ShipName = hulls[UnityEngine.Random.Range(0, hulls.Count)];
+		ship.ShipName = hulls[WeightedRandomIdx(weights)];
 		InventoryScript.HullUpgradeData hull = InventoryScript.hullsData[ship.ShipName];
 		ship.ShipTier = UnityEngine.Random.Range(0, Mathf.Min(hull.tiers.Count, 1 + level / 6));
 		ship.ShipHpFromNominal = 1f + UnityEngine.Random.Range(Constants.HullHpMultMinRand, Constants.HullHpMultMaxRand);
@@ -583,6 +593,7 @@ public class BackendCommunicationHandler : MonoBehaviour
 				continue;
 			}
 			fitting.Clear();
+			weights.Clear();
 			foreach (string key in InventoryScript.weaponsData.Keys)
 			{
 				InventoryScript.WeaponUpgradeData weapon = InventoryScript.weaponsData[key];
@@ -590,13 +601,14 @@ public class BackendCommunicationHandler : MonoBehaviour
 					(hull.supportedItemTypesPerSlot[slot] == null || Array.IndexOf(hull.supportedItemTypesPerSlot[slot], weapon.type) >= 0))
 				{
 					fitting.Add(key);
+					weights.Add(MaterialWeight(weapon.mat, level));
 				}
 			}
 			if (fitting.Count == 0)
 			{
 				continue;
 			}
-			string weaponName = fitting[UnityEngine.Random.Range(0, fitting.Count)];
+			string weaponName = fitting[WeightedRandomIdx(weights)];
 			ship.InstalledItemNames[slot] = weaponName;
 			ship.InstalledItemTiers[slot] = UnityEngine.Random.Range(0, Mathf.Min(InventoryScript.weaponsData[weaponName].tiers.Count, 1 + level / 5));
 			ship.ItemsDmg[slot] = UnityEngine.Random.Range(Constants.WeaponMinDmgMult, Constants.WeaponMaxDmgMult);
@@ -619,6 +631,42 @@ public class BackendCommunicationHandler : MonoBehaviour
 			abilities.RemoveAt(idx);
 		}
 		return ship;
+	}
+
+	/// <summary>
+	/// How often an item of a material is picked against the others: the better the material,
+	/// the rarer, less so at higher levels.
+	/// </summary>
+	private static int MaterialWeight(int mat, int level)
+	{
+		if (mat <= 0)
+		{
+			return 6;
+		}
+		if (mat == 1)
+		{
+			return 2 + level / 5;
+		}
+		return 1 + level / 8;
+	}
+
+	private static int WeightedRandomIdx(List<int> weights)
+	{
+		int total = 0;
+		for (int i = 0; i < weights.Count; i++)
+		{
+			total += weights[i];
+		}
+		int roll = UnityEngine.Random.Range(0, total);
+		for (int i = 0; i < weights.Count; i++)
+		{
+			roll -= weights[i];
+			if (roll < 0)
+			{
+				return i;
+			}
+		}
+		return weights.Count - 1;
 	}
 
 	#endregion

@@ -1,6 +1,8 @@
 // Stand-in for the DOTween tweening library: tweens, tweeners and sequences, with their loops, eases and timing.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace DG.Tweening
 {
@@ -32,6 +34,7 @@ namespace DG.Tweening
 		internal bool active = true;
 		internal bool isPlaying = true;
 		internal bool isSequenced;
+		internal Sequence parent;
 		internal bool isComplete;
 		internal float elapsed;
 		internal int creationFrame;
@@ -155,6 +158,7 @@ namespace DG.Tweening
 			if (t == null || !t.active || t.isSequenced || ReferenceEquals(t, this))
 				return;
 			t.isSequenced = true;
+			t.parent = this;
 			t.isPlaying = false;
 			// A nested tween cannot loop forever.
 			if (t.loops < 0) t.loops = 1;
@@ -258,7 +262,13 @@ namespace DG.Tweening.Core
 
 		internal override void Render(float prevElapsed, float newElapsed)
 		{
-			// As DOTween's safe mode: a getter or setter that fails (e.g. its object is gone) kills the tween.
+			// As DOTween's safe mode: a getter or setter that fails (e.g. its object is gone) kills the tween,
+			// and the sequence it is in.
+			if (TargetGone.Of(getter) || TargetGone.Of(setter))
+			{
+				KillWithParent();
+				return;
+			}
 			try
 			{
 				if (!startupDone)
@@ -279,8 +289,55 @@ namespace DG.Tweening.Core
 			catch (Exception e)
 			{
 				UnityEngine.Debug.Log("DOTween: tween killed, its target failed: " + e.Message);
-				DOTween.KillTween(this);
+				KillWithParent();
 			}
+		}
+
+		void KillWithParent()
+		{
+			Tween top = this;
+			while (top.parent != null)
+				top = top.parent;
+			DOTween.KillTween(top);
+		}
+	}
+
+	/// <summary>
+	/// Whether a getter or setter belongs to an engine object that was destroyed: the script whose
+	/// lambda it is (its own object, or the object its closure captured as 'this'). In Unity such
+	/// a lambda throws on the destroyed object and DOTween's safe mode kills the tween.
+	/// </summary>
+	internal static class TargetGone
+	{
+		static readonly Dictionary<Type, FieldInfo> thisFields = new Dictionary<Type, FieldInfo>();
+
+		internal static bool Of(Delegate d)
+		{
+			if (d == null || d.Target == null)
+				return false;
+			object owner = d.Target;
+			if (!(owner is UnityEngine.Object))
+			{
+				FieldInfo thisField = ThisField(owner.GetType());
+				if (thisField == null)
+					return false;
+				owner = thisField.GetValue(owner);
+			}
+			UnityEngine.Object engineObject = owner as UnityEngine.Object;
+			return !ReferenceEquals(engineObject, null) && engineObject == null;
+		}
+
+		static FieldInfo ThisField(Type closureType)
+		{
+			FieldInfo field;
+			if (!thisFields.TryGetValue(closureType, out field))
+			{
+				// The C# compiler keeps the captured 'this' of a lambda in a field named "<>4__this".
+				if (closureType.IsDefined(typeof(CompilerGeneratedAttribute), false))
+					field = closureType.GetField("<>4__this", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				thisFields[closureType] = field;
+			}
+			return field;
 		}
 	}
 }

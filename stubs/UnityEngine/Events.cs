@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent and UnityAction), events whose listeners are added in code.
+// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent, UnityAction; listeners added in code) and the UnityEngine.Analytics EventTrigger type.
 using System;
 using System.Collections.Generic;
 

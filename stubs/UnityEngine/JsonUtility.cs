@@ -83,7 +83,7 @@ namespace UnityEngine
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
 						if (f.IsInitOnly || f.IsLiteral) continue;
-						if ((f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
+						if (f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 						if (!f.IsPublic && f.GetCustomAttribute<SerializeField>(true) == null) continue;
 						if (!IsSerializableType(f.FieldType, true)) continue;
 						list.Add(f);

@@ -1,0 +1,72 @@
+using System.Linq;
+using SecPlayerPrefs;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>A league fight started as the harbour starts it: its ship set-ups saved, then the loading scene opens "Gameplay".</summary>
+	public class GameplaySceneTests
+	{
+		/// <summary>
+		/// What the harbour leaves behind when its fight button is pressed: the upgrade tables and inventory in
+		/// memory, the player's and the opponent's ship set-ups, the level, and "Gameplay" to load.
+		/// </summary>
+		static TestGame LeagueFight(int level, bool cannonLearned = true)
+		{
+			TestGame game = new TestGame("InitScene");
+			InventoryScript.Init();
+			SecurePlayerPrefs.SetInt("current_avatar_lvl", level);
+			if (cannonLearned)
+			{
+				SecurePlayerPrefs.SetBool("cannon_is_learned", true);
+			}
+			BackendCommunicationHandler.ShipSetupData ship = BackendCommunicationHandler.ShipSetupData.DefaultValue();
+			ship.NickName = "Tester";
+			ship.Lvl = level;
+			ship.ShipName = InventoryScript.hullsInventory.hullsList[0].name;
+			ship.ShipTier = InventoryScript.hullsInventory.hullsList[0].currentTier;
+			ship.ShipActiveSlots = InventoryScript.hullsInventory.hullsList[0].activeSlots;
+			ship.ShipActiveSlots[0] = true;
+			ship.InstalledItemNames[0] = "classic_cannon";
+			SecurePlayerPrefs.SetString("current_players_ship_setup", JsonUtility.ToJson(ship));
+			SecurePlayerPrefs.SetString("current_players_ship_setup_mpopp", JsonUtility.ToJson(BackendCommunicationHandler.GeneratePlayer(level)));
+			SecurePlayerPrefs.SetString("load_lvl", "Gameplay");
+			LevelsLibrary.ClearUnlockedPatterns();
+			EngineHost.LoadSceneNow("LoadingScene");
+			return game;
+		}
+
+		[Fact]
+		public void LeagueFightLoadsTheLevelAndSendsTheFirstPattern()
+		{
+			using (TestGame game = LeagueFight(1))
+			{
+				game.Run("wait 2");
+				Assert.Contains("scene: Gameplay", game.Host.Show());
+				// Level 1 of Resources/Levels: zone 0, two patterns, enemies of 15 hit points and 4 damage, no boss.
+				Assert.Equal(0, LevelsLibrary.zoneIdx);
+				Assert.Equal(2, LevelsLibrary.patternsInLvl);
+				Assert.Equal(15, LevelsLibrary.enemyHP);
+				Assert.Equal(4, LevelsLibrary.enemyDmg);
+				Assert.Equal(0, LevelsLibrary.bossIdx);
+				Assert.True(SpecialEffectsHelper.generator.gameObject.activeInHierarchy);
+
+				// The announcement (3 s), the camera's pan, the ship sails in, then the first pattern comes.
+				game.Run("wait 6");
+				Assert.NotNull(SpecialEffectsHelper.playerScript);
+				EnemyPatternScript pattern = SpecialEffectsHelper.generator.currentPatternScript;
+				Assert.NotNull(pattern);
+				Assert.StartsWith("pattern_", pattern.name);
+				var enemies = pattern.GetAliveEnemies().ToList();
+				Assert.Equal(pattern.EnemiesInPattern.Count, enemies.Count);
+				Assert.All(enemies, e => Assert.True(e.HP >= 15f));
+				float[] before = enemies.Select(e => e.transform.position.x).ToArray();
+				game.Run("wait 1");
+				float[] after = enemies.Select(e => e.transform.position.x).ToArray();
+				Assert.True(Enumerable.Range(0, before.Length).Any(i => after[i] < before[i] - 0.3f), game.Output.ToString());
+				System.IO.File.WriteAllText("/tmp/gp.log", game.Output.ToString() + game.Host.Show());
+			}
+		}
+	}
+}
