@@ -73,6 +73,10 @@ namespace Host
 					case "show":
 						output.Write(Show());
 						break;
+					case "app":
+						// The phone sends the game to the background (pause) or brings it back (resume).
+						EngineHost.SetApplicationPaused(words[1].ToLowerInvariant() == "pause");
+						break;
 					case "quit":
 						return false;
 					default:
@@ -102,7 +106,8 @@ namespace Host
 			int dot = target.LastIndexOf('.');
 			Type type = FindGameType(target.Substring(0, dot));
 			string methodName = target.Substring(dot + 1);
-			UnityEngine.Object instance = UnityEngine.Object.FindObjectOfType(type);
+			// A scene button may target a menu that is still asleep (its Show wakes it): the active object first, else the scene's one.
+			UnityEngine.Object instance = UnityEngine.Object.FindObjectOfType(type) ?? UnityEngine.Object.FindObjectOfType(type, true);
 			MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
 				.Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
 				.OrderBy(m => m.GetParameters().Length - args.Length)
@@ -202,6 +207,10 @@ namespace Host
 			}
 			text.AppendLine(string.Format(CultureInfo.InvariantCulture, "piastres: {0}  rubies: {1}  lives: {2}  level: {3}  stars: {4}",
 				Pref("money"), Pref("ruby"), Pref("life_count"), Pref("current_avatar_lvl"), Pref("current_stars_count")));
+			foreach (var notification in Assets.SimpleAndroidNotifications.NotificationManager.ScheduledNotifications)
+			{
+				text.AppendLine("notification in " + notification.Delay.ToString(@"d\.hh\:mm", CultureInfo.InvariantCulture) + ": " + notification.Message);
+			}
 			return text.ToString();
 		}
 
@@ -218,7 +227,19 @@ namespace Host
 			foreach (TMPro.TMP_Text t in o.GetComponents<TMPro.TMP_Text>())
 				if (t.enabled) yield return t.text;
 			foreach (TextMesh t in o.GetComponents<TextMesh>())
-				yield return t.text;
+				if (InView(t.transform.position)) yield return t.text;
+		}
+
+		/// <summary>A world text is on screen only inside the main camera's view.</summary>
+		static bool InView(Vector3 position)
+		{
+			Camera camera = Camera.main;
+			if (camera == null)
+			{
+				return false;
+			}
+			Vector3 screen = camera.WorldToScreenPoint(position);
+			return screen.x >= 0 && screen.x <= Screen.width && screen.y >= 0 && screen.y <= Screen.height;
 		}
 
 		/// <summary>A saved value as it is stored, whatever its type.</summary>

@@ -70,9 +70,9 @@ public class AnalyticsEventsHandler
 			GameAnalytics.NewDesignEvent(eventName);
 		else
 			GameAnalytics.NewDesignEvent(eventName, eventData);
-		// The AppsFlyer name always gets the value appended, the default too, e.g. "Win" becomes
-		// "Win_-100".
-		AppsflyerSetup.TrackCustomEvent(eventName + "_" + eventData, string.Empty);
+		// The AppsFlyer name gets the value appended when there is one, e.g. ("Win", 3) becomes
+		// "Win_3".
+		AppsflyerSetup.TrackCustomEvent(eventData < -99f ? eventName : eventName + "_" + eventData, string.Empty);
 	}
 
 	/// <summary>

@@ -303,6 +303,15 @@ public class AngryWeapon : BaseWeaponScript {
         }
 
         Attack();
+
+        // The cannon tutorial (index 0) ends with the shot its hand shows.
+        if (SpecialEffectsHelper.currentTutorial == 0) {
+            SpecialEffectsHelper.currentTutorial = -1;
+            SecPlayerPrefs.SecurePlayerPrefs.SetBool("cannon_is_learned", true);
+            Singletons.Get<SpecialEffectsHelper>().HideConnectTutorialHand();
+            Singletons.Get<SpecialEffectsHelper>().RestoreTimeScale(1f);
+            SpecialEffectsHelper.generator.CompleteTutorial();
+        }
         return true;
     }
 

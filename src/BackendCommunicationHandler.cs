@@ -313,6 +313,12 @@ public class BackendCommunicationHandler : MonoBehaviour
 			LeagueHighscorePlayers = players;
 			SetLeagueEnd(table.EndsAtUtc);
 			LeagueHighscoreLoadedOk = true;
+			// The harbour's "league ends in" label counts down from the loaded league end.
+			LeagueAndLootboxTimeoutsHandler timeouts = FindObjectOfType<LeagueAndLootboxTimeoutsHandler>();
+			if (timeouts != null)
+			{
+				timeouts.SetSpanToLeagueEnd(SpanToLeagueEnd);
+			}
 		}
 		catch (Exception e)
 		{

@@ -23,7 +23,7 @@ public class CameraFollow : MonoBehaviour
 	public float teslaSize = 4.5f;
 
 	[SerializeField]
-	private float anouncementOffsetX = 6f;
+	private float anouncementOffsetX = -2f;
 	[SerializeField]
 	private float moveToStartTime = 1.5f;
 	[SerializeField]

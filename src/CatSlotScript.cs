@@ -205,6 +205,10 @@ public class CatSlotScript : MonoBehaviour
 		{
 			return;
 		}
+		if (IsHullPlaceFor(item))
+		{
+			return;
+		}
 		int idx = DropIdx();
 		item.CollideWithSlot(idx, IsWeaponTypeSupported(item.ItemType));
 		if (idx == -1 && FindHarbor())
@@ -213,10 +217,20 @@ public class CatSlotScript : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The hull and cap places lie under the weapon slots; a weapon passing over them is left to
+	/// the slots.
+	/// </summary>
+	private bool IsHullPlaceFor(InventoryWorldItem item)
+	{
+		PlayerScript ship = GetComponentInParent<PlayerScript>();
+		return ship != null && Array.IndexOf(ship.CatSlots, this) < 0 && item.ItemType != (int)HarborScript.inventoryItemType.Catipult;
+	}
+
 	private void OnTriggerExit2D(Collider2D other)
 	{
 		InventoryWorldItem item = other.GetComponentInParent<InventoryWorldItem>();
-		if (item == null)
+		if (item == null || IsHullPlaceFor(item))
 		{
 			return;
 		}

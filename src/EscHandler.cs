@@ -113,8 +113,13 @@ public class EscHandler : MonoBehaviour
     {        
         if(Input.GetKeyDown(KeyCode.Escape))
         {
-            // menuStack must already exist here; the listed result and dialog menus ignore the
-            // back key.
+            // Before any menu was shown the stack holds the game screen alone; the listed result
+            // and dialog menus ignore the back key.
+            if(object.ReferenceEquals(menuStack, null))
+            {
+                menuStack = new Stack<BaseUIMenu>();
+                menuStack.Push(gameScreen);
+            }
             string topMenuId = menuStack.Peek().menuId;
             if(!topMenuId.Equals("lvl_complete") && !topMenuId.Equals("lvl_failed") && !topMenuId.Equals("dead_menu") && !topMenuId.Equals("dialog") && !topMenuId.Equals("item_preview"))
             {
@@ -126,8 +131,8 @@ public class EscHandler : MonoBehaviour
     protected virtual void OnApplicationPause(bool pauseStatus)
     {
         // Going to background mid-game opens pause, except during a tutorial (currentTutorial ≥
-        // 0).
-        if(pauseStatus && !object.ReferenceEquals(menuStack, null) && menuStack.Count > 0 && menuStack.Peek().menuId.Equals("game") && SpecialEffectsHelper.currentTutorial < 0)
+        // 0). Before any menu was shown the game screen is the only one.
+        if(pauseStatus && (object.ReferenceEquals(menuStack, null) || (menuStack.Count > 0 && menuStack.Peek().menuId.Equals("game"))) && SpecialEffectsHelper.currentTutorial < 0)
         {
             BackByStack();
         }

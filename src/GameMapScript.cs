@@ -148,6 +148,7 @@ public class GameMapScript : MonoBehaviour {
 
 	void BackToHarbor()
 	{
+		escHandler.mapUi.Hide ();
 		escHandler.mapUi.ReturnCameraToHarbor ();
 		Invoke("ShowStuffAfterMoveToNexLeague", 1.2f);
 	}

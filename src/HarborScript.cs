@@ -311,8 +311,8 @@ public class HarborScript : MonoBehaviour
             tmpLvl = SecPlayerPrefs.SecurePlayerPrefs.GetInt("current_avatar_lvl");
         }
         tmpShipSetup.Lvl = tmpLvl;
-        // Slot index maps to the combined inventory index, so weapon i is stored as i + hull
-        // count. Four entries match the slots SetUpForHarbor expects.
+        // Slot index maps to the weapon's index in weaponList, as UpdateWeaponIndexesOnShip
+        // re-sends it. Four entries match the slots SetUpForHarbor expects.
         int[] installedInventoryItemsIdx = new int[4];
         for (int i = 0; i < InventoryScript.weaponInventory.weaponList.Count; i++)
         {
@@ -326,7 +326,7 @@ public class HarborScript : MonoBehaviour
                 tmpShipSetup.ItemsExtraDmg[InventoryScript.weaponInventory.weaponList[i].installedSlotIdx] = InventoryScript.weaponInventory.weaponList[i].extraDmgFromNominal;
                 tmpShipSetup.ItemsCritChance[InventoryScript.weaponInventory.weaponList[i].installedSlotIdx] = InventoryScript.weaponInventory.weaponList[i].critChanceFromNominal;
                 tmpShipSetup.ItemsReload[InventoryScript.weaponInventory.weaponList[i].installedSlotIdx] = InventoryScript.weaponInventory.weaponList[i].realodFromNominal;
-                installedInventoryItemsIdx[InventoryScript.weaponInventory.weaponList[i].installedSlotIdx] = i + InventoryScript.hullsInventory.hullsList.Count;
+                installedInventoryItemsIdx[InventoryScript.weaponInventory.weaponList[i].installedSlotIdx] = i;
             }
             
         }

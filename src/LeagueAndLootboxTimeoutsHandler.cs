@@ -22,8 +22,10 @@ public class LeagueAndLootboxTimeoutsHandler : MonoBehaviour
     public void SetSpanToLeagueEnd(TimeSpan ts)
     {
         spanToLeagueEnd = ts;
-        // Assigning a new span also cancels any pending Invoke calls on this component.
+        // Assigning a new span cancels any pending Invoke calls on this component and restarts
+        // the countdown, one second a call.
         CancelInvoke();
+        InvokeRepeating("DecreseTimers", 0f, 1f);
     }
 
     /// <summary>

@@ -53,10 +53,8 @@ public class LifeHandlerScript: MonoBehaviour, IRewardedVideoAdListener
 		// Whole 40-minute periods elapsed since the stored start; 100 minutes gives 2.
 		int lifesToRefill = (int)(minutesPassed / 40f);
 		if (lifesToRefill > 0) {
-			// When the elapsed periods are fewer than the missing lives, this overwrites them with
-			// the full gap, so any single elapsed period refills everything; the clamp below keeps
-			// the count at 5.
-			if ((5 - (lifeCount)) > lifesToRefill) {
+			// No more lives than are missing.
+			if (lifesToRefill > (5 - (lifeCount))) {
 				lifesToRefill = 5 - (lifeCount);
 			}
 		}
@@ -64,6 +62,7 @@ public class LifeHandlerScript: MonoBehaviour, IRewardedVideoAdListener
 
 		// Advances the start by the periods credited so leftover minutes carry into the next life.
 		lastRegenStartTime = lastRegenStartTime.AddMinutes(lifesToRefill*40);
+		ts = DateTime.Now - lastRegenStartTime;
 
 		// A full pool has no regen period, so the start time key is removed.
 		if (lifeCount >= 5) {
@@ -75,9 +74,8 @@ public class LifeHandlerScript: MonoBehaviour, IRewardedVideoAdListener
 
 		SecurePlayerPrefs.SetInt("life_count",lifeCount);
 
-		// The countdown starts at 40 minutes minus the whole time since the stored start, not
-		// since the advanced start; after 50 minutes it begins at 40:00 minus 50:00 and hits zero
-		// at the first tick.
+		// The countdown starts at 40 minutes minus the time since the advanced start; after 50
+		// minutes it begins at 30:00.
 		if (lifeCount < 5) {
 			spanToNextLifeRegen = new TimeSpan(0, 40, 0);
 			if (ts.TotalMinutes > 0) {

@@ -34,6 +34,7 @@ public class MapSceneManager : MonoBehaviour
 		InventoryScript.RefreshLootboxes ();
 
 		mustShowNicknameInput = !SecurePlayerPrefs.HasKey("nickname");
+		CalculateCurrentDailyRewardDay ();
 
 		// Before the first level-up is shown the map uses league 0, so level 1 shows as not
 		// reached yet.
@@ -66,6 +67,10 @@ public class MapSceneManager : MonoBehaviour
 		}
 
 		mustShowCapAbility = unspentAbPoints > 0;
+
+		// The rate prompt is offered once per level reached after the first, until the player
+		// rates or asks not to be reminded.
+		mustShowRate = currentAvatarLevel > 1 && !SecurePlayerPrefs.HasKey ("dont_remind_rate") && !SecurePlayerPrefs.HasKey ("lvl_" + currentAvatarLevel + "_rate_prompt_shown");
 
 		escHandler.topPanel.SetCurrentAvatarLvl (currentAvatarLevel);
 		escHandler.topPanel.RefreshStarsCount (-1);

@@ -220,16 +220,6 @@ public class MissionsDialog : BaseUIMenu, IRewardedVideoAdListener
         MissionsControllerScript.MissionData data = activeMissions.ElementAt(index).Value;
         if (data.IsMissionComplete() && index >= 0)
         {
-            if (inClaimTutorial)
-            {
-                backBtn.interactable = true;
-                claimRewardHand.SetBool("visible", false);
-                openMissionDialogHand.gameObject.SetActive(false);
-                updateMissionsBtn.interactable = true;
-                SecurePlayerPrefs.DeleteKey("show_mission_collect_reward_tutor");
-                escHandler.BackByStack();
-                inClaimTutorial = false;
-            }
             if (data.isPremiumCurrency)
             {
                 int ruby = 0;
@@ -274,6 +264,18 @@ public class MissionsDialog : BaseUIMenu, IRewardedVideoAdListener
             }
             AchievementHandler.OnQuestComplete();
             SecurePlayerPrefs.SetBool("mission_claim_learned", true);
+            // The claim tutorial ends by going back once the claim is done: going back hides this
+            // dialog and clears its lists.
+            if (inClaimTutorial)
+            {
+                backBtn.interactable = true;
+                claimRewardHand.SetBool("visible", false);
+                openMissionDialogHand.gameObject.SetActive(false);
+                updateMissionsBtn.interactable = true;
+                SecurePlayerPrefs.DeleteKey("show_mission_collect_reward_tutor");
+                escHandler.BackByStack();
+                inClaimTutorial = false;
+            }
                  
         }       
     }

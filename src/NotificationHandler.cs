@@ -26,8 +26,8 @@ public class NotificationHandler : MonoBehaviour
 			{
 				value = SecurePlayerPrefs.GetBool("current_notification_mode");
 			}
-			bool flag = false;
-			if (!flag)
+			// Nothing is scheduled while the player has turned notifications off.
+			if (!value)
 			{
 				return;
 			}
@@ -73,13 +73,13 @@ public class NotificationHandler : MonoBehaviour
 			return;
 		}
 		DateTime now = DateTime.Now;
-		// The start time is stored as DateTime.ToBinary text. Without the key, the elapsed time is
-		// zero and the reminder fires in about one minute.
+		// The start time is stored as DateTime.ToBinary text. The five lives are full again five
+		// 40-minute periods after it; without the key, the elapsed time is zero.
 		if (SecurePlayerPrefs.HasKey("life_regeneration_start_time"))
 		{
 			now = DateTime.FromBinary(Convert.ToInt64(SecurePlayerPrefs.GetString("life_regeneration_start_time")));
 		}
-		AddNotificationMin((DateTime.Now - now).TotalMinutes + 1.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_FullRom"));
+		AddNotificationMin(5 * 40.0 - (DateTime.Now - now).TotalMinutes + 1.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_FullRom"));
 	}
 
 	/// <summary>

@@ -170,7 +170,7 @@ public class QuickFightMenuScript : BaseUIMenu, IRewardedVideoAdListener {
 		currentVisibleOpponent.transform.localPosition = tmpVector;
 		tmpVector.x = tmpVector.y = 1.4f;
 		currentVisibleOpponent.transform.localScale = tmpVector;
-		currentVisibleOpponent.SetUpForHarbor (ship);
+		currentVisibleOpponent.SetUpForHarbor (ship, null, true);
 		if (currentOppDeckElements == null)
 			currentOppDeckElements = new List<GameObject> ();
 		for (int i = 0; i < currentOppDeckElements.Count; i++) {

@@ -129,7 +129,14 @@ namespace Host
 			SceneBuilder prefab = new SceneBuilder();
 			GameObject go = prefab.Root(name, false);
 			EnemyPatternScript pattern = go.AddComponent<EnemyPatternScript>();
-			pattern.PatternWidth = data.Width;
+			// The formation's width keeps its enemies a unit clear of its right side, so that the preview of the
+			// announcement (placed by the width) is still short of the right edge of the view when it goes.
+			float right = 0f;
+			foreach (PatternSlot slot in data.Slots)
+			{
+				right = Mathf.Max(right, slot.X + System.Array.Find(Enemies, k => k.Name == slot.Enemy).Width * 0.5f);
+			}
+			pattern.PatternWidth = Mathf.Max(data.Width, 2f * (right + 1.05f));
 			pattern.SpawnOnScreen = data.OnScreen;
 			pattern.StopWhenAppear = data.Stop;
 			pattern.EnemiesInPattern = new List<string>();
@@ -190,12 +197,12 @@ namespace Host
 
 			if (kind.Gun)
 			{
-				enemy.weapon = MachineGun(prefab, go, "Gun", -kind.Width * 0.5f, 0f);
+				// Guns face left, tilted down from the air and up from under the water towards the ship's line.
+				enemy.weapon = MachineGun(prefab, go, "Gun", -kind.Width * 0.5f, 0f, 180f + 15f * (kind.Lane - 1));
 			}
 			if (kind.Bombs)
 			{
 				GameObject launcher = Point(prefab, go, "BombBay", 0f, -kind.Height * 0.5f);
-				launcher.transform.localEulerAngles = new Vector3(0f, 0f, 180f);
 				ShotWithGreenCircleEnemyWeapon bombs = launcher.AddComponent<ShotWithGreenCircleEnemyWeapon>();
 				bombs.shotPrefab = Template("Bomb");
 				bombs.shootingRate = 3f;
@@ -220,10 +227,10 @@ namespace Host
 		}
 
 		/// <summary>A machine gun facing left: bursts of bullets (three in 0.75 s) aimed between the ship's top and bottom, then a rest.</summary>
-		static MachineGunScript MachineGun(SceneBuilder prefab, GameObject owner, string name, float x, float y)
+		static MachineGunScript MachineGun(SceneBuilder prefab, GameObject owner, string name, float x, float y, float angle = 180f)
 		{
 			GameObject go = Point(prefab, owner, name, x, y);
-			go.transform.localEulerAngles = new Vector3(0f, 0f, 180f);
+			go.transform.localEulerAngles = new Vector3(0f, 0f, angle);
 			MachineGunScript gun = go.AddComponent<MachineGunScript>();
 			gun.shotPrefab = Template("EnemyBullet");
 			gun.shootingRate = 0.25f;
@@ -325,7 +332,7 @@ namespace Host
 
 		/// <summary>
 		/// A boss: a big box (tag "Enemy") the shots hit, its picture on a child (so the boss itself never takes
-		/// the visible enemies' attack), its hit points (a boss's), a slow mover, the body point, its weapons
+		/// the visible enemies' attack), its hit points (a boss's), a mover at rest, the body point, its weapons
 		/// in turn (machine gun, cannon, barrels, torpedoes — each with its kind for the boss's animations), a
 		/// rocket launcher, and the checker that starts the fight once it is in view.
 		/// </summary>
@@ -339,7 +346,8 @@ namespace Host
 			Trigger(go, 3f, 2.2f, 0f, 0.3f);
 			Kinematic(go);
 			go.AddComponent<HealthScript>().isBoss = true;
-			Mover(go, 0.3f);
+			// The boss is put in view when its fight starts and stays where it is.
+			Mover(go, 0f);
 			BossScript boss = SceneBuilder.Add(go, script) as BossScript;
 			boss.SpawnHeights = new[] { Lanes[1] };
 			boss.ExposedWeaponType = exposed;

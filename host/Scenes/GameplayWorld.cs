@@ -36,8 +36,9 @@ namespace Host
 			missed.AddComponent<EnemyMissedCollider>();
 
 			GameObject stop = scene.Child(cameraObject, "StopEnemyPatternCollider");
-			stop.transform.localPosition = new Vector3(HalfViewWidth + 15f, 0f, 10f);
-			MapSceneBuilder.Box(stop, 30f, 12f).isTrigger = true;
+			// A narrow strip: a boss waiting beyond it (announced, then put away) is never inside.
+			stop.transform.localPosition = new Vector3(HalfViewWidth + 0.9f, 0f, 10f);
+			MapSceneBuilder.Box(stop, 1.8f, 12f).isTrigger = true;
 			stop.AddComponent<StopEnemyPatternCollider>();
 		}
 

@@ -236,6 +236,8 @@ namespace Host
 			strip.AddComponent<Image>();
 			ScrollRect scroll = strip.AddComponent<ScrollRect>();
 			GameObject content = Ui(strip, "Content", 0f, 0f, ScreenWidth, 300f);
+			scroll.content = (RectTransform)content.transform;
+			scroll.vertical = false;
 			SnapScrolling snap = content.AddComponent<SnapScrolling>();
 			SceneBuilder.Set(snap, "scrollRect", scroll);
 			SceneBuilder.Set(harborScript, "inventoryScroll", scroll);
@@ -264,12 +266,13 @@ namespace Host
 
 			// A tap on a slot of the ship opens the tab of that slot's weapon.
 			GameObject tabs = Ui(screen, "SlotTabs", 600f, 150f, 600f, 500f);
-			slotTabs = tabs.AddComponent<TabView>();
+			TabView slotTabs = tabs.AddComponent<TabView>();
 			GameObject[] contents = new GameObject[4];
 			Button[] tabButtons = new Button[4];
 			for (int i = 0; i < 4; i++)
 			{
-				tabButtons[i] = Btn(tabs, "SlotTab" + i, -225f + 150f * i, 200f, 140f, 80f);
+				int tab = i;
+				tabButtons[i] = OnClick(Btn(tabs, "SlotTab" + i, -225f + 150f * i, 200f, 140f, 80f), () => slotTabs.ActivateTabByIdx(tab));
 				contents[i] = Ui(tabs, "Slot" + i + "Content", 0f, -50f, 600f, 400f, false);
 			}
 			SceneBuilder.Set(slotTabs, "tabsContent", contents);
@@ -527,7 +530,7 @@ namespace Host
 			OnClick(Btn(info, "CloseButton", 700f, 350f, 100f, 100f), escHandler.BackByStack);
 			SceneBuilder.Set(lootboxInfoMenu, "speedupForAdsBtn", ads);
 			lootboxInfoSpeedupAds = Tmp(ads.gameObject, "OpenForVideoLabel");
-			lootboxInfoTimer = Tmp(info, "Timer", 0f, 100f, 500f, 60f);
+			lootboxInfoTimer = Tmp(info, "OpensIn", 0f, 100f, 500f, 60f);
 			SceneBuilder.Set(lootboxInfoMenu, "startLootboxOpenTutorHand", Animated(info, "StartOpenHand", 0f, -150f, false));
 			SceneBuilder.Set(lootboxInfoMenu, "openForRubyTutorHand", Animated(info, "OpenForRubyHand", -250f, -150f, false));
 			foreach (LootboxHarborChest chest in chests)

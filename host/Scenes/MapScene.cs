@@ -1,5 +1,4 @@
 // The harbour scene `Map`, as the host builds it: the harbour with its managers and menus, and the world map above it.
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -53,7 +52,6 @@ namespace Host
 		UILifeBottelsScript refillDialogBottles;
 		TextMeshProUGUI refillAllPriceText;
 		LifeRefillDialog lifeRefillDialog;
-		TabView slotTabs;
 		HarborScript harborScript;
 
 		public MapSceneBuilder(SceneBuilder scene)

@@ -109,7 +109,6 @@ namespace Host
 		GameObject dropZones;
 		BoxCollider2D upgradeZone;
 		BoxCollider2D sellZone;
-		GameObject harbourCameraControl;
 
 		/// <summary>
 		/// The harbour, under the camera: the player's ship, the loot-box chests on the quay, the slots of the
@@ -138,8 +137,8 @@ namespace Host
 				chest.AddComponent<Animator>();
 				LootboxHarborChest script = chest.AddComponent<LootboxHarborChest>();
 				GameObject labels = Ui(chest, "Panel", 0f, 0f, 200f, 100f);
-				script.timeText = Tmp(labels, "Timer", 0f, 30f, 200f, 40f);
-				script.openPrice = Tmp(labels, "OpenPrice", 0f, -20f, 200f, 40f);
+				script.timeText = Tmp(labels, "Chest" + i + "Timer", 0f, 30f, 200f, 40f);
+				script.openPrice = Tmp(labels, "Chest" + i + "OpenPrice", 0f, -20f, 200f, 40f);
 				GameObject button = scene.Child(chest, "Button");
 				Box(button, 1.2f, 1f);
 				button.AddComponent<Animator>();

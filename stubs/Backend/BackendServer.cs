@@ -27,6 +27,12 @@ namespace Backend
 			}
 		}
 
+		/// <summary>Forgets everything: the next Instance is a new, empty server (as after a restart of the server).</summary>
+		public static void Reset()
+		{
+			instance = null;
+		}
+
 		/// <summary>The server's clock (UTC).</summary>
 		public Func<DateTime> Clock = () => DateTime.UtcNow;
 

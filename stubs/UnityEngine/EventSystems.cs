@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.EventSystems (the UI event system); no UI geometry is simulated, so raycasts hit nothing unless a test says the pointer is over UI.
+// Stand-in for the Unity engine: UnityEngine.EventSystems (the UI event system); a touch presses the UI image under it (rectangles of the screen canvas), other raycasts hit nothing unless a test says the pointer is over UI.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -109,6 +109,94 @@ namespace UnityEngine.EventSystems
 		private void OnEnable()
 		{
 			if (s_Current == null) s_Current = this;
+		}
+
+		private GameObject m_Pressed;
+		private UI.ScrollRect m_DragScroll;
+		private bool m_Dragging;
+		private Vector2 m_PressPosition;
+
+		// Pixels a finger moves before a press becomes a drag (Unity's default).
+		public int pixelDragThreshold = 10;
+
+		// The input module's part for the first touch: a touch that begins over the screen's UI sends OnPointerDown
+		// to the first handler up from the image it hits; its end sends OnPointerUp there, and clicks a Button
+		// released over the same place.
+		private void Update()
+		{
+			if (!ReferenceEquals(s_Current, this) || Input.touchCount == 0) return;
+			Touch touch = Input.GetTouch(0);
+			PointerEventData data = new PointerEventData(this);
+			data.position = touch.position;
+			data.delta = touch.deltaPosition;
+			if (touch.phase == TouchPhase.Began)
+			{
+				GameObject hit = HitAt(touch.position);
+				m_Pressed = PressTarget(hit);
+				m_DragScroll = hit != null ? hit.GetComponentInParent<UI.ScrollRect>() : null;
+				m_Dragging = false;
+				m_PressPosition = touch.position;
+				if (m_Pressed == null) return;
+				data.pointerPress = m_Pressed;
+				foreach (IPointerDownHandler handler in m_Pressed.GetComponents<IPointerDownHandler>()) handler.OnPointerDown(data);
+			}
+			else if (touch.phase == TouchPhase.Moved)
+			{
+				// A drag goes to the scroll view under the press; a press that became a drag clicks nothing.
+				m_Dragging |= (touch.position - m_PressPosition).magnitude >= pixelDragThreshold;
+				if (m_Dragging && m_DragScroll != null) m_DragScroll.Drag(touch.deltaPosition, false);
+			}
+			else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+			{
+				if (m_DragScroll != null) m_DragScroll.Drag(Vector2.zero, true);
+				m_DragScroll = null;
+				if (m_Pressed == null) return;
+				GameObject pressed = m_Pressed;
+				m_Pressed = null;
+				data.pointerPress = pressed;
+				foreach (IPointerUpHandler handler in pressed.GetComponents<IPointerUpHandler>()) handler.OnPointerUp(data);
+				UI.Button button = pressed.GetComponent<UI.Button>();
+				if (button != null && touch.phase == TouchPhase.Ended && !m_Dragging && PressTarget(HitAt(touch.position)) == pressed) button.Press();
+			}
+		}
+
+		// The first object up from the hit that takes a press: a pointer-down handler or a control.
+		private static GameObject PressTarget(GameObject hit)
+		{
+			for (Transform t = hit != null ? hit.transform : null; t != null; t = t.parent)
+			{
+				if (t.GetComponent<IPointerDownHandler>() != null || t.GetComponent<UI.Selectable>() != null) return t.gameObject;
+			}
+			return null;
+		}
+
+		// The top-most active image of a screen canvas (the last drawn) whose rectangle holds the screen point.
+		private static GameObject HitAt(Vector2 point)
+		{
+			GameObject hit = null;
+			foreach (GameObject go in EngineCore.HierarchyOrder())
+			{
+				if (!go.activeInHierarchy) continue;
+				UI.Graphic graphic = go.GetComponent<UI.Image>() ?? (UI.Graphic)go.GetComponent<UI.RawImage>();
+				if (graphic != null && graphic.enabled && ScreenRect(go.transform as RectTransform).Contains(point)) hit = go;
+			}
+			return hit;
+		}
+
+		// A screen canvas's element in screen pixels: its canvas (the top RectTransform) spans the screen.
+		private static Rect ScreenRect(RectTransform rect)
+		{
+			if (rect == null) return new Rect(0f, 0f, -1f, -1f);
+			RectTransform canvas = rect;
+			for (Transform t = rect.parent; t != null; t = t.parent)
+			{
+				canvas = t as RectTransform;
+				if (canvas == null) return new Rect(0f, 0f, -1f, -1f);
+			}
+			float scale = canvas.sizeDelta.x > 0f ? Screen.width / canvas.sizeDelta.x : 1f;
+			Vector3 offset = (rect.position - canvas.position) * scale;
+			Vector3 size = Vector3.Scale(rect.lossyScale, new Vector3(rect.sizeDelta.x, rect.sizeDelta.y, 0f)) * scale;
+			return new Rect(Screen.width * 0.5f + offset.x - rect.pivot.x * size.x, Screen.height * 0.5f + offset.y - rect.pivot.y * size.y, size.x, size.y);
 		}
 
 		private void OnDisable()

@@ -188,8 +188,9 @@ namespace UnityEngine.UI
 		}
 	}
 
-	// Keeps inertia and velocity; with no dragging simulated, a velocity that is set carries the content on,
-	// slowing with decelerationRate while inertia is on and stopping at once when it is off.
+	// Keeps inertia and velocity: a finger's drag moves the content, a velocity carries it on, slowing with
+	// decelerationRate while inertia is on and stopping at once when it is off; a content larger than the view
+	// is kept covering it (the clamped movement).
 	public class ScrollRect : UIBehaviour
 	{
 		private Vector2 m_Velocity;
@@ -206,8 +207,45 @@ namespace UnityEngine.UI
 			set { m_Velocity = value; }
 		}
 
+		private bool m_Dragging;
+
+		// A finger dragging over the scroll view (sent by the event system): the content follows it, and the
+		// speed it had carries it on after the release.
+		internal void Drag(Vector2 delta, bool ended)
+		{
+			m_Dragging = !ended;
+			if (ended || content == null || !isActiveAndEnabled) return;
+			if (!horizontal) delta.x = 0f;
+			if (!vertical) delta.y = 0f;
+			content.anchoredPosition += delta;
+			float dt = Time.unscaledDeltaTime;
+			m_Velocity = dt > 0f ? delta / dt : Vector2.zero;
+		}
+
+		// Keeps a content larger than the view covering it, along each axis (the view is this object's rect).
+		private void Clamp()
+		{
+			RectTransform view = transform as RectTransform;
+			if (content == null || view == null) return;
+			Vector2 pos = content.anchoredPosition;
+			for (int axis = 0; axis < 2; axis++)
+			{
+				float half = (content.sizeDelta[axis] - view.sizeDelta[axis]) * 0.5f;
+				if (half > 0f) pos[axis] = Mathf.Clamp(pos[axis], -half, half);
+			}
+			content.anchoredPosition = pos;
+		}
+
+		private void OnDisable()
+		{
+			m_Dragging = false;
+			m_Velocity = Vector2.zero;
+		}
+
 		private void LateUpdate()
 		{
+			if (m_Dragging) return;
+			Clamp();
 			float dt = Time.unscaledDeltaTime;
 			if (m_Velocity == Vector2.zero || dt <= 0f) return;
 			if (!inertia)
@@ -218,6 +256,7 @@ namespace UnityEngine.UI
 			if (!horizontal) m_Velocity.x = 0f;
 			if (!vertical) m_Velocity.y = 0f;
 			if (content != null) content.anchoredPosition += m_Velocity * dt;
+			Clamp();
 			m_Velocity *= Mathf.Pow(decelerationRate, dt);
 			if (Mathf.Abs(m_Velocity.x) < 1f) m_Velocity.x = 0f;
 			if (Mathf.Abs(m_Velocity.y) < 1f) m_Velocity.y = 0f;

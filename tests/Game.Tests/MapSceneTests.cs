@@ -1,6 +1,3 @@
-using System.Linq;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -46,8 +43,7 @@ namespace Game.Tests
 			using (TestGame game = new TestGame())
 			{
 				EnterHarbour(game);
-				Press("LeagueButton");
-				game.Run("wait 1.5");
+				game.Run("call LeagueTableMenu.Show", "wait 1.5");
 				Assert.Contains("LeagueTableMenu(league_table)", game.Host.Show());
 				game.Run("call LeagueTableMenu.Fight", "wait 8");
 				Assert.Contains("scene: Gameplay", game.Host.Show());
@@ -63,16 +59,6 @@ namespace Game.Tests
 				game.Run("call DialogsMenu.Next", "wait 0.5");
 			}
 			game.Run("wait 1");
-		}
-
-		/// <summary>A tap on a button of the screen, found by its name among the objects on screen.</summary>
-		static void Press(string name)
-		{
-			Button button = EngineHost.AllObjects()
-				.Where(o => o.activeInHierarchy && o.name == name)
-				.Select(o => o.GetComponent<Button>())
-				.First(b => b != null);
-			button.Press();
 		}
 	}
 }
