@@ -66,6 +66,9 @@ namespace Host
 					case "drag":
 						Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), Number(words[5]));
 						break;
+					case "pinch":
+						Pinch(new Vector2(Number(words[1]), Number(words[2])), Number(words[3]), Number(words[4]), Number(words[5]));
+						break;
 					case "key":
 						Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 						EngineHost.Step();
@@ -171,6 +174,38 @@ namespace Host
 				last = at;
 			}
 			Touch(to, Vector2.zero, TouchPhase.Ended);
+		}
+
+		/// <summary>Two fingers on a level line about a point, moving from one distance apart to another.</summary>
+		public void Pinch(Vector2 at, float from, float to, float seconds)
+		{
+			int frames = Math.Max(1, (int)Math.Round(seconds / EngineHost.FrameTime));
+			Vector2 half = new Vector2(from * 0.5f, 0f);
+			Touches(at, half, Vector2.zero, TouchPhase.Began);
+			for (int i = 1; i <= frames; i++)
+			{
+				Vector2 next = new Vector2(Mathf.Lerp(from, to, i / (float)frames) * 0.5f, 0f);
+				Touches(at, next, next - half, TouchPhase.Moved);
+				half = next;
+			}
+			Touches(at, half, Vector2.zero, TouchPhase.Ended);
+		}
+
+		static void Touches(Vector2 at, Vector2 half, Vector2 spread, TouchPhase phase)
+		{
+			Touch[] touches = new Touch[2];
+			for (int i = 0; i < 2; i++)
+			{
+				float side = i == 0 ? -1f : 1f;
+				touches[i].fingerId = i;
+				touches[i].position = at + half * side;
+				touches[i].deltaPosition = spread * side;
+				touches[i].deltaTime = EngineHost.FrameTime;
+				touches[i].phase = phase;
+				touches[i].tapCount = 1;
+			}
+			Input.SetTouches(touches);
+			EngineHost.Step();
 		}
 
 		static void Touch(Vector2 at, Vector2 delta, TouchPhase phase)

@@ -75,15 +75,13 @@ public class BoosterShopDialog : BaseUIMenu
 
 		// Without a saved level, items unlocked at level 1 or below still show.
 		int lastCompletedLvl = 1;
-		if (SecPlayerPrefs.SecurePlayerPrefs.HasKey("last_complete_lvl"))
+		if (SecPlayerPrefs.SecurePlayerPrefs.HasKey("current_avatar_lvl"))
 		{
-			lastCompletedLvl = SecPlayerPrefs.SecurePlayerPrefs.GetInt("last_complete_lvl");
+			lastCompletedLvl = SecPlayerPrefs.SecurePlayerPrefs.GetInt("current_avatar_lvl");
 		}
 		int itemsCount = shopItems.Length;
 		foreach (BoosterStoreItem item in shopItems)
 		{			
-			// hidden is only ever set to true here, so once hidden an item stays excluded from
-			// layout even after it unlocks.
 			if (item.openedFromLvl > lastCompletedLvl)
 			{
 				item.hidden = true;
@@ -92,6 +90,7 @@ public class BoosterShopDialog : BaseUIMenu
 			}
 			else
 			{
+				item.hidden = false;
 				item.gameObject.SetActive(true);
 			}
 		}
@@ -175,6 +174,7 @@ public class BoosterShopDialog : BaseUIMenu
 			thunderCount += increaseQuantity;
 			SecPlayerPrefs.SecurePlayerPrefs.SetFloat("ruby", rubyCount);
 			SecPlayerPrefs.SecurePlayerPrefs.SetInt("UltraAttackCount", thunderCount);
+			escHandler.topPanel.RefreshCurrency();
 			
 			// Sound errors are swallowed so a missing SfxManager cannot stop a completed purchase.
 			try
@@ -231,6 +231,7 @@ public class BoosterShopDialog : BaseUIMenu
 			slowMotionCount += increaseQuantity;
 			SecPlayerPrefs.SecurePlayerPrefs.SetFloat("ruby", rubyCount);
 			SecPlayerPrefs.SecurePlayerPrefs.SetInt("SlowMotionCount", slowMotionCount);
+			escHandler.topPanel.RefreshCurrency();
 			
 			try
 			{				
@@ -283,6 +284,7 @@ public class BoosterShopDialog : BaseUIMenu
 			shieldCount += increaseQuantity;
 			SecPlayerPrefs.SecurePlayerPrefs.SetFloat("ruby", rubyCount);
 			SecPlayerPrefs.SecurePlayerPrefs.SetInt("ShieldCount", shieldCount);
+			escHandler.topPanel.RefreshCurrency();
 			
 			try
 			{				

@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Fight camera, on the main camera. It starts to the right of the level start, showing the
-/// boss or opponent being announced, and pans to the start when the announcement ends. It then
-/// rests there with the bottom of its view fixed at the sea bed line, whatever its size, and
+/// Fight camera, on the main camera. It starts anouncementOffsetX beside the level start while the
+/// boss or opponent is announced, and pans to the start when the announcement ends. It then
+/// rests there with the bottom of its view where the normal view has it, whatever its size, and
 /// follows a tracked object in bullet time, at death and at the level's end. Sizes and moves run
 /// on unscaled time, as they happen in slow motion and at a full stop.
 /// </summary>

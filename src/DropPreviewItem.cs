@@ -337,10 +337,10 @@ public class DropPreviewItem : MonoBehaviour, IRewardedVideoAdListener
         else
         {
 			int curr = 0;
-            if (SecurePlayerPrefs.HasKey("mana"))
-                curr = (int)SecurePlayerPrefs.GetFloat("mana");
+            if (SecurePlayerPrefs.HasKey("current_mana"))
+                curr = SecurePlayerPrefs.GetInt("current_mana");
             curr += count;
-            SecurePlayerPrefs.SetFloat("mana", curr);
+            SecurePlayerPrefs.SetInt("current_mana", curr);
         }
     }
 
@@ -430,10 +430,10 @@ public class DropPreviewItem : MonoBehaviour, IRewardedVideoAdListener
         else
         {
 			int curr = 0;
-            if (SecurePlayerPrefs.HasKey("mana"))
-                curr = (int)SecurePlayerPrefs.GetFloat("mana");
+            if (SecurePlayerPrefs.HasKey("current_mana"))
+                curr = SecurePlayerPrefs.GetInt("current_mana");
             curr += currCount;
-            SecurePlayerPrefs.SetFloat("mana", curr);
+            SecurePlayerPrefs.SetInt("current_mana", curr);
         }
 
         StartCoroutine(ShowFuseSequence());

@@ -674,11 +674,11 @@ public class EnemyScript : MonoBehaviour
         tmpVector.x = mTransform.localPosition.x;
         if(newHeightIdx == 0)
         {
-            // Lane 0 picks among line coordinates 0–2; every other lane picks among 3–5, so
-            // SpawnLinesYCoords needs six entries.
+            // Lane 0 picks among line coordinates 0–2, lane 1 takes 2 and lane 2 picks among
+            // 3–5, so SpawnLinesYCoords needs six entries.
             tmpVector.y = SpawnLinesYCoords[UnityEngine.Random.Range(0, 3)];
         }
-        else if(newHeightIdx == 0)
+        else if(newHeightIdx == 1)
         {
             tmpVector.y = SpawnLinesYCoords[2];
         }

@@ -1107,8 +1107,11 @@ public class GeneratorScript : MonoBehaviour
 		QuickPool.ObjectsPool.Despawn(player.gameObject);
 		yield return waitTime;
 		
-		opponentObj.GetComponent <PlayerScript>().DespawnWeapons(true);
-		QuickPool.ObjectsPool.Despawn(opponentObj);
+		if (opponentObj != null)
+		{
+			opponentObj.GetComponent <PlayerScript>().DespawnWeapons(true);
+			QuickPool.ObjectsPool.Despawn(opponentObj);
+		}
 		
 		yield return null;
 	}

@@ -59,7 +59,8 @@ public class HarborPreviewCameraControl : MonoBehaviour
         boundsCorrect = true;
     }
 
-    void Start()
+    // Read again each time the shipyard shows it, since OnDisable clears them.
+    void OnEnable()
     {
         UpdateBounds();
     }
@@ -72,8 +73,7 @@ public class HarborPreviewCameraControl : MonoBehaviour
 
     void Update()
     {
-        // Nothing moves until the bounds have been read from the markers. After the object is
-        // disabled, UpdateBounds must run again before input works.
+        // Nothing moves until the bounds have been read from the markers.
         if (!boundsCorrect)
             return;
 

@@ -869,9 +869,13 @@ public class HarborScript : MonoBehaviour
         if (drugedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1)
         {
             tmpHull = InventoryScript.hullsInventory.hullsList[drugedItemIdx];
-            // Fusing away the hull on display moves the selection to hull 0. This assumes hull 0
-            // is not the one being removed; ItemDragStart refuses hull drags when fewer than two
-            // hulls remain.
+
+            AnalyticsEventsHandler.TrackItemWaste(InventoryScript.hullsInventory.hullsList[drugedItemIdx], "Fuse");
+            AnalyticsEventsHandler.TrackCurrencySpent("Piastre", (int)(drugFusePoints * Constants.FusePointsToUpgradePriceMult), "Fuse", InventoryScript.hullsInventory.hullsList[drugedItemIdx].name);
+
+            InventoryScript.hullsInventory.hullsList.RemoveAt(drugedItemIdx);
+            // Fusing away the hull on display moves the selection to the first hull left;
+            // ItemDragStart refuses hull drags when fewer than two hulls remain.
             if (tmpHull.selected)
             {
                 tmpHull = InventoryScript.hullsInventory.hullsList[0];
@@ -879,11 +883,6 @@ public class HarborScript : MonoBehaviour
                 InventoryScript.hullsInventory.hullsList[0] = tmpHull;
                 UpdateShip();
             }
-
-            AnalyticsEventsHandler.TrackItemWaste(InventoryScript.hullsInventory.hullsList[drugedItemIdx], "Fuse");
-            AnalyticsEventsHandler.TrackCurrencySpent("Piastre", (int)(drugFusePoints * Constants.FusePointsToUpgradePriceMult), "Fuse", InventoryScript.hullsInventory.hullsList[drugedItemIdx].name);
-
-            InventoryScript.hullsInventory.hullsList.RemoveAt(drugedItemIdx);
         }
         else
         {
@@ -1150,7 +1149,8 @@ public class HarborScript : MonoBehaviour
         }
         ImplodeSpaceForWastedItem(idx);
 
-        if (idx < selectedItemIdx)
+        // A sold selected card that was the last one leaves the selection on the new last card.
+        if (idx < selectedItemIdx || selectedItemIdx >= currentInventoryItems.Count)
         {
             selectedItemIdx--;
         }

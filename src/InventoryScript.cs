@@ -225,7 +225,9 @@ public class InventoryScript
 		else
 		{
 			hullsInventory = new HullInventory(new List<InventoryHullData>());
-			hullsInventory.hullsList.Add(DropFirstHull());			
+			hullsInventory.hullsList.Add(DropFirstHull());
+			// Kept at once, so the starting hull keeps its rolled hp on the next run.
+			SecurePlayerPrefs.SetString("hulls_inventory", JsonUtility.ToJson(hullsInventory));
 		}
 		if (SecurePlayerPrefs.HasKey("weapon_inventory"))
 		{

@@ -217,8 +217,9 @@ public class LeagueTableMenu : BaseUIMenu
 			if (BackendCommunicationHandler.instance.LeagueHighscorePlayers[j].DeviceId.Equals(deviceId))
 			{
 				text = j + 1 + string.Empty;
-				// The next opponent is always the row just above the player's own row.
-				nextOpponentIdx = j - 1;
+				// The next opponent is the row just above the player's own row, or the one just
+				// below when the player leads the table.
+				nextOpponentIdx = j > 0 ? j - 1 : j + 1;
 			}
 		}
 		RectTransform component2 = tableContent.GetComponent<RectTransform>();

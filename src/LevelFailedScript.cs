@@ -108,11 +108,11 @@ public class LevelFailedScript : BaseUIMenu {
                 timerToCompleteShow = visibilityChangeDuration;
             }
 
-            AnalyticsEventsHandler.TrackProgressionComplete("League" + currentLvl);
+            AnalyticsEventsHandler.TrackProgressionFailed("League" + currentLvl);
         }
         else
         {
-            AnalyticsEventsHandler.TrackProgressionComplete("QuickFight" + currentLvl);
+            AnalyticsEventsHandler.TrackProgressionFailed("QuickFight" + currentLvl);
         }
 
         SecPlayerPrefs.SecurePlayerPrefs.DeleteKey("unfinished_league_fight");

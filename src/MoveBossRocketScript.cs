@@ -136,6 +136,7 @@ public class MoveBossRocketScript : MoveRocketScript
 				if(showTapTutor || showBossTapTutor)
 				{
 					Singletons.Get<SpecialEffectsHelper>().RestoreTimeScale(2f);
+					CancelInvoke("ShowTapTutorial");
 					// During the tutorial the rocket stays alive one more second so the hand can
 					// play its hide animation before both are despawned.
 					Invoke("DespawnSelfAfterTutor", 1f);

@@ -175,6 +175,7 @@ public class OpenLootboxMenuScript : BaseUIMenu
 		// The unlocked patterns are saved again as one comma-joined string. Remove drops the
 		// trailing comma, so "a,b," is stored as "a,b".
 		StringBuilder stringBuilder = new StringBuilder(string.Empty);
+		LevelsLibrary.LoadAvailiblePatterns();
 		foreach (string unlockedPattern in LevelsLibrary.unlockedPatterns)
 		{
 			stringBuilder.Append(unlockedPattern).Append(",");

@@ -1680,7 +1680,7 @@ public class PlayerScript : MonoBehaviour
 		SecurePlayerPrefs.DeleteKey("ShieldCount");
 		SecurePlayerPrefs.SetInt("current_selected_ship", 0);
 		SecurePlayerPrefs.SetInt("current_selected_harpoon", 0);
-		SecurePlayerPrefs.SetInt("ruby", Constants.StartRubies);
+		SecurePlayerPrefs.SetFloat("ruby", Constants.StartRubies);
 
         piastreBusrstsCounter = 0;
         SpawnCoinsBurst();

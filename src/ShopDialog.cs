@@ -262,7 +262,7 @@ public class ShopDialog : BaseUIMenu
         if(ruby < Constants.LootboxPrices[idx])
         {
             SPStudios.Tools.Singletons.Get<SfxManager>().PlayButtonClick();
-            escHandler.NotEnoughCurrency.Show("buy piastre pack" + idx);
+            escHandler.NotEnoughCurrency.Show("buy lootbox" + idx);
             return;
         }
         

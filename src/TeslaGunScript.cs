@@ -168,7 +168,9 @@ public class TeslaGunScript : MonoBehaviour
 		Rigidbody2D body = bolt.GetComponentInChildren<Rigidbody2D>();
 		if (body != null)
 		{
+			// The bolt's mover carries it; its body only meets the triggers.
 			body.simulated = true;
+			body.isKinematic = true;
 			body.velocity = Vector2.zero;
 		}
 		if (shot.MoveScript != null)

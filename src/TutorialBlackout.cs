@@ -5,7 +5,7 @@ using UnityEngine;
 /// Full-screen dark overlay for tutorials with a round cutout over the one control the player
 /// should tap. Show(false) makes it appear at once; Show() fades it in.
 /// </summary>
-public class TutorialBlackout : MonoBehaviour {
+public class TutorialBlackout : MonoBehaviour, ICanvasRaycastFilter {
 
 	/// <summary>
 	/// The hole in the overlay; it is moved over the target and sized in canvas pixels.
@@ -57,6 +57,13 @@ public class TutorialBlackout : MonoBehaviour {
 		} else {
 			gameObject.SetActive(false);
 		}
+	}
+
+	/// <summary>
+	/// The overlay takes every touch but those in the cutout, which reach the control beneath.
+	/// </summary>
+	public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) {
+		return !RectTransformUtility.RectangleContainsScreenPoint(cutout, sp, eventCamera);
 	}
 
 	public void SetCutoutOverUiObj(Vector3 position, int size) {

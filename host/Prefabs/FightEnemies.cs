@@ -54,10 +54,9 @@ namespace Host
 			return new PatternSlot { Enemy = enemy, X = x, Speed = speed, Modifier = modifier, ExtraHp = extraHp, BunchOfRockets = bunch };
 		}
 
-		/// <summary>A formation: its width, whether it appears already on screen, whether it halts once its last enemy is in view.</summary>
+		/// <summary>A formation: whether it appears already on screen, whether it halts once its last enemy is in view, its enemies.</summary>
 		sealed class Pattern
 		{
-			public float Width = 5f;
 			public bool OnScreen;
 			public bool Stop = true;
 			public PatternSlot[] Slots;
@@ -70,15 +69,15 @@ namespace Host
 		/// </summary>
 		static readonly Dictionary<string, Pattern> Patterns = new Dictionary<string, Pattern>
 		{
-			{ "pattern_base_boat_0", new Pattern { Width = 4f, Slots = new[] { E("LittleShip", -1f, 0.7f), E("LittleShip", 1f, 0.7f) } } },
+			{ "pattern_base_boat_0", new Pattern { Slots = new[] { E("LittleShip", -1f, 0.7f), E("LittleShip", 1f, 0.7f) } } },
 			{ "pattern_base_boat_1", new Pattern { Slots = new[] { E("LittleShip", -1.5f, 0.8f, "SinUpDown"), E("LittleShip", 0f, 0.8f, "SinUpDown"), E("LittleShip", 1.5f, 0.8f, "SinUpDown") } } },
 			{ "pattern_base_boat_2", new Pattern { Slots = new[] { E("Shark", -1.5f, 0.9f, "Rush"), E("LittleShip", -0.5f), E("Shark", 0.5f, 0.9f, "Rush"), E("LittleShip", 1.5f) } } },
-			{ "pattern_base_boat_3", new Pattern { Width = 6f, Slots = new[] { E("LittleShip", -2.2f), E("LittleShip", -0.8f, 0.8f, null, 15), E("LittleShip", 0.6f), E("LittleShip", 2.2f) } } },
+			{ "pattern_base_boat_3", new Pattern { Slots = new[] { E("LittleShip", -2.2f), E("LittleShip", -0.8f, 0.8f, null, 15), E("LittleShip", 0.6f), E("LittleShip", 2.2f) } } },
 			{ "pattern_base_boat_1D", new Pattern { Slots = new[] { E("LittleShip", -1.5f), E("LittleShip", 0f), E("DynamicEnemy", 1.5f) } } },
-			{ "pattern_base_boat_3D", new Pattern { Width = 6f, Slots = new[] { E("DynamicEnemy", -2f, 0.8f, null, 0, true), E("LittleShip", 0f, 0.8f, "SinUpDown"), E("DynamicEnemy", 2f, 0.8f, null, 0, true) } } },
+			{ "pattern_base_boat_3D", new Pattern { Slots = new[] { E("DynamicEnemy", -2f, 0.8f, null, 0, true), E("LittleShip", 0f, 0.8f, "SinUpDown"), E("DynamicEnemy", 2f, 0.8f, null, 0, true) } } },
 			{ "pattern_base_air_1", new Pattern { Slots = new[] { E("Crow", -1.5f, 1f, "SinUpDown"), E("Crow", 0f, 1f, "SinUpDown"), E("Crow", 1.5f, 1f, "SinUpDown") } } },
 			{ "pattern_base_air_2", new Pattern { Slots = new[] { E("Crow", -1.5f, 1f, "SinUpDown"), E("Airship", 0f, 0.6f), E("Crow", 1.5f, 1f, "SinUpDown") } } },
-			{ "pattern_base_air_3", new Pattern { Width = 6f, Slots = new[] { E("Airship", -2f, 0.6f), E("Gull", 0f, 0.9f, "SimpleUpDown"), E("Airship", 2f, 0.6f, null, 20) } } },
+			{ "pattern_base_air_3", new Pattern { Slots = new[] { E("Airship", -2f, 0.6f), E("Gull", 0f, 0.9f, "SimpleUpDown"), E("Airship", 2f, 0.6f, null, 20) } } },
 			{ "pattern_base_air_1D", new Pattern { Slots = new[] { E("Crow", -1.5f, 1f, "SinUpDown"), E("Crow", 0f, 1f, "SinUpDown"), E("DynamicEnemy", 1.5f) } } },
 			{ "pattern_base_air_2D", new Pattern { Slots = new[] { E("Airship", -1.2f, 0.6f), E("DynamicEnemy", 1.2f) } } },
 			{ "pattern_base_air_3D", new Pattern { Slots = new[] { E("Gull", -1.5f, 0.9f, "SimpleUpDown"), E("Gull", 0f, 0.9f, "SimpleUpDown"), E("DynamicEnemy", 1.5f, 0.8f, null, 0, true) } } },
@@ -87,18 +86,15 @@ namespace Host
 			{ "pattern_base_sub_3", new Pattern { Slots = new[] { E("Octopus", -1.5f, 0.7f, "SinUpDown"), E("Octopus", 0f, 0.7f, "SinUpDown", 15), E("Octopus", 1.5f, 0.7f, "SinUpDown") } } },
 			{ "pattern_base_sub_1D", new Pattern { Slots = new[] { E("Shark", -1.5f, 1f), E("Octopus", 0f, 0.7f), E("DynamicEnemy", 1.5f) } } },
 			{ "pattern_base_sub_2D", new Pattern { Slots = new[] { E("Octopus", -1.2f, 0.7f, "SimpleUpDown"), E("DynamicEnemy", 1.2f) } } },
-			{ "pattern_base_sub_3D", new Pattern { Width = 6f, Slots = new[] { E("DynamicEnemy", -2f, 0.8f, null, 0, true), E("Octopus", 0f, 0.7f, "SinUpDown"), E("DynamicEnemy", 2f, 0.8f, null, 0, true) } } },
+			{ "pattern_base_sub_3D", new Pattern { Slots = new[] { E("DynamicEnemy", -2f, 0.8f, null, 0, true), E("Octopus", 0f, 0.7f, "SinUpDown"), E("DynamicEnemy", 2f, 0.8f, null, 0, true) } } },
 			// Unlocked by the hulls' slots and the boosters' tutorials.
-			{ "pattern_9_1", new Pattern { Width = 4f, OnScreen = true, Slots = new[] { E("DynamicEnemy", -1f, 0.5f, null, 0, true), E("DynamicEnemy", 1f, 0.5f, null, 0, true) } } },
+			{ "pattern_9_1", new Pattern { OnScreen = true, Slots = new[] { E("DynamicEnemy", -1f, 0.5f, null, 0, true), E("DynamicEnemy", 1f, 0.5f, null, 0, true) } } },
 			{ "pattern_15_1", new Pattern { Slots = new[] { E("Shark", -1.5f, 0.8f), E("Octopus", 0f, 0.7f), E("Octopus", 1.5f, 0.7f) } } },
 			{ "pattern_16_1", new Pattern { Slots = new[] { E("Crow", -1.5f, 0.9f, "SinUpDown"), E("Crow", 0f, 0.9f, "SinUpDown"), E("Crow", 1.5f, 0.9f, "SinUpDown") } } },
 			{ "pattern_17", new Pattern { Slots = new[] { E("LittleShip", -1.5f), E("LittleShip", 0f), E("LittleShip", 1.5f) } } },
-			{ "pattern_18_1", new Pattern { Width = 6f, Slots = new[] { E("Airship", -2f, 0.6f), E("Octopus", 0f, 0.7f), E("Airship", 2f, 0.6f) } } },
-			{ "pattern_19_1", new Pattern { Width = 7f, Slots = new[] { E("LittleShip", -3f), E("Crow", -1.5f, 0.9f, "SinUpDown"), E("Shark", 0f, 0.9f), E("Crow", 1.5f, 0.9f, "SinUpDown"), E("LittleShip", 3f) } } },
+			{ "pattern_18_1", new Pattern { Slots = new[] { E("Airship", -2f, 0.6f), E("Octopus", 0f, 0.7f), E("Airship", 2f, 0.6f) } } },
+			{ "pattern_19_1", new Pattern { Slots = new[] { E("LittleShip", -3f), E("Crow", -1.5f, 0.9f, "SinUpDown"), E("Shark", 0f, 0.9f), E("Crow", 1.5f, 0.9f, "SinUpDown"), E("LittleShip", 3f) } } },
 		};
-
-		/// <summary>The names of every pattern the pools hold.</summary>
-		internal static IEnumerable<string> PatternNames { get { return Patterns.Keys; } }
 
 		static void RegisterEnemies()
 		{
@@ -136,7 +132,7 @@ namespace Host
 			{
 				right = Mathf.Max(right, slot.X + System.Array.Find(Enemies, k => k.Name == slot.Enemy).Width * 0.5f);
 			}
-			pattern.PatternWidth = Mathf.Max(data.Width, 2f * (right + 1.05f));
+			pattern.PatternWidth = 2f * (right + 1.05f);
 			pattern.SpawnOnScreen = data.OnScreen;
 			pattern.StopWhenAppear = data.Stop;
 			pattern.EnemiesInPattern = new List<string>();
@@ -214,6 +210,7 @@ namespace Host
 			}
 			prefab.Finish();
 			Unjoin(enemy, "fallInWaterCollider");
+			Unjoin(enemy, "MovementModifier");
 			return go;
 		}
 
@@ -281,6 +278,7 @@ namespace Host
 			prefab.Finish();
 			Unjoin(bomb, "fallInWaterCollider");
 			Unjoin(bomb, "ElectricDeathSpecialEffect");
+			Unjoin(bomb, "MovementModifier");
 			return go;
 		}
 
@@ -376,6 +374,12 @@ namespace Host
 			prefab.Finish();
 			Unjoin(boss, "fallInWaterCollider");
 			Unjoin(boss, "ElectricDeathSpecialEffect");
+			Unjoin(boss, "MovementModifier");
+			if (boss is FatBossScript)
+			{
+				// The aim markers then go on the boss's body point.
+				Unjoin(boss, "containerToAimMarker");
+			}
 			return go;
 		}
 

@@ -243,6 +243,9 @@ namespace Host
 			SceneBuilder.Set(teslaGun, "bulletPrefab", Template("TeslaShot"));
 			SceneBuilder.Set(teslaGun, "firePoint", tesla.transform);
 			prefab.Finish();
+			// The rage bar and the aim line are the fight scene's, handed over when the ship is set up.
+			Unjoin(ship, "RageProgress");
+			Unjoin(ship, "sightLine");
 			return go;
 		}
 
@@ -303,6 +306,9 @@ namespace Host
 			SceneBuilder.Set(weapon, "gravity", arcs ? new Vector3(0f, -9.8f, 0f) : Vector3.zero);
 			weapon.bulletPrefab = Template(PlayerShotName(kind));
 			prefab.Finish();
+			// The aim line is the scene's, handed to the player's weapons when the fight sets the ship up; the
+			// opponent's weapons have none, so they never take the player's touches.
+			Unjoin(weapon, "sightLine");
 			return go;
 		}
 	}

@@ -279,7 +279,8 @@ namespace Host
 			GameObject go = prefab.Root(name, false);
 			go.AddComponent<SpriteRenderer>();
 			go.AddComponent<Animator>();
-			BoxCollider2D box = MapSceneBuilder.Box(go, hull ? 1.6f : 0.5f, hull ? 0.8f : 0.5f);
+			// A weapon's box is small, so that it is over one of the ship's slots at a time.
+			BoxCollider2D box = MapSceneBuilder.Box(go, hull ? 1.6f : 0.1f, hull ? 0.8f : 0.1f);
 			box.isTrigger = true;
 			Rigidbody2D body = go.AddComponent<Rigidbody2D>();
 			body.isKinematic = true;

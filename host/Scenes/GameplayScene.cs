@@ -27,7 +27,7 @@ namespace Host
 		internal const float CameraSize = 3.2f;
 
 		/// <summary>Half the height the camera sees when it zooms out (Tesla gun, versus fight).</summary>
-		internal const float TeslaCameraSize = 4.2f;
+		internal const float TeslaCameraSize = 4.5f;
 
 		/// <summary>The screen's width over its height.</summary>
 		internal const float Aspect = 1920f / 1080f;
@@ -115,13 +115,14 @@ namespace Host
 			}
 		}
 
-		/// <summary>The fight's managers: the back-button stack, missions (the pause menu shows one), lives (leaving a fight costs one).</summary>
+		/// <summary>
+		/// The fight's managers: the back-button stack and lives (leaving a fight costs one). The missions are the
+		/// harbour's (its MissionsControllerScript has loaded them; the fight counts and saves them by its statics).
+		/// </summary>
 		void BuildManagers()
 		{
 			escHandler.gameScreen = gameScreen;
 			escHandler.topPanel = topPanel;
-
-			scene.Child(managers, "Missions").AddComponent<MissionsControllerScript>();
 
 			LifeHandlerScript lives = scene.Child(managers, "Lives").AddComponent<LifeHandlerScript>();
 			SceneBuilder.Set(lives, "escHandler", escHandler);

@@ -24,11 +24,11 @@ namespace Host
 			cameraObject = Scenes.MainCamera(scene, CameraSize);
 			cameraObject.transform.position = new Vector3(0f, 0f, -10f);
 			cameraObject.AddComponent<AudioListener>();
-			Component follow = SceneBuilder.Add(cameraObject, "CameraFollow");
-			SceneBuilder.Set(follow, "originalSize", CameraSize);
-			SceneBuilder.Set(follow, "teslaSize", TeslaCameraSize);
+			CameraFollow follow = cameraObject.AddComponent<CameraFollow>();
+			follow.originalSize = CameraSize;
+			follow.teslaSize = TeslaCameraSize;
 			cameraObject.AddComponent<AdjustParallaxLayersScript>();
-			SceneBuilder.Add(cameraObject, "CameraShake");
+			cameraObject.AddComponent<CameraShake>();
 
 			GameObject missed = scene.Child(cameraObject, "EnemyMissedCollider");
 			missed.transform.localPosition = new Vector3(-HalfViewWidth - 1f, 0f, 10f);

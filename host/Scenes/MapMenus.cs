@@ -136,8 +136,11 @@ namespace Host
 
 		TextMeshProUGUI[] harbourTotals;
 
-		/// <summary>The harbour's buttons, each opening its screen.</summary>
-		static readonly string[] HarbourButtons = { "MapButton", "ShipyardButton", "LeagueButton", "QuickFightButton", "ShopButton", "MissionsButton", "BoostersButton", "AbilitiesButton", "PartShopButton" };
+		/// <summary>
+		/// The harbour's buttons, each opening its screen. The map opens from the league table, whose
+		/// camera slides back down to the harbour when it shows again.
+		/// </summary>
+		static readonly string[] HarbourButtons = { "ShipyardButton", "LeagueButton", "QuickFightButton", "ShopButton", "MissionsButton", "BoostersButton", "AbilitiesButton", "PartShopButton" };
 		Button[] harbourButtons;
 		Button livesRefillButton;
 		Button addCurrencyButton;
@@ -158,7 +161,7 @@ namespace Host
 		{
 			BaseUIMenu[] opens =
 			{
-				escHandler.mapUi, escHandler.ShipyardUI, leagueTable, quickFightMenu, shopDialog, escHandler.DailyQuestsMenu,
+				escHandler.ShipyardUI, leagueTable, quickFightMenu, shopDialog, escHandler.DailyQuestsMenu,
 				boosterShop, escHandler.capAbilities, partShopSets,
 			};
 			for (int i = 0; i < harbourButtons.Length; i++)
@@ -274,6 +277,7 @@ namespace Host
 				int tab = i;
 				tabButtons[i] = OnClick(Btn(tabs, "SlotTab" + i, -225f + 150f * i, 200f, 140f, 80f), () => slotTabs.ActivateTabByIdx(tab));
 				contents[i] = Ui(tabs, "Slot" + i + "Content", 0f, -50f, 600f, 400f, false);
+				Tmp(contents[i], "SlotTabTitle", 0f, 150f).text = "Slot " + (i + 1);
 			}
 			SceneBuilder.Set(slotTabs, "tabsContent", contents);
 			SceneBuilder.Set(slotTabs, "tabButtons", tabButtons);
@@ -407,7 +411,8 @@ namespace Host
 				{
 					item.BuyButton.onClick.AddListener(() => boosters.BuyShield(big));
 				}
-				item.openedFromLvl = 1;
+				// Each booster opens at its own level: thunderstrike first, then slow motion, then the shield.
+				item.openedFromLvl = 1 + kind;
 				item.packWithFewBoosters = !big;
 				SceneBuilder.Set(boosters, kinds[kind] + (big ? "Big" : "Small") + "Price", Tmp(item.BuyButton.gameObject, go.name + "Price"));
 				SceneBuilder.Set(boosters, kinds[kind] + (big ? "Big" : "Small") + "Quantity", Label(go, go.name + "Quantity", 0f, 150f));
@@ -612,8 +617,8 @@ namespace Host
 			RateDialogScript rate = Menu<RateDialogScript>("RateDialog", "rate", false);
 			escHandler.rateDialog = rate;
 			Tmp(rate.gameObject, "Title", 0f, 300f, 1200f).text = "Rate the game";
-			OnClick(Btn(rate.gameObject, "RateButton", -400f, -300f), rate.RateGame);
-			OnClick(Btn(rate.gameObject, "DontRemindButton", 0f, -300f), rate.DontRateDontRemember);
+			OnClick(Btn(rate.gameObject, "RateButton", -400f, -300f), () => { rate.RateGame(); rate.Hide(); });
+			OnClick(Btn(rate.gameObject, "DontRemindButton", 0f, -300f), () => { rate.DontRateDontRemember(); rate.Hide(); });
 			OnClick(Btn(rate.gameObject, "LaterButton", 400f, -300f), () => { rate.Dissmissed(); rate.Hide(); });
 
 			NotEnoughCurrencyMenu notEnough = Menu<NotEnoughCurrencyMenu>("NotEnoughCurrency", "not_enough_currency", false);

@@ -118,6 +118,7 @@ namespace Host
 			SceneBuilder.Set(lives, "isGameplay", false);
 			SceneBuilder.Set(lifeRefillDialog, "lifeHandler", lives);
 			((Button)SceneBuilder.Get(lifeRefillDialog, "refillAllButton")).onClick.AddListener(lives.RefillAllLives);
+			((Button)SceneBuilder.Get(lifeRefillDialog, "refillAllButton")).onClick.AddListener(lifeRefillDialog.UpdateMenuViews);
 			((Button)SceneBuilder.Get(lifeRefillDialog, "refilForForAds")).onClick.AddListener(lives.RefillLifeForAds);
 			((Button)SceneBuilder.Get(lifeRefillDialog, "refilForForFb")).onClick.AddListener(lives.RefillLifeForFb);
 

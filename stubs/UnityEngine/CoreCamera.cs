@@ -103,6 +103,12 @@ namespace UnityEngine
 			Vector3 p = cam.WorldToScreenPoint(worldPoint);
 			return new Vector2(p.x, p.y);
 		}
+
+		// Whether a screen point lies in a screen canvas's rectangle (the canvas, the top RectTransform, spans the screen).
+		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+		{
+			return EventSystems.EventSystem.ScreenRect(rect).Contains(screenPoint);
+		}
 	}
 
 	public class Material : Object

@@ -178,13 +178,26 @@ namespace UnityEngine.EventSystems
 			{
 				if (!go.activeInHierarchy) continue;
 				UI.Graphic graphic = go.GetComponent<UI.Image>() ?? (UI.Graphic)go.GetComponent<UI.RawImage>();
-				if (graphic != null && graphic.enabled && ScreenRect(go.transform as RectTransform).Contains(point)) hit = go;
+				if (graphic != null && graphic.enabled && ScreenRect(go.transform as RectTransform).Contains(point) && RaycastValid(go, point)) hit = go;
 			}
 			return hit;
 		}
 
+		// The raycast filters on the object and its parents may let the point through (e.g. a hole in an overlay).
+		private static bool RaycastValid(GameObject go, Vector2 point)
+		{
+			for (Transform t = go.transform; t != null; t = t.parent)
+			{
+				foreach (ICanvasRaycastFilter filter in t.GetComponents<ICanvasRaycastFilter>())
+				{
+					if (!filter.IsRaycastLocationValid(point, null)) return false;
+				}
+			}
+			return true;
+		}
+
 		// A screen canvas's element in screen pixels: its canvas (the top RectTransform) spans the screen.
-		private static Rect ScreenRect(RectTransform rect)
+		internal static Rect ScreenRect(RectTransform rect)
 		{
 			if (rect == null) return new Rect(0f, 0f, -1f, -1f);
 			RectTransform canvas = rect;

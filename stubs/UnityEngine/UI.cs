@@ -32,6 +32,15 @@ namespace UnityEngine
 	}
 }
 
+namespace UnityEngine
+{
+	// A component that decides whether a screen point over its graphic takes the touch.
+	public interface ICanvasRaycastFilter
+	{
+		bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
+	}
+}
+
 namespace UnityEngine.UI
 {
 	public abstract class Graphic : UIBehaviour

@@ -9,13 +9,14 @@ namespace Game.Tests
 	public class GameplaySceneTests
 	{
 		/// <summary>
-		/// What the harbour leaves behind when its fight button is pressed: the upgrade tables and inventory in
-		/// memory, the player's and the opponent's ship set-ups, the level, and "Gameplay" to load.
+		/// What the harbour leaves behind when its fight button is pressed: the upgrade tables, the inventory and
+		/// the missions in memory, the player's and the opponent's ship set-ups, the level, and "Gameplay" to load.
 		/// </summary>
 		static TestGame LeagueFight(int level, bool cannonLearned = true)
 		{
 			TestGame game = new TestGame("InitScene");
 			InventoryScript.Init();
+			MissionsControllerScript.LoadActiveMissions();
 			SecurePlayerPrefs.SetInt("current_avatar_lvl", level);
 			if (cannonLearned)
 			{
@@ -27,6 +28,7 @@ namespace Game.Tests
 			ship.ShipName = InventoryScript.hullsInventory.hullsList[0].name;
 			ship.ShipTier = InventoryScript.hullsInventory.hullsList[0].currentTier;
 			ship.ShipActiveSlots = InventoryScript.hullsInventory.hullsList[0].activeSlots;
+			ship.ShipHpFromNominal = InventoryScript.hullsInventory.hullsList[0].hpFromNominal;
 			ship.ShipActiveSlots[0] = true;
 			ship.InstalledItemNames[0] = "classic_cannon";
 			SecurePlayerPrefs.SetString("current_players_ship_setup", JsonUtility.ToJson(ship));
@@ -55,6 +57,7 @@ namespace Game.Tests
 				// The announcement (3 s), the camera's pan, the ship sails in, then the first pattern comes.
 				game.Run("wait 6");
 				Assert.NotNull(SpecialEffectsHelper.playerScript);
+				Assert.Equal(SpecialEffectsHelper.playerShip.ShipName, SpecialEffectsHelper.playerScript.name);
 				EnemyPatternScript pattern = SpecialEffectsHelper.generator.currentPatternScript;
 				Assert.NotNull(pattern);
 				Assert.StartsWith("pattern_", pattern.name);
@@ -65,7 +68,22 @@ namespace Game.Tests
 				game.Run("wait 1");
 				float[] after = enemies.Select(e => e.transform.position.x).ToArray();
 				Assert.True(Enumerable.Range(0, before.Length).Any(i => after[i] < before[i] - 0.3f), game.Output.ToString());
-				System.IO.File.WriteAllText("/tmp/gp.log", game.Output.ToString() + game.Host.Show());
+				Assert.DoesNotContain("Exception", game.Output.ToString());
+			}
+		}
+
+		[Fact]
+		public void NewCaptainsFirstPatternIsTheCannonTutorial()
+		{
+			using (TestGame game = LeagueFight(1, false))
+			{
+				game.Run("wait 8");
+				Assert.Equal("pattern_base_boat_0", SpecialEffectsHelper.generator.currentPatternScript.name);
+				Assert.Equal(0, SpecialEffectsHelper.currentTutorial);
+				// The tutorial slows the fight to a stop while the hand shows the cannon's drag.
+				game.Run("wait 2");
+				Assert.Equal(0f, Time.timeScale);
+				Assert.DoesNotContain("Exception", game.Output.ToString());
 			}
 		}
 	}

@@ -1,0 +1,328 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using GameAnalyticsSDK;
+using SecPlayerPrefs;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The shop and loot jobs H4-H7 run from the start: the shop, the boosters, the loot boxes, the part shop.</summary>
+	public class ShopLootJobsTests
+	{
+		public ShopLootJobsTests()
+		{
+			GameAnalytics.Events.Clear();
+			// The game's statics live as long as the process; a phone starts them afresh, the tests do it here.
+			EscHandlerMainMenu.InOpenLootboxTutorial = false;
+			EscHandlerMainMenu.InSetupItemTutorial = false;
+			LootboxInfoMenu.ShowOpenLootboxAfterHide = false;
+			HarborUIScript.newLootboxesIdxes.Clear();
+		}
+
+		/// <summary>A named player past the tutorials, with these rubies, who reaches the harbour.</summary>
+		static TestGame PlayerAtHarbour(int rubies, int level = 1, Action before = null)
+		{
+			TestGame game = new TestGame();
+			SecurePlayerPrefs.SetString("nickname", "Captain");
+			SecurePlayerPrefs.SetInt("current_avatar_lvl", level);
+			SecurePlayerPrefs.SetInt("current_stars_count", 0);
+			SecurePlayerPrefs.SetBool("lvlup1_shown", true);
+			SecurePlayerPrefs.SetBool("dialog_after_1_showed", true);
+			SecurePlayerPrefs.SetBool("quickfight_tutr_complete", true);
+			SecurePlayerPrefs.SetBool("open_box_tutor_complete", true);
+			SecurePlayerPrefs.SetBool("start_lvl_tutorial_complete", true);
+			SecurePlayerPrefs.SetBool("dont_remind_rate", true);
+			SecurePlayerPrefs.SetFloat("ruby", rubies);
+			if (before != null)
+			{
+				before();
+			}
+			game.Run("wait 3");
+			Assert.Contains("scene: Map", game.Host.Show());
+			return game;
+		}
+
+		/// <summary>A stored league box of 15 minutes, with two random items and a cannon; started that long ago, or not.</summary>
+		static void StoreBox(TimeSpan? startedAgo)
+		{
+			InventoryScript.Lootbox box = InventoryScript.Lootbox.DefaultValue();
+			box.name = "League 1 chest";
+			box.secToOpen = 900;
+			box.randItemsCount = 2;
+			box.garanteedItems = "classic_cannon";
+			box.imgIdx = 2;
+			if (startedAgo.HasValue)
+			{
+				box.openingStartTime = (DateTime.Now - startedAgo.Value).ToBinary().ToString(CultureInfo.InvariantCulture);
+			}
+			InventoryScript.LootboxesInventory boxes = new InventoryScript.LootboxesInventory(new List<InventoryScript.Lootbox> { box });
+			SecurePlayerPrefs.SetString("lootboxes_inventory", JsonUtility.ToJson(boxes));
+			// The game has already read its saved boxes while starting; it reads them again as a new start would.
+			InventoryScript.LoadLootboxes();
+		}
+
+		static int Items()
+		{
+			return InventoryScript.hullsInventory.hullsList.Count + InventoryScript.weaponInventory.weaponList.Count;
+		}
+
+		static string Line(string shown, string start)
+		{
+			return shown.Split('\n').FirstOrDefault(l => l.StartsWith(start)) ?? "";
+		}
+
+		static int Count(string shown, string text)
+		{
+			return shown.Split('\n').Count(l => l.StartsWith(text));
+		}
+
+		static GameObject Active(string name)
+		{
+			return EngineHost.AllObjects().FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+		}
+
+		// ---- H4 shop ----
+
+		[Fact]
+		public void H4_ThePiastrePackAndTheBoughtBoxCostRubiesAndTheRubyPacksAreNotPaid()
+		{
+			using (TestGame game = PlayerAtHarbour(100))
+			{
+				Assert.Contains("menus: HarborUIScript(harbor)", game.Host.Show());
+				int items = Items();
+				game.Run("call ShopDialog.Show", "wait 1");
+				string shop = game.Host.Show();
+				Assert.Contains("text RubyPack1Price: " + IapHandler.pack1Price, shop);
+				Assert.Contains("text RubyPack6Price: " + IapHandler.pack6Price, shop);
+				Assert.Contains("text Lootbox0Price: 20", shop);
+
+				game.Run("call ShopDialog.BuyPiastrePack 0", "wait 0.5");
+				Assert.Contains("piastres: 500  rubies: 90", game.Host.Show());
+
+				// The wooden box for 20 rubies opens at once: two items join the inventory and show in the preview.
+				game.Run("call ShopDialog.BuyLootbox 0", "wait 1");
+				Assert.Contains("OpenLootboxMenuScript(open_lootbox)", game.Host.Show());
+				game.Run("call OpenLootboxMenuScript.OpenLootbox", "wait 1.5");
+				string drop = game.Host.Show();
+				Assert.Contains("DropPreviewMenu(item_preview)", drop);
+				Assert.Equal(2, Count(drop, "text Title: New item!"));
+				Assert.Equal(items + 2, Items());
+				Assert.Contains("rubies: 70", drop);
+				game.Run("call DropPreviewMenu.TakeDrop", "wait 1");
+				Assert.Contains("menus: ShopDialog(shop)", game.Host.Show());
+				Assert.DoesNotContain("error:", game.Output.ToString());
+			}
+		}
+
+		/// <summary>Too few rubies: nothing is bought and the not-enough-currency menu names what was wanted.</summary>
+		[Fact]
+		public void H4_TooFewRubiesShowNotEnoughCurrencyForAPackOrABox()
+		{
+			using (TestGame game = PlayerAtHarbour(30))
+			{
+				game.Run("call ShopDialog.Show", "wait 1", "call ShopDialog.BuyPiastrePack 1", "wait 0.5");
+				Assert.Contains("menus: ShopDialog(shop), NotEnoughCurrencyMenu(not_enough_currency)", game.Host.Show());
+				game.Run("key Escape", "wait 1", "call ShopDialog.BuyLootbox 1", "wait 0.5");
+				string shown = game.Host.Show();
+				Assert.Contains("NotEnoughCurrencyMenu(not_enough_currency)", shown);
+				Assert.Contains("piastres: -  rubies: 30", shown);
+				Assert.Contains("design:Not Enough Currency:Ruby, Place - buy piastre pack1", GameAnalytics.Events);
+				Assert.Contains("design:Not Enough Currency:Ruby, Place - buy lootbox1", GameAnalytics.Events);
+			}
+		}
+
+		/// <summary>A tab scrolls the shop to its section and is the only one toggled.</summary>
+		[Fact]
+		public void H4_ATabScrollsToItsSection()
+		{
+			using (TestGame game = PlayerAtHarbour(0))
+			{
+				game.Run("call ShopDialog.Show", "wait 1", "call ShopDialog.ToggleFilter 2", "wait 1.2");
+				Animator[] tabs = { Active("PiastresTab").GetComponent<Animator>(), Active("RubiesTab").GetComponent<Animator>(), Active("LootboxesTab").GetComponent<Animator>() };
+				Assert.Equal(new[] { true, true, false }, tabs.Select(t => t.GetBool("untoggled")).ToArray());
+				RectTransform section = (RectTransform)Active("Section2").transform;
+				RectTransform content = (RectTransform)section.parent;
+				Assert.Equal(-section.anchoredPosition.x - 960f + 550f, content.anchoredPosition.x, 1);
+				Assert.True(content.parent.GetComponent<UnityEngine.UI.ScrollRect>().enabled);
+			}
+		}
+
+		// ---- H5 boosters ----
+
+		[Fact]
+		public void H5_BoosterPacksRaiseTheCountsForRubies()
+		{
+			using (TestGame game = PlayerAtHarbour(40))
+			{
+				game.Run("call BoosterShopDialog.Show", "wait 1", "call BoosterShopDialog.BuyThunderStrike false", "call BoosterShopDialog.BuyThunderStrike true", "wait 0.5");
+				string shown = game.Host.Show();
+				Assert.Equal(13, SecurePlayerPrefs.GetInt("UltraAttackCount"));
+				Assert.Contains("rubies: 23", shown);
+				Assert.Contains("index=1></size> 23", Line(shown, "text Currency:"));
+
+				// Too few rubies for a second big pack after a third: the count stays.
+				game.Run("call BoosterShopDialog.BuyThunderStrike true", "call BoosterShopDialog.BuyThunderStrike true", "wait 0.5");
+				Assert.Equal(23, SecurePlayerPrefs.GetInt("UltraAttackCount"));
+				Assert.Contains("NotEnoughCurrencyMenu(not_enough_currency)", game.Host.Show());
+				Assert.Contains("rubies: 11", game.Host.Show());
+			}
+		}
+
+		/// <summary>Each booster opens at its level: at level 1 only the thunderstrike packs, at level 3 all six, side by side.</summary>
+		[Fact]
+		public void H5_TheBoostersShownFollowThePlayersLevel()
+		{
+			using (TestGame game = PlayerAtHarbour(0, 1))
+			{
+				game.Run("call BoosterShopDialog.Show", "wait 1");
+				string shown = game.Host.Show();
+				Assert.Contains("text ThunderBigPrice: 12", shown);
+				Assert.DoesNotContain("SlowMoSmallPrice", shown);
+				Assert.DoesNotContain("ShieldSmallPrice", shown);
+			}
+			using (TestGame game = PlayerAtHarbour(0, 3))
+			{
+				game.Run("call BoosterShopDialog.Show", "wait 1");
+				string[] names = { "ThunderSmall", "ThunderBig", "SlowMoSmall", "SlowMoBig", "ShieldSmall", "ShieldBig" };
+				float[] xs = names.Select(n => Active(n).transform.localPosition.x).ToArray();
+				Assert.Equal(new[] { -1425f, -855f, -285f, 285f, 855f, 1425f }, xs);
+			}
+		}
+
+		/// <summary>A league won by time at the harbour raises the level; the slow-motion packs that open then take their places.</summary>
+		[Fact]
+		public void H5_BoostersThatOpenDuringTheVisitTakeTheirPlaces()
+		{
+			Backend.BackendServer.Reset();
+			try
+			{
+				using (TestGame game = PlayerAtHarbour(0, 1, () => SecurePlayerPrefs.SetInt("current_stars_count", 9)))
+				{
+					game.Run("call BoosterShopDialog.Show", "wait 1", "key Escape", "wait 1");
+					Backend.BackendServer.Instance.Clock = () => DateTime.UtcNow + Backend.BackendServer.Instance.LeagueDuration;
+					game.Run("wait 2", "call LeagueEndMenuScript.Hide", "wait 8", "key Escape", "wait 1", "key Escape", "wait 1");
+					Assert.Contains("level: 2", game.Host.Show());
+					game.Run("call BoosterShopDialog.Show", "wait 1");
+					string[] names = { "ThunderSmall", "ThunderBig", "SlowMoSmall", "SlowMoBig" };
+					Assert.Equal(new[] { -855f, -285f, 285f, 855f }, names.Select(n => Active(n).transform.localPosition.x).ToArray());
+				}
+			}
+			finally
+			{
+				Backend.BackendServer.Reset();
+			}
+		}
+
+		// ---- H6 loot boxes ----
+
+		[Fact]
+		public void H6_TheChestStartsOpeningCountsDownAndOpensNowForRubies()
+		{
+			using (TestGame game = PlayerAtHarbour(10, 1, () => StoreBox(null)))
+			{
+				int items = Items();
+				game.Run("call LootboxHarborChest.OpenDetailsMenu", "wait 1");
+				Assert.Contains("text TimeToOpen: Unlock <sprite=\"button_icons\" index=5>15M 0S", game.Host.Show());
+				game.Run("call LootboxInfoMenu.StartOpenProcess", "wait 3");
+				string counting = game.Host.Show();
+				Assert.Contains("text Chest0Timer: <sprite=\"button_icons\" index=5>14M 56S", counting);
+				// (12 - 1) / 3540 * (896 - 60) + 1 rounds to 4 rubies.
+				Assert.Contains("text OpenForRubyLabel: Open now <sprite=\"button_icons\" index=1>4", counting);
+				Assert.NotEqual("", InventoryScript.lootboxesInventory.lootboxesList[0].openingStartTime);
+
+				game.Run("call LootboxInfoMenu.SpeedupForRuby", "wait 1");
+				Assert.Contains("OpenLootboxMenuScript(open_lootbox)", game.Host.Show());
+				Assert.Contains("rubies: 6", game.Host.Show());
+				game.Run("call OpenLootboxMenuScript.OpenLootbox", "wait 1.5");
+				string drop = game.Host.Show();
+				Assert.Contains("DropPreviewMenu(item_preview)", drop);
+				Assert.Equal(3, Count(drop, "text Title: New item!"));
+				Assert.Contains("text Name: Cannon", drop);
+				Assert.Equal(items + 3, Items());
+				Assert.Empty(InventoryScript.lootboxesInventory.lootboxesList);
+				Assert.Contains("\"lootboxesList\":[]", SecurePlayerPrefs.GetString("lootboxes_inventory"));
+				game.Run("call DropPreviewMenu.TakeDrop", "wait 1");
+				Assert.Contains("menus: HarborUIScript(harbor)", game.Host.Show());
+				Assert.DoesNotContain("error:", game.Output.ToString());
+			}
+		}
+
+		/// <summary>The time the game was closed counts: 10 of 15 minutes gone leave about 5; a box due while closed opens on entry.</summary>
+		[Fact]
+		public void H6_TheTimerRunsWhileTheGameIsClosed()
+		{
+			using (TestGame game = PlayerAtHarbour(0, 1, () => StoreBox(TimeSpan.FromMinutes(10))))
+			{
+				Assert.Matches("text Chest0Timer: <sprite=\"button_icons\" index=5>4M 5\\dS", game.Host.Show());
+				Assert.Contains("text Chest0OpenPrice: <sprite=\"button_icons\" index=1>2", game.Host.Show());
+			}
+			using (TestGame game = PlayerAtHarbour(0, 1, () => StoreBox(TimeSpan.FromMinutes(16))))
+			{
+				Assert.Contains("OpenLootboxMenuScript(open_lootbox)", game.Host.Show());
+			}
+		}
+
+		/// <summary>Too few rubies keep the box; a video opens it free.</summary>
+		[Fact]
+		public void H6_TooFewRubiesKeepTheBoxAndAVideoOpensItFree()
+		{
+			using (TestGame game = PlayerAtHarbour(1, 1, () => StoreBox(TimeSpan.FromMinutes(10))))
+			{
+				game.Run("call LootboxHarborChest.OpenDetailsMenu", "wait 1", "call LootboxInfoMenu.SpeedupForRuby", "wait 0.5");
+				string refused = game.Host.Show();
+				Assert.Contains("LootboxInfoMenu(lootbox_info), NotEnoughCurrencyMenu(not_enough_currency)", refused);
+				Assert.Contains("rubies: 1", refused);
+
+				game.Run("key Escape", "wait 1", "call LootboxInfoMenu.SpeedupForAds", "wait 5");
+				Assert.Contains("OpenLootboxMenuScript(open_lootbox)", game.Host.Show());
+				game.Run("call OpenLootboxMenuScript.OpenLootbox", "wait 1.5");
+				Assert.Equal(3, Count(game.Host.Show(), "text Title: New item!"));
+				Assert.Contains("rubies: 1", game.Host.Show());
+				Assert.Empty(InventoryScript.lootboxesInventory.lootboxesList);
+			}
+		}
+
+		// ---- H7 part shop ----
+
+		[Fact]
+		public void H7_ASetShowsItsLookOnEveryPart()
+		{
+			using (TestGame game = PlayerAtHarbour(0))
+			{
+				game.Run("call PaartShopSelectSetMenu.Show", "wait 1");
+				Assert.Contains("PaartShopSelectSetMenu(part_shop_sets)", game.Host.Show());
+				game.Run("call PartShopMenu.Show", "call PartShopMenu.SelectVikingSet", "wait 1", "call PartShopMenu.SelectItemByIdx 2");
+				Assert.Contains("menus: PartShopMenu(part_shop)", game.Host.Show());
+				List<GameObject> looks = EngineHost.AllObjects().Where(o => o.activeInHierarchy && o.transform.parent != null && o.transform.parent.name.StartsWith("Part_")
+					&& (o.name == "Classic" || o.name == "Rome" || o.name == "Viking" || o.name == "China")).ToList();
+				Assert.Equal(5, looks.Count);
+				Assert.All(looks, o => Assert.Equal("Viking", o.name));
+				game.Run("key Escape", "wait 1");
+				Assert.Contains("PaartShopSelectSetMenu(part_shop_sets)", game.Host.Show());
+				Assert.DoesNotContain("PartShopMenu(part_shop)", game.Host.Show());
+			}
+		}
+
+		/// <summary>The part-fix tutorial leaves only the first set, locks back, scrolls to its part, and ends for good.</summary>
+		[Fact]
+		public void H7_TheFixTutorialLeadsToItsPart()
+		{
+			using (TestGame game = PlayerAtHarbour(0, 1, () => SecurePlayerPrefs.SetInt("must_show_fix_tutorial_idx", 1)))
+			{
+				game.Run("call PaartShopSelectSetMenu.Show", "wait 1");
+				Assert.True(Active("ClassicSet").GetComponent<UnityEngine.UI.Button>().interactable);
+				Assert.False(Active("VikingSet").GetComponent<UnityEngine.UI.Button>().interactable);
+				game.Run("call PartShopMenu.Show", "call PartShopMenu.SelectClassicSet", "wait 1");
+				Assert.Equal(-1140f, Active("Part_ship").transform.parent.localPosition.x);
+				game.Run("call PartShopMenu.DisableFixTutorial", "wait 1");
+				Assert.False(SecurePlayerPrefs.HasKey("must_show_fix_tutorial_idx"));
+				Assert.Contains("PaartShopSelectSetMenu(part_shop_sets)", game.Host.Show());
+				Assert.DoesNotContain("PartShopMenu(part_shop)", game.Host.Show());
+				Assert.False(Active("VikingSet").GetComponent<UnityEngine.UI.Button>().interactable);
+			}
+		}
+	}
+}
