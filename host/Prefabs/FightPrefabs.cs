@@ -9,8 +9,8 @@ namespace Host
 	public static partial class Prefabs
 	{
 		// The layers of the fight's colliders, as the project's physics settings name them: the player's ship
-		// (hull and shield), the places of the ship a finger takes (slots and weapons), the coins a finger
-		// picks up; enemies, the player's shots and the enemies' shots keep the engine's names.
+		// (hull and shield), the slots of the ship a finger takes to drag their weapons, the coins a finger picks
+		// up; enemies, the player's shots and the enemies' shots keep the engine's names.
 		internal const int PlayerLayer = 11;
 		internal const int ShipTouchLayer = 12;
 		internal const int CoinLayer = 13;
@@ -249,7 +249,10 @@ namespace Host
 			return go;
 		}
 
-		/// <summary>A place for a weapon: the finger and the shipyard's dragged items find it by its box.</summary>
+		/// <summary>
+		/// A place for a weapon: its box is what a finger takes to drag the weapon it holds (the weapons' touch
+		/// mask), and what the shipyard's dragged items are dropped on.
+		/// </summary>
 		static CatSlotScript Slot(SceneBuilder prefab, GameObject ship, string name, float x, float y)
 		{
 			GameObject go = Point(prefab, ship, name, x, y);
@@ -277,20 +280,19 @@ namespace Host
 		}
 
 		/// <summary>
-		/// A weapon of a tier, put on a slot: the root holds its Animator and the box the finger drags it by;
-		/// the child is the slingshot (its kind's script) with its tail, its face, its aim (it turns as the
-		/// drag is pulled) and the shot it fires.
+		/// A weapon of a tier, put on a slot (whose box the finger drags it by): the root holds its Animator; the
+		/// child is the slingshot (its kind's script) with its tail, its face, its aim (it turns as the drag is
+		/// pulled) and the shot it fires.
 		/// </summary>
 		static GameObject Weapon(string name, string key)
 		{
 			SceneBuilder prefab = new SceneBuilder();
 			GameObject go = prefab.Root(name, false);
-			go.layer = ShipTouchLayer;
 			go.AddComponent<Animator>();
-			Trigger(go, 0.8f, 0.8f);
 			GameObject body = Point(prefab, go, "Weapon", 0f, 0f);
 			body.AddComponent<SpriteRenderer>().size = new Vector2(0.6f, 0.4f);
-			AngryWeapon weapon = SceneBuilder.Add(body, WeaponKind(key)) as AngryWeapon;
+			string kind = WeaponKind(key);
+			AngryWeapon weapon = (AngryWeapon)SceneBuilder.Add(body, kind);
 			SpriteRenderer tail = Sprite(prefab, body, "Tail", -0.3f, 0f, 0.3f, 0.15f);
 			SpriteRenderer head = Sprite(prefab, body, "Head", 0.1f, 0.1f, 0.3f, 0.3f);
 			SceneBuilder.Set(weapon, "tailSprite", tail);
@@ -298,7 +300,6 @@ namespace Host
 			SceneBuilder.Set(weapon, "faceStates", MapSceneBuilder.NoSprites(4));
 			weapon.rotateElement = body.transform;
 			SceneBuilder.Set(weapon, "touchMask", (LayerMask)(1 << ShipTouchLayer));
-			string kind = WeaponKind(key);
 			bool underwater = kind == "TorpedoLauncherScript";
 			SceneBuilder.Set(weapon, "minRotationAngle", underwater ? -45f : -10f);
 			SceneBuilder.Set(weapon, "maxRotationAngle", underwater ? 10f : 70f);

@@ -309,7 +309,12 @@ namespace Host
 			GameObject view = Ui(screen, "Scroll", 0f, -50f, ScreenWidth, 700f);
 			view.AddComponent<Image>();
 			ScrollRect scroll = view.AddComponent<ScrollRect>();
-			GameObject content = Ui(view, "Content", 0f, 0f, 8000f, 700f);
+			// The content opens at x 7700 (ShopDialog.Show), its right end, with the first section on screen;
+			// each move of it picks the tab of the section in view.
+			GameObject content = Ui(view, "Content", 0f, 0f, 2f * 7700f + ScreenWidth, 700f);
+			scroll.content = (RectTransform)content.transform;
+			scroll.vertical = false;
+			scroll.onValueChanged.AddListener(_ => shop.HandlePartitionChange());
 			SceneBuilder.Set(shop, "scroll", scroll);
 			SceneBuilder.Set(shop, "contentRect", (RectTransform)content.transform);
 			SceneBuilder.Set(shop, "restorePurchasesBtn", Btn(screen, "RestorePurchases", 800f, -450f).gameObject);
@@ -318,13 +323,13 @@ namespace Host
 			SceneBuilder.Set(shop, "RightScreenEdge", (RectTransform)Ui(screen, "RightEdge", ScreenWidth / 2f, 0f, 1f, 1f).transform);
 
 			// Sections along the content: piastre packs, ruby packs, loot boxes.
-			float x = -3800f;
+			float x = -7700f - 410f;
 			int packs = Constants.PiastresPackPrices.Length;
 			TextMeshProUGUI[] packPrices = new TextMeshProUGUI[packs];
 			TextMeshProUGUI[] packAmounts = new TextMeshProUGUI[packs];
 			ShopFirstItemOfPartition[] markers = new ShopFirstItemOfPartition[3];
 			markers[0] = Partition(content, 0, x);
-			for (int i = 0; i < packs; i++, x += 560f)
+			for (int i = 0; i < packs; i++, x += 1100f)
 			{
 				GameObject pack = Ui(content, "PiastrePack" + i, x, 0f, 500f, 600f);
 				packAmounts[i] = Tmp(pack, "PiastrePack" + i + "Amount", 0f, 100f);
@@ -335,7 +340,7 @@ namespace Host
 			SceneBuilder.Set(shop, "piastrePackPrices", packPrices);
 			SceneBuilder.Set(shop, "piastrePackAmounts", packAmounts);
 			markers[1] = Partition(content, 1, x);
-			for (int i = 1; i <= 6; i++, x += 560f)
+			for (int i = 1; i <= 6; i++, x += 1100f)
 			{
 				GameObject pack = Ui(content, "RubyPack" + i, x, 0f, 500f, 600f);
 				SceneBuilder.Set(shop, "IapPack" + i + "Amount", Tmp(pack, "RubyPack" + i + "Amount", 0f, 100f));
@@ -345,7 +350,7 @@ namespace Host
 			markers[2] = Partition(content, 2, x);
 			int boxes = Constants.LootboxPrices.Length;
 			TextMeshProUGUI[] boxPrices = new TextMeshProUGUI[boxes];
-			for (int i = 0; i < boxes; i++, x += 560f)
+			for (int i = 0; i < boxes; i++, x += 1100f)
 			{
 				GameObject box = Ui(content, "Lootbox" + i, x, 0f, 500f, 600f);
 				int idx = i;

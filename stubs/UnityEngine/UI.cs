@@ -199,10 +199,32 @@ namespace UnityEngine.UI
 
 	// Keeps inertia and velocity: a finger's drag moves the content, a velocity carries it on, slowing with
 	// decelerationRate while inertia is on and stopping at once when it is off; a content larger than the view
-	// is kept covering it (the clamped movement).
+	// is kept covering it (the clamped movement). onValueChanged tells of each move of the content, with its
+	// normalized position (0 to 1 along the scroll range; 0 at the left and at the bottom).
 	public class ScrollRect : UIBehaviour
 	{
+		public class ScrollRectEvent : UnityEvent<Vector2> { }
+
 		private Vector2 m_Velocity;
+		private Vector2 m_PrevPosition;
+
+		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+
+		public Vector2 normalizedPosition
+		{
+			get
+			{
+				RectTransform view = transform as RectTransform;
+				Vector2 normalized = Vector2.zero;
+				if (content == null || view == null) return normalized;
+				for (int axis = 0; axis < 2; axis++)
+				{
+					float half = (content.sizeDelta[axis] - view.sizeDelta[axis]) * 0.5f;
+					if (half > 0f) normalized[axis] = Mathf.Clamp01((half - content.anchoredPosition[axis]) / (2f * half));
+				}
+				return normalized;
+			}
+		}
 
 		public RectTransform content { get; set; }
 		public bool horizontal { get; set; } = true;
@@ -253,6 +275,12 @@ namespace UnityEngine.UI
 
 		private void LateUpdate()
 		{
+			// A move since the last frame (a drag, the inertia, or a script setting the content) is told once.
+			if (content != null && content.anchoredPosition != m_PrevPosition)
+			{
+				m_PrevPosition = content.anchoredPosition;
+				onValueChanged.Invoke(normalizedPosition);
+			}
 			if (m_Dragging) return;
 			Clamp();
 			float dt = Time.unscaledDeltaTime;

@@ -9,29 +9,21 @@ namespace Game.Tests
 	public class GameplaySceneTests
 	{
 		/// <summary>
-		/// What the harbour leaves behind when its fight button is pressed: the upgrade tables, the inventory and
-		/// the missions in memory, the player's and the opponent's ship set-ups, the level, and "Gameplay" to load.
+		/// A fight started as the harbour starts a league fight: in the harbour (its inventory and missions
+		/// loaded), the player's ship set-up written by HarborScript, the opponent's saved, "Gameplay" to load,
+		/// then the loading scene.
 		/// </summary>
 		static TestGame LeagueFight(int level, bool cannonLearned = true)
 		{
 			TestGame game = new TestGame("InitScene");
-			InventoryScript.Init();
-			MissionsControllerScript.LoadActiveMissions();
 			SecurePlayerPrefs.SetInt("current_avatar_lvl", level);
+			game.Run("wait 3");
+			Assert.Contains("scene: Map", game.Host.Show());
 			if (cannonLearned)
 			{
 				SecurePlayerPrefs.SetBool("cannon_is_learned", true);
 			}
-			BackendCommunicationHandler.ShipSetupData ship = BackendCommunicationHandler.ShipSetupData.DefaultValue();
-			ship.NickName = "Tester";
-			ship.Lvl = level;
-			ship.ShipName = InventoryScript.hullsInventory.hullsList[0].name;
-			ship.ShipTier = InventoryScript.hullsInventory.hullsList[0].currentTier;
-			ship.ShipActiveSlots = InventoryScript.hullsInventory.hullsList[0].activeSlots;
-			ship.ShipHpFromNominal = InventoryScript.hullsInventory.hullsList[0].hpFromNominal;
-			ship.ShipActiveSlots[0] = true;
-			ship.InstalledItemNames[0] = "classic_cannon";
-			SecurePlayerPrefs.SetString("current_players_ship_setup", JsonUtility.ToJson(ship));
+			game.Run("call HarborScript.WriteCurrentPlayerShipSetup");
 			SecurePlayerPrefs.SetString("current_players_ship_setup_mpopp", JsonUtility.ToJson(BackendCommunicationHandler.GeneratePlayer(level)));
 			SecurePlayerPrefs.SetString("load_lvl", "Gameplay");
 			LevelsLibrary.ClearUnlockedPatterns();
