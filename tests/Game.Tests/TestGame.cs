@@ -1,5 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -37,7 +42,68 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			EngineHost.Reset();
+			AppRestart.Restore();
 			try { Directory.Delete(dataDir, true); } catch (IOException) { }
+		}
+	}
+
+	/// <summary>
+	/// The statics of the game and its plug-ins as a new process has them, so that the next test's game
+	/// starts as the app does after a restart (the engine stand-in resets its own).
+	/// </summary>
+	static class AppRestart
+	{
+		static List<KeyValuePair<FieldInfo, object>> initial;
+
+		[ModuleInitializer]
+		internal static void Snapshot()
+		{
+			initial = Fields().Select(f => new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null)))).ToList();
+		}
+
+		public static void Restore()
+		{
+			foreach (KeyValuePair<FieldInfo, object> field in initial)
+			{
+				object current = field.Key.GetValue(null);
+				if (!field.Key.IsInitOnly)
+				{
+					field.Key.SetValue(null, Copy(field.Value));
+				}
+				else if (current is IList list && !list.IsFixedSize)
+				{
+					list.Clear();
+					foreach (object item in (IList)field.Value) list.Add(item);
+				}
+				else if (current is IDictionary dictionary && !dictionary.IsFixedSize)
+				{
+					dictionary.Clear();
+					foreach (DictionaryEntry item in (IDictionary)field.Value) dictionary.Add(item.Key, item.Value);
+				}
+			}
+		}
+
+		static IEnumerable<FieldInfo> Fields()
+		{
+			Assembly game = typeof(LevelsLibrary).Assembly;
+			Assembly stubs = typeof(SecPlayerPrefs.SecurePlayerPrefs).Assembly;
+			return game.GetTypes().Concat(stubs.GetTypes().Where(t => !(t.Namespace ?? "").StartsWith("UnityEngine") && t.Namespace != "TMPro" && !(t.Namespace ?? "").StartsWith("DG.")))
+				.Where(t => !t.ContainsGenericParameters)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				.Where(f => !f.IsLiteral);
+		}
+
+		static object Copy(object value)
+		{
+			if (value is Array array)
+			{
+				return array.Clone();
+			}
+			if (value is ICollection && value.GetType().IsGenericType)
+			{
+				return Activator.CreateInstance(value.GetType(), value);
+			}
+			return value;
 		}
 	}
 }
