@@ -1188,9 +1188,12 @@ public class PlayerScript : MonoBehaviour
 
 		showLvlFaildedTimer = 2f;
 
-		for (int i = 0; i < generator.currentPatternScript.GetAliveEnemies().Count; i++)
+		if (generator.currentPatternScript != null)
 		{
-			generator.currentPatternScript.GetAliveEnemies()[i].StopMovement(true, true);
+			for (int i = 0; i < generator.currentPatternScript.GetAliveEnemies().Count; i++)
+			{
+				generator.currentPatternScript.GetAliveEnemies()[i].StopMovement(true, true);
+			}
 		}
 
 		sfxMngr.PlayPiratesDeath();

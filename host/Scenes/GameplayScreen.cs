@@ -229,19 +229,7 @@ namespace Host
 			SceneBuilder.Set(drop, "onMapScene", false);
 			SceneBuilder.Set(drop, "topPanel", topPanel);
 
-			GameObject abilities = Ui(go, "Abilities", 600f, 350f, 500f, 100f);
-			abilitiesPanel = abilities.AddComponent<AbilitiesPanel>();
-			GameObject[] icons = new GameObject[Constants.abilites.Length];
-			TextMeshProUGUI[] tiers = new TextMeshProUGUI[Constants.abilites.Length];
-			for (int i = 0; i < icons.Length; i++)
-			{
-				icons[i] = Img(abilities, Constants.abilites[i], -200f + 50f * i, 0f, 40f, 40f, false).gameObject;
-				tiers[i] = Tmp(icons[i], "Tier", 0f, -30f, 40f, 30f);
-			}
-			SceneBuilder.Set(abilitiesPanel, "abilityIcons", icons);
-			SceneBuilder.Set(abilitiesPanel, "abilityTierTexts", tiers);
-			SceneBuilder.Set(abilitiesPanel, "unspentPointsMark", Img(abilities, "UnspentPoints", 240f, 40f, 40f, 40f, false).gameObject);
-			SceneBuilder.Set(abilitiesPanel, "manaText", Tmp(abilities, "Mana", 0f, -60f, 200f, 50f));
+			abilitiesPanel = MapSceneBuilder.AbilitiesPanelOn(go);
 			SceneBuilder.Set(drop, "abilityPanel", abilitiesPanel);
 
 			Button take = Btn(go, "TakeButton", 0f, -450f, 400f, 120f);

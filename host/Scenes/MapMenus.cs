@@ -101,20 +101,7 @@ namespace Host
 			harbourBottles = Bottles(lives, true);
 			livesRefillButton = Btn(lives, "RefillButton", 250f, 0f, 80f, 80f);
 
-			GameObject abilities = Ui(screen, "Abilities", 600f, 350f, 500f, 100f);
-			abilitiesPanel = abilities.AddComponent<AbilitiesPanel>();
-			int abilitiesCount = Constants.abilites.Length;
-			GameObject[] icons = new GameObject[abilitiesCount];
-			TextMeshProUGUI[] tiers = new TextMeshProUGUI[abilitiesCount];
-			for (int i = 0; i < abilitiesCount; i++)
-			{
-				icons[i] = Img(abilities, Constants.abilites[i], -200f + 100f * i, 0f, 80f, 80f, false).gameObject;
-				tiers[i] = Tmp(icons[i], "Tier", 0f, -50f, 80f, 30f);
-			}
-			SceneBuilder.Set(abilitiesPanel, "abilityIcons", icons);
-			SceneBuilder.Set(abilitiesPanel, "abilityTierTexts", tiers);
-			SceneBuilder.Set(abilitiesPanel, "unspentPointsMark", Img(abilities, "UnspentPoints", 240f, 40f, 40f, 40f, false).gameObject);
-			SceneBuilder.Set(abilitiesPanel, "manaText", Tmp(abilities, "Mana", 0f, -80f, 200f, 50f));
+			abilitiesPanel = AbilitiesPanelOn(screen);
 			escHandler.abilityPanel = abilitiesPanel;
 
 			// The ship's damage against submarines, boats and aircraft, shown over the ship.

@@ -178,6 +178,26 @@ namespace Host
 			return go.AddComponent<Button>();
 		}
 
+		/// <summary>The captain's abilities panel: an icon and a tier text for each ability, the unspent-points mark and the mana.</summary>
+		internal static AbilitiesPanel AbilitiesPanelOn(GameObject parent)
+		{
+			GameObject abilities = Ui(parent, "Abilities", 600f, 350f, 500f, 100f);
+			AbilitiesPanel panel = abilities.AddComponent<AbilitiesPanel>();
+			int abilitiesCount = Constants.abilites.Length;
+			GameObject[] icons = new GameObject[abilitiesCount];
+			TextMeshProUGUI[] tiers = new TextMeshProUGUI[abilitiesCount];
+			for (int i = 0; i < abilitiesCount; i++)
+			{
+				icons[i] = Img(abilities, Constants.abilites[i], -200f + 100f * i, 0f, 80f, 80f, false).gameObject;
+				tiers[i] = Tmp(icons[i], "Tier", 0f, -50f, 80f, 30f);
+			}
+			SceneBuilder.Set(panel, "abilityIcons", icons);
+			SceneBuilder.Set(panel, "abilityTierTexts", tiers);
+			SceneBuilder.Set(panel, "unspentPointsMark", Img(abilities, "UnspentPoints", 240f, 40f, 40f, 40f, false).gameObject);
+			SceneBuilder.Set(panel, "manaText", Tmp(abilities, "Mana", 0f, -80f, 200f, 50f));
+			return panel;
+		}
+
 		internal static GameObject[] Objects(GameObject parent, string prefix, int count, bool active = true)
 		{
 			GameObject[] objects = new GameObject[count];

@@ -12,6 +12,10 @@ namespace Host
 			EngineHost.RegisterScene("Map", BuildMap);
 			EngineHost.RegisterScene("Gameplay", BuildGameplay);
 			Prefabs.RegisterAll();
+			// The project's layer collision matrix: a side's shots pass through its own ship. The player's
+			// hull is on its own layer; a versus opponent's hull moves to "Enemy" and fires on "EnemyBullet".
+			Physics2D.IgnoreLayerCollision(Prefabs.BulletLayer, Prefabs.PlayerLayer);
+			Physics2D.IgnoreLayerCollision(Prefabs.EnemyBulletLayer, Prefabs.EnemyLayer);
 		}
 
 		internal static GameObject MainCamera(SceneBuilder scene, float size = 5f)

@@ -243,6 +243,28 @@ namespace UnityEngine
 
 		static readonly Dictionary<long, Contact> s_Touching = new Dictionary<long, Contact>();
 
+		// The project's layer collision matrix: bit b of s_Ignored[a] set when layers a and b never meet.
+		static readonly int[] s_Ignored = new int[32];
+
+		// A pair that becomes ignored while touching exits at the next step.
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31)
+			{
+				throw new ArgumentOutOfRangeException(layer1 < 0 || layer1 > 31 ? "layer1" : "layer2", "Layer numbers must be between 0 and 31.");
+			}
+			if (ignore)
+			{
+				s_Ignored[layer1] |= 1 << layer2;
+				s_Ignored[layer2] |= 1 << layer1;
+			}
+			else
+			{
+				s_Ignored[layer1] &= ~(1 << layer2);
+				s_Ignored[layer2] &= ~(1 << layer1);
+			}
+		}
+
 		// A collider takes part when it is enabled on an active object and its rigidbody, if any, is simulated.
 		internal static bool Takes(Collider2D c)
 		{
@@ -371,6 +393,10 @@ namespace UnityEngine
 					{
 						continue;
 					}
+					if ((s_Ignored[live[i].gameObject.layer] & (1 << live[j].gameObject.layer)) != 0)
+					{
+						continue;
+					}
 					if (!shapes[i].Overlaps(shapes[j]))
 					{
 						continue;
@@ -437,6 +463,7 @@ namespace UnityEngine
 		internal static void ResetState()
 		{
 			s_Touching.Clear();
+			Array.Clear(s_Ignored, 0, s_Ignored.Length);
 			gravity = new Vector2(0f, -9.81f);
 		}
 	}

@@ -336,5 +336,50 @@ namespace Game.Tests
 				Assert.Contains("scene: Map", game.Host.Show());
 			}
 		}
+
+		[Fact]
+		public void G3_ATorpedoFiredDownwardPassesThroughItsOwnHull()
+		{
+			using (TestGame game = LeagueFight(7, true, "pattern_base_air_1,pattern_base_air_2,pattern_base_air_2D,pattern_16_1"))
+			{
+				BackendCommunicationHandler.ShipSetupData ship = JsonUtility.FromJson<BackendCommunicationHandler.ShipSetupData>(SecurePlayerPrefs.GetString("current_players_ship_setup"));
+				ship.InstalledItemNames[0] = "classic_torpedo";
+				SecurePlayerPrefs.SetString("current_players_ship_setup", JsonUtility.ToJson(ship));
+				game.Run("wait 16");
+				PlayerScript player = SpecialEffectsHelper.playerScript;
+				// Aimed 40 degrees down from the deck: the pull is at twice the angle, away from the aim.
+				Vector3 at = Camera.main.WorldToScreenPoint(Object.FindObjectsOfType<TorpedoLauncherScript>().Single(w => w.gameObject.activeInHierarchy).transform.position);
+				float twice = -80f * Mathf.Deg2Rad;
+				game.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} 0.2", at.x, at.y, at.x - 170f * Mathf.Cos(twice), at.y - 170f * Mathf.Sin(twice)), "wait 0.5");
+				PlayerShotScript torpedo = Object.FindObjectsOfType<PlayerShotScript>().Single(s => s.gameObject.activeInHierarchy && s.name == "TorpedoShot");
+				// Below the deck and past the hull's right end, still flying.
+				Assert.True(torpedo.transform.position.y < player.transform.position.y && torpedo.transform.position.x > player.transform.position.x + 1.2f, torpedo.transform.position.ToString());
+				Assert.True(torpedo.GetComponent<Collider2D>().enabled);
+			}
+		}
+
+		[Fact]
+		public void G5_TheShipSunkByABossShowsTheFailedMenu()
+		{
+			using (TestGame game = LeagueFight(5, true))
+			{
+				// The waves shot down as they come, until the boss is on.
+				game.Run("wait 8");
+				GeneratorScript generator = SpecialEffectsHelper.generator;
+				for (int i = 0; i < 60 && (generator.currentPatternScript != null || !generator.BossObject.activeInHierarchy); i++)
+				{
+					foreach (EnemyScript enemy in Enemies().Where(e => e.IsOnCamera))
+					{
+						enemy.GetComponent<HealthScript>().Damage(1000f, 0f, 503);
+					}
+					game.Run("wait 1");
+				}
+				Assert.True(generator.BossObject.activeInHierarchy);
+				Assert.Null(generator.currentPatternScript);
+				game.Run("call PlayerScript.Damage 9999", "wait 3");
+				Assert.Contains("menus: LevelFailedScript(lvl_failed)", game.Host.Show());
+				Assert.DoesNotContain("Exception", game.Output.ToString());
+			}
+		}
 	}
 }

@@ -134,19 +134,26 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A tab scrolls the shop to its section and is the only one toggled.</summary>
+		/// <summary>A tab scrolls the shop to its section and is the only one toggled; scrolling by hand toggles the tab of the section in view.</summary>
 		[Fact]
-		public void H4_ATabScrollsToItsSection()
+		public void H4_TheTabsFollowTheSectionInView()
 		{
 			using (TestGame game = PlayerAtHarbour(0))
 			{
-				game.Run("call ShopDialog.Show", "wait 1", "call ShopDialog.ToggleFilter 2", "wait 1.2");
-				Animator[] tabs = { Active("PiastresTab").GetComponent<Animator>(), Active("RubiesTab").GetComponent<Animator>(), Active("LootboxesTab").GetComponent<Animator>() };
-				Assert.Equal(new[] { true, true, false }, tabs.Select(t => t.GetBool("untoggled")).ToArray());
+				Func<bool[]> untoggled = () => new[] { "PiastresTab", "RubiesTab", "LootboxesTab" }.Select(n => Active(n).GetComponent<Animator>().GetBool("untoggled")).ToArray();
+				game.Run("call ShopDialog.Show", "wait 1");
+				Assert.Equal(new[] { false, true, true }, untoggled());
+				game.Run("call ShopDialog.ToggleFilter 2", "wait 1.2");
+				Assert.Equal(new[] { true, true, false }, untoggled());
 				RectTransform section = (RectTransform)Active("Section2").transform;
 				RectTransform content = (RectTransform)section.parent;
 				Assert.Equal(-section.anchoredPosition.x - 960f + 550f, content.anchoredPosition.x, 1);
 				Assert.True(content.parent.GetComponent<UnityEngine.UI.ScrollRect>().enabled);
+
+				// Scrolled back by hand to its start (where a fling to the right stops), the shop toggles the piastre packs' tab.
+				content.anchoredPosition = new Vector2(7700f, content.anchoredPosition.y);
+				game.Run("wait 0.2");
+				Assert.Equal(new[] { false, true, true }, untoggled());
 			}
 		}
 
