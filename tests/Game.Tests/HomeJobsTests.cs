@@ -15,20 +15,7 @@ namespace Game.Tests
 		/// <summary>A player who has entered a name and read the first story, with the tutorials done.</summary>
 		static void SetUpPlayer(int level = 1, int stars = 0)
 		{
-			// A fresh start of the game: no tutorial left running by an earlier game in this process.
-			EscHandlerMainMenu.InOpenLootboxTutorial = false;
-			EscHandlerMainMenu.InSetupItemTutorial = false;
-			EscHandlerMainMenu.InStartLeagueTutor = false;
-			EscHandlerMainMenu.RequiredStuffShown = false;
-			SecurePlayerPrefs.SetString("nickname", "Captain");
-			SecurePlayerPrefs.SetInt("current_avatar_lvl", level);
-			SecurePlayerPrefs.SetInt("current_stars_count", stars);
-			SecurePlayerPrefs.SetBool("lvlup1_shown", true);
-			SecurePlayerPrefs.SetBool("dialog_after_1_showed", true);
-			SecurePlayerPrefs.SetBool("quickfight_tutr_complete", true);
-			SecurePlayerPrefs.SetBool("open_box_tutor_complete", true);
-			SecurePlayerPrefs.SetBool("start_lvl_tutorial_complete", true);
-			SecurePlayerPrefs.SetBool("dont_remind_rate", true);
+			TestGame.SaveReturningPlayer(level, stars);
 		}
 
 		/// <summary>A tap on the middle of the active screen object of that name (the canvas spans the screen from its centre).</summary>

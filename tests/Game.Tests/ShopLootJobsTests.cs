@@ -26,15 +26,7 @@ namespace Game.Tests
 		static TestGame PlayerAtHarbour(int rubies, int level = 1, Action before = null)
 		{
 			TestGame game = new TestGame();
-			SecurePlayerPrefs.SetString("nickname", "Captain");
-			SecurePlayerPrefs.SetInt("current_avatar_lvl", level);
-			SecurePlayerPrefs.SetInt("current_stars_count", 0);
-			SecurePlayerPrefs.SetBool("lvlup1_shown", true);
-			SecurePlayerPrefs.SetBool("dialog_after_1_showed", true);
-			SecurePlayerPrefs.SetBool("quickfight_tutr_complete", true);
-			SecurePlayerPrefs.SetBool("open_box_tutor_complete", true);
-			SecurePlayerPrefs.SetBool("start_lvl_tutorial_complete", true);
-			SecurePlayerPrefs.SetBool("dont_remind_rate", true);
+			TestGame.SaveReturningPlayer(level);
 			SecurePlayerPrefs.SetFloat("ruby", rubies);
 			if (before != null)
 			{

@@ -30,6 +30,18 @@ namespace Game.Tests
 			Host.Start(firstScene);
 		}
 
+		/// <summary>Saves a player who has entered a name and read the first story, with the tutorials done.</summary>
+		public static void SaveReturningPlayer(int level = 1, int stars = 0)
+		{
+			SecPlayerPrefs.SecurePlayerPrefs.SetString("nickname", "Captain");
+			SecPlayerPrefs.SecurePlayerPrefs.SetInt("current_avatar_lvl", level);
+			SecPlayerPrefs.SecurePlayerPrefs.SetInt("current_stars_count", stars);
+			foreach (string done in new[] { "lvlup1_shown", "dialog_after_1_showed", "quickfight_tutr_complete", "open_box_tutor_complete", "start_lvl_tutorial_complete", "dont_remind_rate" })
+			{
+				SecPlayerPrefs.SecurePlayerPrefs.SetBool(done, true);
+			}
+		}
+
 		public string Run(params string[] commands)
 		{
 			foreach (string command in commands)
