@@ -326,11 +326,7 @@ namespace Host
 		/// <summary>The tutorial blackout and the loading curtain of a fight (its level title shown), which opens as the scene starts.</summary>
 		void BuildCurtainAndBlackout()
 		{
-			GameObject blackout = Ui(canvas, "TutorialBlackout", 0f, 0f, ScreenWidth, ScreenHeight, false);
-			blackout.AddComponent<Image>();
-			blackout.AddComponent<Animator>();
-			TutorialBlackout tutorBlackout = blackout.AddComponent<TutorialBlackout>();
-			SceneBuilder.Set(tutorBlackout, "cutout", (RectTransform)Ui(blackout, "Cutout", 0f, 0f, 600f, 600f).transform);
+			TutorialBlackout tutorBlackout = MapSceneBuilder.TutorialBlackoutOn(canvas);
 
 			GameObject curtain = Ui(canvas, "LoadingCurtain", 0f, 0f, ScreenWidth, ScreenHeight);
 			curtain.AddComponent<Image>();

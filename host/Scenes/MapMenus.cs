@@ -743,11 +743,7 @@ namespace Host
 		/// <summary>The curtain over a scene change (it covers the scene as it opens, then lifts), and the tutorial blackout.</summary>
 		void BuildCurtainAndBlackout()
 		{
-			GameObject blackout = Ui(canvas, "TutorialBlackout", 0f, 0f, ScreenWidth, ScreenHeight, false);
-			blackout.AddComponent<Image>();
-			blackout.AddComponent<Animator>();
-			TutorialBlackout tutorBlackout = blackout.AddComponent<TutorialBlackout>();
-			SceneBuilder.Set(tutorBlackout, "cutout", (RectTransform)Ui(blackout, "Cutout", 0f, 0f, 600f, 600f).transform);
+			TutorialBlackout tutorBlackout = TutorialBlackoutOn(canvas);
 			escHandler.TutorBlackout = tutorBlackout;
 
 			GameObject curtain = Ui(canvas, "LoadingCurtain", 0f, 0f, ScreenWidth, ScreenHeight);

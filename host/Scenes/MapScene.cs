@@ -178,6 +178,17 @@ namespace Host
 			return go.AddComponent<Button>();
 		}
 
+		/// <summary>The tutorials' full-screen blackout, asleep, with its cutout.</summary>
+		internal static TutorialBlackout TutorialBlackoutOn(GameObject canvas)
+		{
+			GameObject blackout = Ui(canvas, "TutorialBlackout", 0f, 0f, ScreenWidth, ScreenHeight, false);
+			blackout.AddComponent<Image>();
+			blackout.AddComponent<Animator>();
+			TutorialBlackout tutorBlackout = blackout.AddComponent<TutorialBlackout>();
+			SceneBuilder.Set(tutorBlackout, "cutout", (RectTransform)Ui(blackout, "Cutout", 0f, 0f, 600f, 600f).transform);
+			return tutorBlackout;
+		}
+
 		/// <summary>The captain's abilities panel: an icon and a tier text for each ability, the unspent-points mark and the mana.</summary>
 		internal static AbilitiesPanel AbilitiesPanelOn(GameObject parent)
 		{
