@@ -349,13 +349,7 @@ namespace Host
 		/// </summary>
 		T Menu<T>(string name, string menuId, bool fullScreen, bool active = false) where T : BaseUIMenu
 		{
-			GameObject go = Ui(canvas, name, 0f, 0f, ScreenWidth, ScreenHeight, active);
-			go.AddComponent<Animator>();
-			T menu = go.AddComponent<T>();
-			menu.menuId = menuId;
-			menu.fullScreen = fullScreen;
-			menu.escHandler = escHandler;
-			return menu;
+			return MapSceneBuilder.Menu<T>(canvas, escHandler, name, menuId, fullScreen, active);
 		}
 
 		static GameObject Ui(GameObject parent, string name, float x = 0f, float y = 0f, float width = 100f, float height = 100f, bool active = true)

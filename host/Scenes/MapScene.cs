@@ -279,7 +279,12 @@ namespace Host
 		/// </summary>
 		T Menu<T>(string name, string menuId, bool fullScreen) where T : BaseUIMenu
 		{
-			GameObject go = Ui(canvas, name, 0f, 0f, ScreenWidth, ScreenHeight, false);
+			return Menu<T>(canvas, escHandler, name, menuId, fullScreen, false);
+		}
+
+		internal static T Menu<T>(GameObject canvas, EscHandler escHandler, string name, string menuId, bool fullScreen, bool active) where T : BaseUIMenu
+		{
+			GameObject go = Ui(canvas, name, 0f, 0f, ScreenWidth, ScreenHeight, active);
 			go.AddComponent<Animator>();
 			T menu = go.AddComponent<T>();
 			menu.menuId = menuId;

@@ -220,24 +220,22 @@ namespace UnityEngine
 
 		private static void WriteFloat(StringBuilder sb, float f)
 		{
-			if (float.IsNaN(f) || float.IsInfinity(f))
-			{
-				WriteString(sb, f.ToString(CultureInfo.InvariantCulture));
-				return;
-			}
-			string s = f.ToString("R", CultureInfo.InvariantCulture);
-			sb.Append(s);
-			if (s.IndexOf('.') < 0 && s.IndexOf('E') < 0) sb.Append(".0");
+			WriteReal(sb, f.ToString("R", CultureInfo.InvariantCulture), float.IsNaN(f) || float.IsInfinity(f));
 		}
 
 		private static void WriteDouble(StringBuilder sb, double d)
 		{
-			if (double.IsNaN(d) || double.IsInfinity(d))
+			WriteReal(sb, d.ToString("R", CultureInfo.InvariantCulture), double.IsNaN(d) || double.IsInfinity(d));
+		}
+
+		// A number in its round-trip form, always with a decimal part; NaN and infinities as strings.
+		private static void WriteReal(StringBuilder sb, string s, bool notFinite)
+		{
+			if (notFinite)
 			{
-				WriteString(sb, d.ToString(CultureInfo.InvariantCulture));
+				WriteString(sb, s);
 				return;
 			}
-			string s = d.ToString("R", CultureInfo.InvariantCulture);
 			sb.Append(s);
 			if (s.IndexOf('.') < 0 && s.IndexOf('E') < 0) sb.Append(".0");
 		}
