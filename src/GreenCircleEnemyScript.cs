@@ -71,7 +71,7 @@ public class GreenCircleEnemyScript : EnemyScript
         }
 
         transform.position = new Vector3(0f, -15f, 0f);
-        tag = "Enemy";
+        tag = "GreenCircleEnemy";
         mAnimator.SetBool("dead", false);
         mAnimator.SetBool("hp_bar_hidden", false);
         mAnimator.SetBool("turn_to_ship", false);

@@ -1473,6 +1473,12 @@ public class PlayerScript : MonoBehaviour
 
 			UnPauseTime();
 
+			// The enemies that OnDeath stopped sail on.
+			if (generator.currentPatternScript != null)
+			{
+				StartMoveAfterResurrect();
+			}
+
 			sfxMngr.PlayPiratesRessurect();
 
 			Invoke("ResetDeadAfterRevive", 3f);
@@ -1501,7 +1507,7 @@ public class PlayerScript : MonoBehaviour
 
 		for (int i = 0; i < generator.currentPatternScript.GetAliveEnemies().Count; i++)
 		{
-			generator.currentPatternScript.GetAliveEnemies()[i].StartMovement(false);
+			generator.currentPatternScript.GetAliveEnemies()[i].StartMovement(true);
 		}
 	}
 

@@ -15,9 +15,9 @@ namespace Host
 		BaseMoveScript mpOpponentMover;
 
 		/// <summary>
-		/// The main camera: CameraFollow (its start and Tesla sizes), the parallax switch, the shake; and the two
-		/// triggers it carries along: enemies that slip past the ship die at the left edge, and an enemy that has
-		/// come wholly into the view leaves the trigger beyond the right edge (a stopping pattern halts then).
+		/// The main camera: CameraFollow (its start and Tesla sizes), the parallax switch, the shake; the trigger it
+		/// carries along: enemies that slip past the ship die at the left edge; and an enemy that has come wholly
+		/// into the view leaves the trigger beyond its right edge (a stopping pattern halts then).
 		/// </summary>
 		void BuildCamera()
 		{
@@ -35,9 +35,10 @@ namespace Host
 			MapSceneBuilder.Box(missed, 1f, 12f).isTrigger = true;
 			missed.AddComponent<EnemyMissedCollider>();
 
-			GameObject stop = scene.Child(cameraObject, "StopEnemyPatternCollider");
-			// A narrow strip: a boss waiting beyond it (announced, then put away) is never inside.
-			stop.transform.localPosition = new Vector3(HalfViewWidth + 0.9f, 0f, 10f);
+			// A narrow strip at the right edge of the fight's view: a boss waiting beyond it (announced, then put
+			// away) is never inside. It stays there when the camera follows the sinking ship.
+			GameObject stop = scene.Root("StopEnemyPatternCollider");
+			stop.transform.position = new Vector3(HalfViewWidth + 0.9f, 0f, 0f);
 			MapSceneBuilder.Box(stop, 1.8f, 12f).isTrigger = true;
 			stop.AddComponent<StopEnemyPatternCollider>();
 		}

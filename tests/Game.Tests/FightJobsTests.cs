@@ -108,6 +108,12 @@ namespace Game.Tests
 				game.Run("wait 6");
 				Assert.Contains(enemies, e => e.transform.position.y != ys[System.Array.IndexOf(enemies, e)]);
 				Assert.NotEqual(before, HpLine(game.Host.Show()));
+				// The bombs that burst go back to the pool still bombs, as the ship tells a bomb from a boat by its tag.
+				GreenCircleEnemyScript bomb = QuickPool.ObjectsPool.Spawn("Bomb", Vector3.zero, Quaternion.identity).GetComponent<GreenCircleEnemyScript>();
+				bomb.ResetEnemy();
+				bomb.Die();
+				game.Run("wait 1.5");
+				Assert.Equal("GreenCircleEnemy", bomb.tag);
 			}
 		}
 
@@ -322,6 +328,8 @@ namespace Game.Tests
 				Assert.True(SecurePlayerPrefs.HasKey("used_free_ressurect"));
 				Assert.Equal(new[] { false, false, false, true }, new[] { "Smoke", "Fire", "Holes", "Sails" }.Select(n => ship.Find(n).gameObject.activeSelf).ToArray());
 				Assert.Equal(1f, Time.timeScale);
+				// The enemies that stopped when the ship sank move on.
+				Assert.All(SpecialEffectsHelper.generator.currentPatternScript.GetAliveEnemies(), e => Assert.False((bool)Host.SceneBuilder.Get(e.GetComponent<MoveEnemyScript>(), "isStopped")));
 
 				// Sunk again with no rubies: the next continue costs 5, and the shop's not-enough-currency menu shows.
 				game.Run("wait 40");
