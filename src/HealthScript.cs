@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Hit points of an enemy or a boss, on the same object as its EnemyScript. A hit makes the owner
-/// blink; at 0 or below an enemy dies, and a boss is first beaten, then killed by the fatality
-/// hits that clear its markers.
+/// blink; at half a hit point or less an enemy dies (as the player's ship does, so the Tesla's shares of
+/// what is left end in a kill), and at 0 or below a boss is first beaten, then killed by the
+/// fatality hits that clear its markers.
 /// </summary>
 public class HealthScript : MonoBehaviour
 {
@@ -98,7 +99,7 @@ public class HealthScript : MonoBehaviour
 			return;
 		}
 
-		if (hp > 0f)
+		if (hp > 0.5f)
 		{
 			enemy.BlinkOnTakeDamage();
 			return;

@@ -51,7 +51,7 @@ public class UIConsumable : MonoBehaviour {
     usePrice = (short)CapAbilityData.abilitiesData[consumableName][tier].usePrice;
     duration = CapAbilityData.abilitiesData[consumableName][tier].duration;
     usingPrice.text = usePrice.ToString();
-    mButton.interactable = SpecialEffectsHelper.playerShip.Mana > usePrice;
+    mButton.interactable = SpecialEffectsHelper.playerShip.Mana >= usePrice;
   }
 
 
@@ -60,7 +60,7 @@ public class UIConsumable : MonoBehaviour {
     SetInteractable(b);
   }
   public void SetInteractable(bool b) {
-    mButton.interactable = b && SpecialEffectsHelper.playerShip.Mana > usePrice && cooldownTimer <= 0f;
+    mButton.interactable = b && SpecialEffectsHelper.playerShip.Mana >= usePrice && cooldownTimer <= 0f;
   }
 
   public void Activate() {
@@ -134,7 +134,7 @@ public class UIConsumable : MonoBehaviour {
       cooldownTimer -= Time.unscaledDeltaTime;
       if (cooldownTimer < 0f){
         cooldownTimer = 0;
-        mButton.interactable = SpecialEffectsHelper.playerShip.Mana > usePrice;
+        mButton.interactable = SpecialEffectsHelper.playerShip.Mana >= usePrice;
       }
       cooldownImg.fillAmount = cooldownTimer / consumableCooldown;
       yield return null;

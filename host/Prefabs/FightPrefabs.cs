@@ -305,6 +305,8 @@ namespace Host
 			SceneBuilder.Set(weapon, "maxRotationAngle", underwater ? 10f : 70f);
 			bool arcs = kind == "CannonScript" || kind == "HarpoonScript";
 			SceneBuilder.Set(weapon, "gravity", arcs ? new Vector3(0f, -9.8f, 0f) : Vector3.zero);
+			// A versus opponent sails across the far side of the wide view: a full pull reaches it.
+			SceneBuilder.Set(weapon, "maxTesnionVs", 90f);
 			weapon.bulletPrefab = Template(PlayerShotName(kind));
 			prefab.Finish();
 			// The aim line is the scene's, handed to the player's weapons when the fight sets the ship up; the

@@ -67,7 +67,7 @@ namespace Host
 			gameHud.fullScreen = false;
 			SceneBuilder.Set(gameScreen, "gameHud", gameHud);
 
-			Button pause = Btn(hud, "PauseButton", 880f, 460f, 120f, 120f);
+			Button pause = Btn(hud, "PauseButton", 880f, 340f, 120f, 120f);
 			pause.onClick.AddListener(escHandler.BackByStack);
 			SceneBuilder.Set(gameHud, "PauseButton", pause);
 
@@ -79,7 +79,7 @@ namespace Host
 			SceneBuilder.Set(gameHud, "comboAnimator", combo.AddComponent<Animator>());
 			SceneBuilder.Set(gameHud, "comboText", Label(combo, "Text", 0f, 0f, 400f, 100f));
 
-			GameObject blackout = Ui(hud, "TutorialBlackout", 0f, 0f, ScreenWidth, ScreenHeight);
+			GameObject blackout = Ui(hud, "TutorialBlackout", 0f, 0f, ScreenWidth, ScreenHeight, false);
 			blackout.AddComponent<Image>();
 			SceneBuilder.Set(gameHud, "gameplayBlackoutAnimator", blackout.AddComponent<Animator>());
 			SceneBuilder.Set(gameHud, "tutorialHand", MapSceneBuilder.Animated(hud, "TutorialHand", 0f, -400f, false));
@@ -117,7 +117,7 @@ namespace Host
 			button.onClick.AddListener(consumable.Activate);
 			SceneBuilder.Set(consumable, "mButton", button);
 			SceneBuilder.Set(consumable, "usingPrice", Label(go, "Price", 0f, -90f, 150f, 50f));
-			Image cooldown = Img(go, "Cooldown", 0f, 0f, 150f, 150f);
+			Image cooldown = Img(button.gameObject, "Cooldown", 0f, 0f, 150f, 150f);
 			cooldown.fillAmount = 0f;
 			SceneBuilder.Set(consumable, "cooldownImg", cooldown);
 			return consumable;

@@ -165,20 +165,21 @@ namespace Game.Tests
 		[Fact]
 		public void G7_ShieldSpendsItsPriceAbsorbsAndIsUnavailableWithoutMana()
 		{
-			using (TestGame game = Fight(1, 5))
+			using (TestGame game = Fight(1, 3))
 			{
-				Assert.Contains("text Count: 5", game.Host.Show());
-				game.Run("call UIConsumable.Activate");
+				Assert.Contains("text Count: 3", game.Host.Show());
+				// Mana enough for the shield's price: its button takes the tap.
+				game.Run("tap 260 140");
 				PlayerScript player = SpecialEffectsHelper.playerScript;
 				Assert.True(player.GetComponent<CircleCollider2D>().enabled);
-				Assert.Equal(2, SecurePlayerPrefs.GetInt("current_mana"));
-				Assert.Contains("text Count: 2", game.Host.Show());
+				Assert.Equal(0, SecurePlayerPrefs.GetInt("current_mana"));
+				Assert.Contains("text Count: 0", game.Host.Show());
 				game.Run("wait 6");
 				Assert.False(player.GetComponent<CircleCollider2D>().enabled);
-				// Two left, the shield costs three: nothing happens.
+				// None left, the shield costs three: nothing happens.
 				game.Run("call UIConsumable.Activate");
 				Assert.False(player.GetComponent<CircleCollider2D>().enabled);
-				Assert.Equal(2, SpecialEffectsHelper.playerShip.Mana);
+				Assert.Equal(0, SpecialEffectsHelper.playerShip.Mana);
 			}
 		}
 
@@ -194,6 +195,23 @@ namespace Game.Tests
 				Assert.Equal(1f, Time.timeScale);
 				Assert.True(SecurePlayerPrefs.GetBool("shield_is_learned"));
 				Assert.Equal(7, SecurePlayerPrefs.GetInt("current_mana"));
+			}
+		}
+
+		[Fact]
+		public void G7_TheTeslaGunsBoltsAtATappedEnemyKillItAtLast()
+		{
+			using (TestGame game = Fight(2, 10, true, "rocket_tap_is_learned", "tesla_is_learned"))
+			{
+				EnemyScript enemy = SpecialEffectsHelper.generator.currentPatternScript.GetAliveEnemies().First(e => e.IsOnCamera);
+				Assert.True(SpecialEffectsHelper.playerScript.SetTeslaGunEnabled(true));
+				// Each bolt takes a share of what is left: the enemy dies once half a hit point or less remains.
+				for (int i = 0; i < 20 && enemy.GetComponent<HealthScript>().hp > 0f; i++)
+				{
+					Vector3 at = Camera.main.WorldToScreenPoint(enemy.GetBodyTransform().position);
+					game.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", at.x, at.y), "wait 0.3");
+				}
+				Assert.Equal(0f, enemy.GetComponent<HealthScript>().hp);
 			}
 		}
 
@@ -222,7 +240,8 @@ namespace Game.Tests
 		{
 			using (TestGame game = Fight(2))
 			{
-				game.Run("key Escape", "wait 1");
+				// The HUD's pause button, then the back key to resume.
+				game.Run("tap 1840 880", "wait 1");
 				Assert.Contains("PauseMenuScript(pause)", game.Host.Show());
 				Assert.Equal(0f, Time.timeScale);
 				game.Run("key Escape", "wait 1");
