@@ -116,8 +116,8 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The fight's managers: the back-button stack and lives (leaving a fight costs one). The missions are the
-		/// harbour's (its MissionsControllerScript has loaded them; the fight counts and saves them by its statics).
+		/// The fight's managers: the back-button stack, lives (leaving a fight costs one) and the missions, loaded
+		/// again for the fight (also when the game starts again in a fight it was closed in).
 		/// </summary>
 		void BuildManagers()
 		{
@@ -127,6 +127,7 @@ namespace Host
 			LifeHandlerScript lives = scene.Child(managers, "Lives").AddComponent<LifeHandlerScript>();
 			SceneBuilder.Set(lives, "escHandler", escHandler);
 			SceneBuilder.Set(lives, "isGameplay", true);
+			scene.Child(managers, "Missions").AddComponent<MissionsControllerScript>();
 		}
 	}
 }

@@ -291,9 +291,13 @@ namespace Game.Tests
 				Assert.Contains("scene: Gameplay", game.Host.Show());
 				// The phone closes the game while it is in the background; started again, it goes back to a
 				// fight, and the life is taken when the player is back in the harbour.
+				EngineHost.Reset();
+				AppRestart.Restore();
 				game.Host.Start();
 				game.Run("wait 14");
 				Assert.Contains("lives: 5", game.Host.Show());
+				// Its missions are loaded again, so a kill counts.
+				SpecialEffectsHelper.generator.currentPatternScript.GetAliveEnemies()[0].GetComponent<HealthScript>().Damage(1000f, 0f, 503);
 				game.Run("key Escape", "wait 0.5", "call PauseMenuScript.ToMainMenu", "wait 6");
 				string harbour = game.Host.Show();
 				Assert.Contains("scene: Map", harbour);
