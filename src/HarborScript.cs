@@ -183,10 +183,6 @@ public class HarborScript : MonoBehaviour
         // Falls back to the first hull when none is flagged selected, so hullsList must hold at
         // least one entry.
         InventoryScript.InventoryHullData mostSuitableHull = InventoryScript.hullsInventory.hullsList[0];
-        if (selectedItemIdx < 0)
-        {
-            selectedItemIdx = 0;
-        }
 
         for (int i = 0; i < InventoryScript.hullsInventory.hullsList.Count; i++)
         {
@@ -199,6 +195,10 @@ public class HarborScript : MonoBehaviour
                 }
                 break;
             }
+        }
+        if (selectedItemIdx < 0)
+        {
+            selectedItemIdx = 0;
         }
 
         // A different hull was chosen, so the pooled model goes back to the pool and a new one is
@@ -234,7 +234,7 @@ public class HarborScript : MonoBehaviour
             // longer accepts its type. The loop stops after one weapon.
             for (int i = 0; i < InventoryScript.weaponInventory.weaponList.Count; i++)
             {
-                if (InventoryScript.weaponInventory.weaponList[i].installedSlotIdx > 0)
+                if (InventoryScript.weaponInventory.weaponList[i].installedSlotIdx >= 0)
                 {
                     if (!onScreenShip.CatSlots[InventoryScript.weaponInventory.weaponList[i].installedSlotIdx].IsWeaponTypeSupported(InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].type))
                     {
@@ -1322,7 +1322,7 @@ public class HarborScript : MonoBehaviour
                 }
                 else
                 {
-                    addFuzeProgress.fillAmount = (float)tmpHull2.fuzePoints / (float)Constants.fuzePontsForLvlUp[(tmpHull2.currentTier + 1)];
+                    addFuzeProgress.fillAmount = (float)tmpHull2.fuzePoints / (float)Constants.fuzePontsForLvlUp[tmpHull2.currentTier];
                     
                 }
                 currentFuzeProgress.enabled = false;
@@ -1354,7 +1354,7 @@ public class HarborScript : MonoBehaviour
                 }
                 else
                 {
-                    addFuzeProgress.fillAmount = (float)tmpWeapon2.fuzePoints / (float)Constants.fuzePontsForLvlUp[tmpWeapon2.currentTier + 1];
+                    addFuzeProgress.fillAmount = (float)tmpWeapon2.fuzePoints / (float)Constants.fuzePontsForLvlUp[tmpWeapon2.currentTier];
                     
                 }
                 currentFuzeProgress.enabled = false;

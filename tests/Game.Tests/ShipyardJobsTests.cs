@@ -164,6 +164,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void H2AHullThatRefusesAWeaponInSlotZeroTakesItOffAndTheShipyardOpensOnTheHullOnTheShip()
+		{
+			using (TestGame game = new TestGame())
+			{
+				TestGame.SaveReturningPlayer();
+				SecurePlayerPrefs.SetString("hulls_inventory", "{\"hullsList\":["
+					+ "{\"name\":\"wooden_boat\",\"currentTier\":0,\"activeSlots\":[true,false,false,false],\"hpFromNominal\":1.0,\"selected\":true,\"isNew\":false,\"fuzePoints\":0},"
+					+ "{\"name\":\"metal_submarine\",\"currentTier\":0,\"activeSlots\":[true,false,false,false],\"hpFromNominal\":1.0,\"selected\":false,\"isNew\":false,\"fuzePoints\":0}]}");
+				SecurePlayerPrefs.SetString("weapon_inventory", "{\"weaponList\":[" + Weapon("classic_harpoon").Replace("-1", "0") + "]}");
+				game.Host.Start();
+				game.Run("wait 3");
+				game.Run(OpenShipyard, "wait 1.5", "drag 1740 160 960 405 1", "wait 0.5");
+				// The submarine's slot 0 takes torpedoes and cannons only.
+				Assert.Equal(new[] { "classic_harpoon@-1" }, Installed());
+				// Started again, the shipyard opens on the hull on the ship.
+				game.Run(Back, "wait 1");
+				game.Host.Start();
+				game.Run("wait 3", "call DailyRewardMenu.Claim", "wait 1");
+				game.Run(OpenShipyard, "wait 1.5");
+				Assert.Contains("text Name: Iron submarine", game.Host.Show());
+			}
+		}
+
+		[Fact]
 		public void H2TappingASlotOpensItsTabAndTheCameraZoomsEachTimeTheShipyardOpens()
 		{
 			using (TestGame game = Returning(300f))
