@@ -108,7 +108,7 @@ namespace Game.Tests
 				game.Run("wait 6");
 				Assert.Contains(enemies, e => e.transform.position.y != ys[System.Array.IndexOf(enemies, e)]);
 				Assert.NotEqual(before, HpLine(game.Host.Show()));
-				// The bombs that burst go back to the pool still bombs, as the ship tells a bomb from a boat by its tag.
+				// A bomb that bursts goes back to the pool still a bomb, as the ship tells a bomb from a boat by its tag.
 				GreenCircleEnemyScript bomb = QuickPool.ObjectsPool.Spawn("Bomb", Vector3.zero, Quaternion.identity).GetComponent<GreenCircleEnemyScript>();
 				bomb.ResetEnemy();
 				bomb.Die();
