@@ -114,10 +114,7 @@ public class DailyRewardMenu : BaseUIMenu {
 		currentDay = 0;
 		EscHandlerMainMenu mainEscHandler = escHandler as EscHandlerMainMenu;
 		if (mainEscHandler != null) {
-			if (mainEscHandler.GetCurrentVisibleScreenId().Equals(menuId)) {
-				mainEscHandler.RemoveTopElementFromStack();
-			}
-			mainEscHandler.mapSceneMngr.ShowStuffAfterGameplay();
+			mainEscHandler.PendingScreenClosed(this);
 		}
 	}
 

@@ -140,10 +140,7 @@ public class DialogsMenu : BaseUIMenu {
 
 		EscHandlerMainMenu mainEscHandler = escHandler as EscHandlerMainMenu;
 		if (mainEscHandler != null) {
-			if (mainEscHandler.GetCurrentVisibleScreenId().Equals(menuId)) {
-				mainEscHandler.RemoveTopElementFromStack();
-			}
-			mainEscHandler.mapSceneMngr.ShowStuffAfterGameplay();
+			mainEscHandler.PendingScreenClosed(this);
 			return;
 		}
 

@@ -172,6 +172,19 @@ public class EscHandlerMainMenu : EscHandler
 	}
 
 	/// <summary>
+	/// A screen of the sequence after arrival has closed: it leaves the back stack when it is on
+	/// top, and the next pending screen (or the harbor) shows.
+	/// </summary>
+	public void PendingScreenClosed(BaseUIMenu menu)
+	{
+		if (GetCurrentVisibleScreenId().Equals(menu.menuId))
+		{
+			RemoveTopElementFromStack();
+		}
+		mapSceneMngr.ShowStuffAfterGameplay();
+	}
+
+	/// <summary>
 	/// Falls back to "harbor" when the stack is missing or empty.
 	/// </summary>
 	public string GetCurrentVisibleScreenId()

@@ -81,10 +81,7 @@ public class InputNicknameMenu : BaseUIMenu {
 		Hide();
 		EscHandlerMainMenu mainEscHandler = escHandler as EscHandlerMainMenu;
 		if (mainEscHandler != null) {
-			if (mainEscHandler.GetCurrentVisibleScreenId().Equals(menuId)) {
-				mainEscHandler.RemoveTopElementFromStack();
-			}
-			mainEscHandler.mapSceneMngr.ShowStuffAfterGameplay();
+			mainEscHandler.PendingScreenClosed(this);
 		}
 	}
 }
