@@ -88,10 +88,10 @@ public class GeneratorScript : MonoBehaviour
 		availablePatterns = new List<string>();
 		
 		// Patterns are drawn without replacement from a copy, so one level never repeats a
-		// pattern. If patternsInLvl is larger than the unlocked count, Range(0, 0) returns 0 and
-		// indexing the empty list throws.
+		// pattern. With fewer unlocked than patternsInLvl (two boats before the quick-fight drop
+		// guarantee), all the unlocked ones are drawn.
 		List<string> tmpPattern = new List<string>(LevelsLibrary.unlockedPatterns);
-		for (int i = 0; i < LevelsLibrary.patternsInLvl; ++i)
+		for (int i = 0; i < LevelsLibrary.patternsInLvl && tmpPattern.Count > 0; ++i)
 		{
 			int rnd = UnityEngine.Random.Range(0, tmpPattern.Count);
 			availablePatterns.Add(tmpPattern[rnd]);

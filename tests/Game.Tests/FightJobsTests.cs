@@ -389,5 +389,21 @@ namespace Game.Tests
 				Assert.DoesNotContain("Exception", game.Output.ToString());
 			}
 		}
+
+		[Fact]
+		public void ALeagueFightAboveLevelOneStartsForAPlayerWhoNeverWonAQuickFight()
+		{
+			using (TestGame game = new TestGame())
+			{
+				game.Run("wait 4");
+				SecurePlayerPrefs.SetInt("current_avatar_lvl", 12);
+				SecurePlayerPrefs.SetBool("cannon_is_learned", true);
+				game.Run("call LeagueTableMenu.Show", "wait 2", "call LeagueTableMenu.Fight", "wait 16");
+				// Level 12 asks for five patterns; without the quick-fight drop guarantee the two boats are all there is.
+				Assert.NotNull(SpecialEffectsHelper.playerScript);
+				Assert.StartsWith("pattern_base_boat_", SpecialEffectsHelper.generator.currentPatternScript.name);
+				Assert.DoesNotContain("Exception", game.Output.ToString());
+			}
+		}
 	}
 }
