@@ -111,10 +111,10 @@ public class EscHandler : MonoBehaviour
 
     void Update()
     {        
-        if(Input.GetKeyDown(KeyCode.Escape))
+        if(Input.GetKeyDown(KeyCode.Escape) && GameplayScreenMenu.player != null)
         {
-            // Before any menu was shown the stack holds the game screen alone; the listed result
-            // and dialog menus ignore the back key.
+            // Only once the ship (the player) is in; before any menu was shown the stack holds
+            // the game screen alone; the listed result and dialog menus ignore the back key.
             if(object.ReferenceEquals(menuStack, null))
             {
                 menuStack = new Stack<BaseUIMenu>();
@@ -131,8 +131,8 @@ public class EscHandler : MonoBehaviour
     protected virtual void OnApplicationPause(bool pauseStatus)
     {
         // Going to background mid-game opens pause, except during a tutorial (currentTutorial ≥
-        // 0). Before any menu was shown the game screen is the only one.
-        if(pauseStatus && (object.ReferenceEquals(menuStack, null) || (menuStack.Count > 0 && menuStack.Peek().menuId.Equals("game"))) && SpecialEffectsHelper.currentTutorial < 0)
+        // 0) and before the ship is in. Before any menu was shown the game screen is the only one.
+        if(pauseStatus && GameplayScreenMenu.player != null && (object.ReferenceEquals(menuStack, null) || (menuStack.Count > 0 && menuStack.Peek().menuId.Equals("game"))) && SpecialEffectsHelper.currentTutorial < 0)
         {
             BackByStack();
         }

@@ -405,5 +405,21 @@ namespace Game.Tests
 				Assert.DoesNotContain("Exception", game.Output.ToString());
 			}
 		}
+
+		[Fact]
+		public void BackAndGoingToTheBackgroundWaitForTheShipThenPause()
+		{
+			using (TestGame game = LeagueFight(1, true))
+			{
+				// The announcement and the camera's pan: the ship has not sailed in yet.
+				game.Run("wait 7");
+				Assert.Null(GameplayScreenMenu.player);
+				game.Run("key Escape", "wait 0.5", "app pause", "app resume", "wait 0.5");
+				Assert.Contains("menus: GameplayScreenMenu(game)", game.Host.Show());
+				game.Run("wait 8", "key Escape", "wait 0.5");
+				Assert.Contains("menus: PauseMenuScript(pause)", game.Host.Show());
+				Assert.DoesNotContain("Exception", game.Output.ToString());
+			}
+		}
 	}
 }
