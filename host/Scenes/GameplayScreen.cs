@@ -69,6 +69,7 @@ namespace Host
 
 			Button pause = Btn(hud, "PauseButton", 880f, 340f, 120f, 120f);
 			pause.onClick.AddListener(escHandler.BackByStack);
+			pause.interactable = false;
 			SceneBuilder.Set(gameHud, "PauseButton", pause);
 
 			GameObject mana = Ui(hud, "Mana", -820f, -300f, 200f, 80f, false);

@@ -421,5 +421,19 @@ namespace Game.Tests
 				Assert.DoesNotContain("Exception", game.Output.ToString());
 			}
 		}
+
+		[Fact]
+		public void ThePauseButtonTakesTapsOnceTheShipIsIn()
+		{
+			using (TestGame game = LeagueFight(1, true))
+			{
+				// The HUD's pause button, before the ship has sailed in and after.
+				game.Run("wait 7", "tap 1840 880", "wait 0.5");
+				Assert.Contains("menus: GameplayScreenMenu(game)", game.Host.Show());
+				game.Run("wait 8", "tap 1840 880", "wait 0.5");
+				Assert.Contains("menus: PauseMenuScript(pause)", game.Host.Show());
+				Assert.DoesNotContain("Exception", game.Output.ToString());
+			}
+		}
 	}
 }
