@@ -104,6 +104,7 @@ public class MissionsControllerScript : MonoBehaviour {
             SecurePlayerPrefs.DeleteKey("active_mission_target" + i);
         }
         activeMissions.Clear();
+        LoadAllMissionsFromXml();
 
         AddNewMissions();
 

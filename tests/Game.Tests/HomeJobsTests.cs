@@ -353,5 +353,21 @@ namespace Game.Tests
 				Assert.Equal(4, MissionsControllerScript.GetActiveMissions().Count);
 			}
 		}
+
+		[Fact]
+		public void S7_ARerollDrawsAMissionAgainWithTheSameTarget()
+		{
+			using (TestGame game = new TestGame())
+			{
+				SetUpPlayer();
+				game.Run("wait 3", "call MissionsDialog.Show", "wait 0.5");
+				var before = MissionsControllerScript.GetActiveMissions().ToDictionary(m => m.Key, m => m.Value.target);
+				game.Run(TapOn("RerollButton"), "wait 8");
+				// Four of the five missions open at level 1 are drawn each time, so some come again.
+				var again = MissionsControllerScript.GetActiveMissions().Where(m => before.ContainsKey(m.Key)).ToList();
+				Assert.NotEmpty(again);
+				Assert.All(again, m => Assert.Equal(before[m.Key], m.Value.target));
+			}
+		}
 	}
 }
