@@ -18,6 +18,7 @@ public class LifeHandlerScript: MonoBehaviour, IRewardedVideoAdListener
 
 	[SerializeField] UILifeBottelsScript[] uiElementsToUpdate;
 	[SerializeField] EscHandler escHandler;
+	[SerializeField] LifeRefillDialog lifeRefillDialog;
 
 	[SerializeField] TextMeshProUGUI[] lifeRefillPriceTexts;
 
@@ -238,6 +239,7 @@ public class LifeHandlerScript: MonoBehaviour, IRewardedVideoAdListener
 		if (currentCurrency >= Constants.LifeRefillPrice && lifeCount < 5) {
 			currentCurrency-=Constants.LifeRefillPrice;
 			SecurePlayerPrefs.SetFloat("ruby",currentCurrency);
+			escHandler.topPanel.RefreshCurrency();
 
 			AppsflyerSetup.TrackCustomEvent("Refill_All_Lives", string.Empty);
 			AppsflyerSetup.TrackCustomEvent("Ruby_Spent", "ruby_spent_" + Constants.LifeRefillPrice.ToString());
@@ -262,6 +264,9 @@ public class LifeHandlerScript: MonoBehaviour, IRewardedVideoAdListener
 	public void RestBotteleIntarface(bool afterLifeLoose = false) {
 		foreach (UILifeBottelsScript uilbs in uiElementsToUpdate) {
 			uilbs.ResetView(lifeCount,afterLifeLoose);
+		}
+		if (lifeRefillDialog != null) {
+			lifeRefillDialog.UpdateMenuViews();
 		}
 	}
 

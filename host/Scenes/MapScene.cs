@@ -117,6 +117,7 @@ namespace Host
 			SceneBuilder.Set(lives, "lifeRefillPriceTexts", new TextMeshProUGUI[] { refillAllPriceText });
 			SceneBuilder.Set(lives, "isGameplay", false);
 			SceneBuilder.Set(lifeRefillDialog, "lifeHandler", lives);
+			SceneBuilder.Set(lives, "lifeRefillDialog", lifeRefillDialog);
 			((Button)SceneBuilder.Get(lifeRefillDialog, "refillAllButton")).onClick.AddListener(lives.RefillAllLives);
 			((Button)SceneBuilder.Get(lifeRefillDialog, "refillAllButton")).onClick.AddListener(lifeRefillDialog.UpdateMenuViews);
 			((Button)SceneBuilder.Get(lifeRefillDialog, "refilForForAds")).onClick.AddListener(lives.RefillLifeForAds);

@@ -282,6 +282,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void S6_ARefillShowsTheNewLifeCountAndRubiesAtOnce()
+		{
+			using (TestGame game = new TestGame())
+			{
+				SetUpPlayer();
+				SecurePlayerPrefs.SetInt("life_count", 3);
+				SecurePlayerPrefs.SetFloat("ruby", 30f);
+				game.Run("wait 3", "call LifeRefillDialog.Show", "wait 0.5");
+				game.Run(TapOn("RefillForVideo"), "wait 7");
+				Assert.Contains("text LifeCount: 4", game.Host.Show());
+
+				game.Run(TapOn("RefillAll"), "wait 0.5");
+				Assert.Contains("index=1></size> 20", game.Host.Show());
+			}
+		}
+
+		[Fact]
 		public void S6_AFightLeftForTheBackgroundAndClosedCostsALife()
 		{
 			using (TestGame game = new TestGame())
