@@ -1,6 +1,7 @@
-// Stand-in for the game's backend server: kept in memory, in process; it keeps what the game posts and seeds its own players.
+// Stand-in for the game's backend server: kept in memory, in process (its count of quick-fight requests in a file beside the game's saved state); it keeps what the game posts and seeds its own players.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Backend
 {
@@ -146,7 +147,8 @@ namespace Backend
 		readonly Dictionary<string, Dictionary<int, int>> levelScores = new Dictionary<string, Dictionary<int, int>>();
 		readonly Dictionary<string, string> namesByUserId = new Dictionary<string, string>();
 		readonly List<FightRecord> fights = new List<FightRecord>();
-		int quickFightRequests;
+		/// <summary>Counts the quick-fight requests on from the game's earlier runs, as a server outlives the app, so the next opponent is not the one the game kept.</summary>
+		static string QuickFightRequestsFile { get { return Path.Combine(SecPlayerPrefs.SecurePlayerPrefs.DataDirectory, "quick_fight_requests"); } }
 
 		public DateTime Now { get { return Clock(); } }
 
@@ -305,7 +307,8 @@ namespace Backend
 		/// </summary>
 		public PlayerRecord GetQuickFightOpponent(int level, string deviceId)
 		{
-			int n = quickFightRequests++;
+			int n = File.Exists(QuickFightRequestsFile) ? int.Parse(File.ReadAllText(QuickFightRequestsFile)) : 0;
+			File.WriteAllText(QuickFightRequestsFile, (n + 1).ToString());
 			Random rng = new Random(Seed(level, -1 - n, StableHash(deviceId)));
 			int persona = (n + StableHash(deviceId)) % SeedPlayersCount;
 			int lvl = Math.Max(1, level + rng.Next(-1, 2));

@@ -386,5 +386,26 @@ namespace Game.Tests
 				Assert.All(again, m => Assert.Equal(before[m.Key], m.Value.target));
 			}
 		}
+
+		// ---- S9 ----
+
+		[Fact]
+		public void S9_AfterTheGameStartsAgainTheSwapBringsAnotherOpponent()
+		{
+			using (TestGame game = new TestGame())
+			{
+				SetUpPlayer();
+				game.Run("wait 3", "call QuickFightMenuScript.Show", "wait 2");
+				string kept = BackendCommunicationHandler.instance.QuickFightOpponent.NickName;
+				EngineHost.Reset();
+				AppRestart.Restore();
+				game.Host.Start();
+				game.Run("wait 3", "call QuickFightMenuScript.Show", "wait 2");
+				Assert.Contains("text OpponentNickname: " + kept, game.Host.Show());
+
+				game.Run(TapOn("ChangeOpponentButton"), "wait 8");
+				Assert.NotEqual(kept, BackendCommunicationHandler.instance.QuickFightOpponent.NickName);
+			}
+		}
 	}
 }
