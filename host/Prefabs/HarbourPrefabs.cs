@@ -81,7 +81,6 @@ namespace Host
 			ObjectsPool.Register("InventoryItem", () => InventoryCard(marks));
 			ObjectsPool.Register("DropPreviewItem", () => DropPreviewCard(marks));
 			ObjectsPool.Register("LeagueTableEntry", LeagueTableRow);
-			ObjectsPool.Register("FbLeaderboardEntity", FriendsBoardRow);
 			ObjectsPool.Register("FuseEffect", () => HarbourEffect("FuseEffect", "FuseParticleEffect", 2f));
 			ObjectsPool.Register("MapItemUnlockEffect", () => HarbourEffect("MapItemUnlockEffect", "ReturnParticleSysToPool", 2f));
 			ObjectsPool.Register("ConnectTutorialHand", InstallTutorialHand);
@@ -177,6 +176,7 @@ namespace Host
 			});
 			SceneBuilder.Set(card, "currencyCount", HarbourTmp(currency, "Count", 0f, -100f, 600f, 80f));
 			SceneBuilder.Set(card, "doubleForAdsBtn", MapSceneBuilder.Btn(currency, "DoubleForVideo", 0f, -250f, 400f, 100f));
+			((Button)SceneBuilder.Get(card, "doubleForAdsBtn")).onClick.AddListener(card.DoubleRaward);
 			GameObject lootbox = HarbourUi(go, "Lootbox", 0f, 0f, 900f, 500f, false);
 			SceneBuilder.Set(card, "lootboxBlock", lootbox);
 			SceneBuilder.Set(card, "lootboxName", HarbourTmp(lootbox, "Name", 0f, 200f, 800f, 60f));
@@ -200,20 +200,6 @@ namespace Host
 			entry.goldImg = MapSceneBuilder.Img(go, "Gold", -420f, 0f, 60f, 60f, false).gameObject;
 			entry.silverImg = MapSceneBuilder.Img(go, "Silver", -420f, 0f, 60f, 60f, false).gameObject;
 			entry.bronzeImg = MapSceneBuilder.Img(go, "Bronze", -420f, 0f, 60f, 60f, false).gameObject;
-			prefab.Finish();
-			return go;
-		}
-
-		/// <summary>A row of a level's friends' board: picture, name, score, place.</summary>
-		static GameObject FriendsBoardRow()
-		{
-			SceneBuilder prefab = new SceneBuilder();
-			GameObject go = HarbourUiRoot(prefab, "FbLeaderboardEntity", 400f, 260f);
-			FBLeaderboardEntry entry = go.AddComponent<FBLeaderboardEntry>();
-			entry.playerPicture = MapSceneBuilder.Img(go, "Picture", -120f, 0f, 120f, 120f);
-			entry.playerName = MapSceneBuilder.Label(go, "Name", 60f, 40f, 250f, 50f);
-			entry.playerScore = MapSceneBuilder.Label(go, "Score", 60f, -20f, 250f, 50f);
-			entry.playerPlace = MapSceneBuilder.Label(go, "Place", -170f, 80f, 60f, 50f);
 			prefab.Finish();
 			return go;
 		}

@@ -112,13 +112,6 @@ namespace Host
 				Tmp(damage, "WaterDamage", 0f, 0f, 180f, 60f),
 				Tmp(damage, "AirDamage", 200f, 0f, 180f, 60f),
 			};
-
-			GameObject board = Ui(screen, "FriendsLeaderboard", 700f, 0f, 400f, 600f);
-			board.AddComponent<Animator>();
-			FacebookLeaderboard leaderboard = board.AddComponent<FacebookLeaderboard>();
-			SceneBuilder.Set(leaderboard, "connectBtn", OnClick(Btn(board, "ConnectButton", 0f, -250f, 300f, 80f), leaderboard.FbLogIn));
-			SceneBuilder.Set(leaderboard, "retryBtn", OnClick(Btn(board, "RetryButton", 0f, -250f, 300f, 80f), leaderboard.RetryLoadLeaderboard));
-			SceneBuilder.Set(leaderboard, "contentRect", (RectTransform)Ui(board, "Content", 0f, 0f, 400f, 500f).transform);
 		}
 
 		TextMeshProUGUI[] harbourTotals;
@@ -458,9 +451,13 @@ namespace Host
 			LeagueTableMenu table = Menu<LeagueTableMenu>("LeagueTableScreen", "league_table", true);
 			leagueTable = table;
 			GameObject screen = table.gameObject;
-			GameObject players = Ui(screen, "Players", -400f, 0f, 900f, 800f);
+			// The rows' view: the content hangs from its top, where the table's scroll positions are measured from.
+			GameObject players = Ui(screen, "Players", -400f, 400f, 900f, 800f);
+			((RectTransform)players.transform).pivot = new Vector2(0.5f, 1f);
 			SceneBuilder.Set(table, "playersTableStuff", players);
-			SceneBuilder.Set(table, "tableContent", (RectTransform)Ui(players, "Content", 0f, -880f, 900f, 1400f).transform);
+			GameObject content = Ui(players, "Content", 0f, -880f, 900f, 1400f);
+			content.AddComponent<VerticalLayout>();
+			SceneBuilder.Set(table, "tableContent", (RectTransform)content.transform);
 			SceneBuilder.Set(table, "loadingObjStuff", Ui(screen, "Loading", -400f, 0f, 200f, 200f));
 			SceneBuilder.Set(table, "loadingErrorStuff", Ui(screen, "LoadingError", -400f, 0f, 600f, 300f));
 			SceneBuilder.Set(table, "fightButton", OnClick(Btn(screen, "FightButton", 600f, -400f, 400f, 140f), table.Fight));

@@ -74,4 +74,22 @@ namespace Host
 			}
 		}
 	}
+
+	/// <summary>The scene's vertical layout group on a list's content: its active rows one under another from its top.</summary>
+	public class VerticalLayout : MonoBehaviour
+	{
+		void LateUpdate()
+		{
+			RectTransform content = (RectTransform)transform;
+			float top = content.sizeDelta.y * (1f - content.pivot.y);
+			foreach (RectTransform row in transform)
+			{
+				if (row.gameObject.activeSelf)
+				{
+					row.anchoredPosition = new Vector2(0f, top - row.sizeDelta.y * (1f - row.pivot.y));
+					top -= row.sizeDelta.y;
+				}
+			}
+		}
+	}
 }

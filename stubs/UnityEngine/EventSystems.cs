@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.EventSystems (the UI event system); a touch presses the UI image under it (rectangles of the screen canvas), other raycasts hit nothing unless a test says the pointer is over UI.
+// Stand-in for the Unity engine: UnityEngine.EventSystems (the UI event system); a touch presses the UI image under it (rectangles of the screen canvas), and the same image is the UI that the pointer is over.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -80,30 +80,23 @@ namespace UnityEngine.EventSystems
 			set { s_Current = value; }
 		}
 
-		// Set by a test or the host to say that the pointer is over a UI element; nothing else sets it.
-		public bool PointerOverUI { get; set; }
-
+		// Whether the first touch (the mouse follows it) is over a UI image that takes it.
 		public bool IsPointerOverGameObject()
 		{
-			return PointerOverUI;
+			return HitAt(Input.mousePosition) != null;
 		}
 
 		public bool IsPointerOverGameObject(int pointerId)
 		{
-			return PointerOverUI;
+			return IsPointerOverGameObject();
 		}
 
-		// Fills raycastResults with the UI under the pointer: empty, or this object when PointerOverUI is set.
+		// Fills raycastResults with the UI under the pointer: the top-most image that takes it, if any.
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
 			raycastResults.Clear();
-			if (PointerOverUI)
-			{
-				RaycastResult hit = new RaycastResult();
-				hit.gameObject = gameObject;
-				hit.screenPosition = eventData != null ? eventData.position : Vector2.zero;
-				raycastResults.Add(hit);
-			}
+			GameObject hit = HitAt(eventData.position);
+			if (hit != null) raycastResults.Add(new RaycastResult { gameObject = hit, screenPosition = eventData.position });
 		}
 
 		private void OnEnable()

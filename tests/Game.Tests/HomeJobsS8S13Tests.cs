@@ -347,27 +347,6 @@ namespace Game.Tests
 
 		// ---- S11 Facebook ----
 
-		/// <summary>Logged out the board holds only the player; logging in brings the friends' scores and posts the player's.</summary>
-		[Fact]
-		public void S11FacebookLeaderboardLogsInAndShowsFriendsScores()
-		{
-			using (TestGame game = NewPlayerAtHarbour())
-			{
-				game.Run("call FacebookLeaderboard.SetUp 3 500 700", "call FacebookLeaderboard.UpdateView", "wait 0.5");
-				string shown = game.Host.Show();
-				Assert.Contains("text Name: You", shown);
-				Assert.Contains("text Score: 700", shown);
-				Assert.DoesNotContain("text Place: 2.", shown);
-
-				game.Run("call FacebookLeaderboard.FbLogIn", "wait 1.5");
-				shown = game.Host.Show();
-				Assert.Contains("text Place: 5.", shown);
-				Assert.Contains("text Name: SeaWolf", shown);
-				string me = Facebook.Unity.AccessToken.CurrentAccessToken.UserId;
-				Assert.Contains(BackendServer.Instance.GetLevelHighscores(3, "someone_else"), s => s.UserId == me && s.Score == 500);
-			}
-		}
-
 		/// <summary>The developer panel: unlock grants currency and items, wipe starts over at the nickname.</summary>
 		[Fact]
 		public void S11DeveloperPanelUnlocksAndWipes()

@@ -37,8 +37,8 @@ namespace Game.Tests
 			return game;
 		}
 
-		/// <summary>A stored league box of 15 minutes, with two random items and a cannon; started that long ago, or not.</summary>
-		static void StoreBox(TimeSpan? startedAgo)
+		/// <summary>A stored league box of 15 minutes, with two random items and a cannon; started that long ago, or not; count of them.</summary>
+		static void StoreBox(TimeSpan? startedAgo, int count = 1)
 		{
 			InventoryScript.Lootbox box = InventoryScript.Lootbox.DefaultValue();
 			box.name = "League 1 chest";
@@ -50,7 +50,7 @@ namespace Game.Tests
 			{
 				box.openingStartTime = (DateTime.Now - startedAgo.Value).ToBinary().ToString(CultureInfo.InvariantCulture);
 			}
-			InventoryScript.LootboxesInventory boxes = new InventoryScript.LootboxesInventory(new List<InventoryScript.Lootbox> { box });
+			InventoryScript.LootboxesInventory boxes = new InventoryScript.LootboxesInventory(Enumerable.Repeat(box, count).ToList());
 			SecurePlayerPrefs.SetString("lootboxes_inventory", JsonUtility.ToJson(boxes));
 			// The game has already read its saved boxes while starting; it reads them again as a new start would.
 			InventoryScript.LoadLootboxes();
@@ -281,6 +281,47 @@ namespace Game.Tests
 				Assert.Equal(3, Count(game.Host.Show(), "text Title: New item!"));
 				Assert.Contains("rubies: 1", game.Host.Show());
 				Assert.Empty(InventoryScript.lootboxesInventory.lootboxesList);
+			}
+		}
+
+		/// <summary>The open-box tutorial's blackout takes a tap on a chest beneath it, away from its cutout.</summary>
+		[Fact]
+		public void H6_ATapOnTheTutorialBlackoutDoesNotReachTheChestBeneath()
+		{
+			using (TestGame game = PlayerAtHarbour(0, 1, () => { StoreBox(null, 4); SecurePlayerPrefs.DeleteKey("open_box_tutor_complete"); }))
+			{
+				// The fourth chest, at the quay's right end (world x 4.6).
+				game.Run("tap 1736 152", "wait 1");
+				Assert.DoesNotContain("LootboxInfoMenu", game.Host.Show());
+			}
+		}
+
+		/// <summary>A reward card's double-for-video button plays the video and pays the piastres once more.</summary>
+		[Fact]
+		public void H6_DoubleForVideoPaysTheRewardAgain()
+		{
+			using (TestGame game = PlayerAtHarbour(0))
+			{
+				game.Run("call DropPreviewMenu.SetCurrencyDrop 80 0 0", "call DropPreviewMenu.Show", "wait 1");
+				Assert.Contains("piastres: 80", game.Host.Show());
+				Vector3 at = Active("DoubleForVideo").transform.position;
+				game.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", at.x + 960f, at.y + 540f), "wait 5");
+				Assert.Contains("piastres: 160", game.Host.Show());
+			}
+		}
+
+		/// <summary>The league table's rows stand one under another, and a tap on one shows that player's ship.</summary>
+		[Fact]
+		public void H6_ATapOnALeagueTableRowShowsThatPlayer()
+		{
+			using (TestGame game = PlayerAtHarbour(0))
+			{
+				game.Run("tap 360 90", "wait 2");
+				LeagueTableMenu table = UnityEngine.Object.FindObjectOfType<LeagueTableMenu>();
+				// The player is last of thirteen; the table scrolls to the opponent, the row above, shown at y 290.
+				Assert.Equal(11, (int)Host.SceneBuilder.Get(table, "visibleShipIdx"));
+				game.Run("tap 900 490", "wait 0.5");
+				Assert.Equal(9, (int)Host.SceneBuilder.Get(table, "visibleShipIdx"));
 			}
 		}
 
