@@ -132,8 +132,8 @@ public class QuickFightMenuScript : BaseUIMenu, IRewardedVideoAdListener {
 		} else if (BackendCommunicationHandler.instance.QuickFightOppLoadedOk) {
 			if(EscHandlerMainMenu.InStartQuickFightTutor) {
 				fightStartTutorHand.gameObject.SetActive(true);
-				// Tutorial cutout is centred on the Fight button's screen position.
-				escHandler.TutorBlackout.SetCutoutOverUiObj(RectTransformUtility.WorldToScreenPoint(Camera.main, FightBtn.GetComponent<RectTransform>().position), 600);
+				// Tutorial cutout is centred on the Fight button, in the canvas as the other tutorials place it.
+				escHandler.TutorBlackout.SetCutoutOverUiObj(FightBtn.GetComponent<RectTransform>().position, 600);
 				escHandler.TutorBlackout.Show(false);
 			}
 

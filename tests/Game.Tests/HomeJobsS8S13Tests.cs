@@ -284,6 +284,18 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A new player's quick-fight tutorial: the tap on Fight goes through the blackout's cutout and starts the fight.</summary>
+		[Fact]
+		public void S9TheQuickFightTutorialsFightTapStartsTheFight()
+		{
+			using (TestGame game = NewPlayerAtHarbour())
+			{
+				game.Run("tap 560 90", "wait 2", "tap 960 140", "wait 8");
+				Assert.Contains("scene: Gameplay", game.Host.Show());
+				Assert.True(SecurePlayerPrefs.HasKey("quick_fight_flag"));
+			}
+		}
+
 		// ---- S10 dialogs ----
 
 		/// <summary>The level-up dialog writes the level in digits and hands on its reward; rate's "don't remind" is kept; too few rubies lead to the shop.</summary>
