@@ -159,7 +159,9 @@ public class HarborUIScript : BaseUIMenu
 		}
 		if (escHandler.TutorBlackout != null)
 		{
-			escHandler.TutorBlackout.SetCutoutOverUiObj(Camera.main.WorldToScreenPoint(chestPos), tutorCutoutSize);
+			Vector3 cutoutPos;
+			RectTransformUtility.ScreenPointToWorldPointInRectangle((RectTransform)escHandler.TutorBlackout.transform, Camera.main.WorldToScreenPoint(chestPos), Camera.main, out cutoutPos);
+			escHandler.TutorBlackout.SetCutoutOverUiObj(cutoutPos, tutorCutoutSize);
 			escHandler.TutorBlackout.Show();
 		}
 	}

@@ -109,6 +109,19 @@ namespace UnityEngine
 		{
 			return EventSystems.EventSystem.ScreenRect(rect).Contains(screenPoint);
 		}
+
+		// A screen point in the world plane of a screen canvas's rectangle (the canvas, the top RectTransform, spans the screen).
+		public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+		{
+			RectTransform canvas = rect;
+			while (canvas.parent is RectTransform)
+			{
+				canvas = (RectTransform)canvas.parent;
+			}
+			float scale = canvas.sizeDelta.x > 0f ? canvas.sizeDelta.x / Screen.width : 1f;
+			worldPoint = canvas.position + new Vector3(screenPoint.x - Screen.width * 0.5f, screenPoint.y - Screen.height * 0.5f, 0f) * scale;
+			return true;
+		}
 	}
 
 	public class Material : Object

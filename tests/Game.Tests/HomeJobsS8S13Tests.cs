@@ -296,6 +296,37 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>After the first quick-fight win the open-box tutorial cuts the blackout open over the chest, where the tap opens it.</summary>
+		[Fact]
+		public void S9TheOpenBoxTutorialsCutoutIsOverTheChest()
+		{
+			using (TestGame game = NewPlayerAtHarbour(() => SaveBoxes(true)))
+			{
+				Assert.True(EscHandlerMainMenu.InOpenLootboxTutorial);
+				TutorialBlackout blackout = UnityEngine.Object.FindObjectOfType<TutorialBlackout>();
+				Vector2 chest = Camera.main.WorldToScreenPoint(UnityEngine.Object.FindObjectOfType<LootboxHarborChest>().transform.position);
+				Assert.False(blackout.IsRaycastLocationValid(chest, null));
+				game.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", chest.x, chest.y), "wait 1");
+				Assert.Contains("LootboxInfoMenu(lootbox_info)", game.Host.Show());
+			}
+		}
+
+		/// <summary>Saves a league box, and with the first quick-fight win its prize rubies.</summary>
+		static void SaveBoxes(bool quickFightWon)
+		{
+			InventoryScript.Lootbox box = InventoryScript.Lootbox.DefaultValue();
+			box.name = "League 1 fight chest";
+			box.garanteedItems = "classic_harpoon";
+			box.secToOpen = Constants.LootboxSecToOpenBase;
+			InventoryScript.lootboxesInventory.lootboxesList.Add(box);
+			InventoryScript.SaveLootboxes();
+			if (quickFightWon)
+			{
+				SecurePlayerPrefs.SetBool("prize_rubies_for_open_box", true);
+				SecurePlayerPrefs.SetFloat("ruby", LootboxHarborChest.GetSpeedupPrice(Constants.LootboxSecToOpenBase));
+			}
+		}
+
 		// ---- S10 dialogs ----
 
 		/// <summary>The level-up dialog writes the level in digits and hands on its reward; rate's "don't remind" is kept; too few rubies lead to the shop.</summary>
