@@ -49,8 +49,9 @@ public class LootboxHarborChest : MonoBehaviour {
 	public void SetVisiblility(bool v){
 		Init();
 
-		// Showing a chest before the open-box tutorial is done puts the menu into that tutorial.
-		if (v && !SecurePlayerPrefs.HasKey("open_box_tutor_complete")) {
+		// Showing a chest before the open-box tutorial is done puts the menu into that tutorial,
+		// once the first quick-fight win has paid the rubies that it spends.
+		if (v && !SecurePlayerPrefs.HasKey("open_box_tutor_complete") && SecurePlayerPrefs.HasKey("prize_rubies_for_open_box")) {
 			EscHandlerMainMenu.InOpenLootboxTutorial = true;
 		}
 

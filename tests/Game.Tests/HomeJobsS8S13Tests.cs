@@ -311,6 +311,18 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A box won in the league before the quick fight opens on its timer: no open-box tutorial without the quick fight's rubies.</summary>
+		[Fact]
+		public void S9ALeagueBoxBeforeTheQuickFightOpensOnItsTimer()
+		{
+			using (TestGame game = NewPlayerAtHarbour(() => SaveBoxes(false)))
+			{
+				Assert.False(EscHandlerMainMenu.InOpenLootboxTutorial);
+				game.Run("tap 184 152", "wait 1", "tap 960 290", "wait 3");
+				Assert.Contains("text Chest0Timer: <sprite=\"button_icons\" index=5>14M", game.Host.Show());
+			}
+		}
+
 		/// <summary>Saves a league box, and with the first quick-fight win its prize rubies.</summary>
 		static void SaveBoxes(bool quickFightWon)
 		{
