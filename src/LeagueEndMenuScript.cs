@@ -133,6 +133,6 @@ public class LeagueEndMenuScript : BaseUIMenu
 
     protected override void BeforeDeactivateSelf()
     {
-        ((EscHandlerMainMenu)escHandler).mapSceneMngr.ShowStuffAfterGameplay();
+        ((EscHandlerMainMenu)escHandler).PendingScreenClosed(this);
     }
 }

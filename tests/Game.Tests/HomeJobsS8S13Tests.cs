@@ -223,6 +223,19 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>Back while the map shows the level-up after Grab closes the map: the league's end does not come back nor grant again.</summary>
+		[Fact]
+		public void S8BackDuringTheLevelUpDoesNotReopenTheLeagueEnd()
+		{
+			using (TestGame game = LeaguePlayerAtHarbour(10, dontRemindRate: true))
+			{
+				game.Run("tap 960 160", "wait 4.5", "key Escape", "wait 1");
+				Assert.DoesNotContain("league_end", game.Host.Show());
+				Assert.Single(InventoryScript.lootboxesInventory.lootboxesList);
+				Assert.DoesNotContain("Exception", game.Output.ToString());
+			}
+		}
+
 		/// <summary>When the backend's league time runs out at the harbour, the result shows: a loss out of the prize places gives no box.</summary>
 		[Fact]
 		public void S8ALeagueThatRunsOutAtTheHarbourShowsItsResult()
