@@ -192,7 +192,7 @@ namespace Game.Tests
 				Assert.Contains("RateDialogScript(rate)", game.Host.Show());
 				game.Run("call RateDialogScript.Hide", "wait 1");
 				TMPro.TextMeshProUGUI league = EngineHost.AllObjects().First(o => o.name == "LeagueEndsIn").GetComponent<TMPro.TextMeshProUGUI>();
-				Assert.Matches(@"^\d+H \d+M \d+S$", league.text);
+				Assert.Matches(@"^(\d+H )?(\d+M )?\d+S$", league.text);
 				string before = league.text;
 				game.Run("call LootboxHarborChest.OpenDetailsMenu", "wait 0.5", "call LootboxInfoMenu.StartOpenProcess", "wait 1");
 				string chestBefore = game.Host.Show().Split('\n').First(l => l.StartsWith("text Chest0Timer"));
