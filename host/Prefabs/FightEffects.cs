@@ -238,8 +238,9 @@ namespace Host
 		}
 
 		/// <summary>
-		/// A piastre coin: thrown up by a light body that gravity brings down, a box on the coins' layer that
-		/// a finger's tap finds (PiastreScript's touch mask), then it flies to the ship.
+		/// A piastre coin: thrown up by a light body that gravity brings down onto the sea floor, a solid box on
+		/// the coins' layer that rests there and that a finger's tap finds (PiastreScript's touch mask), then it
+		/// flies to the ship.
 		/// </summary>
 		static GameObject PiastreCoin()
 		{
@@ -253,7 +254,7 @@ namespace Host
 			body.drag = 1f;
 			GameObject touch = prefab.Child(go, "Touch");
 			touch.layer = CoinLayer;
-			Trigger(touch, 0.6f, 0.6f);
+			MapSceneBuilder.Box(touch, 0.6f, 0.6f);
 			SceneBuilder.Set(go.AddComponent<PiastreScript>(), "touchMask", (LayerMask)(1 << CoinLayer));
 			prefab.Finish();
 			return go;

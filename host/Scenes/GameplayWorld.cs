@@ -70,6 +70,11 @@ namespace Host
 				layers[i] = Mover(layer, LayerSpeeds[i]);
 			}
 			frontLayer = scene.Child(levelRoot, "FrontLayer").transform;
+			// The sea floor, solid under the whole view (its top at y -2.95): the coins dropped into the ground
+			// layer fall onto it and lie there as that layer carries them along.
+			GameObject floor = scene.Child(levelRoot, "SeaFloor");
+			floor.transform.localPosition = new Vector3(0f, -3.45f, 0f);
+			MapSceneBuilder.Box(floor, 40f, 1f);
 			GameObject opponent = scene.Child(levelRoot, "MpOpponent");
 			mpOpponentContainer = opponent.transform;
 			mpOpponentMover = Mover(opponent, 1.5f);

@@ -13,9 +13,11 @@ namespace Host
 			EngineHost.RegisterScene("Gameplay", BuildGameplay);
 			Prefabs.RegisterAll();
 			// The project's layer collision matrix: a side's shots pass through its own ship. The player's
-			// hull is on its own layer; a versus opponent's hull moves to "Enemy" and fires on "EnemyBullet".
+			// hull is on its own layer; a versus opponent's hull moves to "Enemy" and fires on "EnemyBullet". Coins
+			// dropped together pass through one another.
 			Physics2D.IgnoreLayerCollision(Prefabs.BulletLayer, Prefabs.PlayerLayer);
 			Physics2D.IgnoreLayerCollision(Prefabs.EnemyBulletLayer, Prefabs.EnemyLayer);
+			Physics2D.IgnoreLayerCollision(Prefabs.CoinLayer, Prefabs.CoinLayer);
 		}
 
 		internal static GameObject MainCamera(SceneBuilder scene, float size = 5f)

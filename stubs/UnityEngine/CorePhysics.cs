@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: 2D physics — colliders, rigidbodies moved by velocity, trigger messages, point and circle queries, layers.
+// Stand-in for the Unity engine: 2D physics — colliders, rigidbodies moved by velocity and stopped by solid colliders, trigger messages, point and circle queries, layers.
 using System;
 using System.Collections.Generic;
 
@@ -327,7 +327,7 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		// One fixed step: bodies move by their velocity, then trigger pairs that began or ended get their messages.
+		// One fixed step: bodies move by their velocity (one that would come into a solid collider stays), then trigger pairs that began or ended get their messages.
 		internal static void Simulate(float dt)
 		{
 			foreach (Rigidbody2D rb in EngineCore.s_Bodies.ToArray())
@@ -352,12 +352,37 @@ namespace UnityEngine
 				Transform t = rb.transform;
 				Vector3 p = t.position;
 				t.position = new Vector3(p.x + v.x * dt, p.y + v.y * dt, p.z);
+				if (Blocked(rb))
+				{
+					t.position = p;
+					rb.velocity = Vector2.zero;
+				}
 				if (rb.angularVelocity != 0f)
 				{
 					t.Rotate(0f, 0f, rb.angularVelocity * dt, Space.World);
 				}
 			}
 			UpdateTriggers();
+		}
+
+		// A solid collider of the body overlaps a solid one of another body or of none: the body stops where it was, resting on it.
+		static bool Blocked(Rigidbody2D rb)
+		{
+			foreach (Collider2D c in EngineCore.s_Colliders)
+			{
+				if (c.isTrigger || !Takes(c) || (object)c.attachedRigidbody != rb)
+				{
+					continue;
+				}
+				foreach (Collider2D o in EngineCore.s_Colliders)
+				{
+					if (!o.isTrigger && Takes(o) && (object)o.attachedRigidbody != rb && (s_Ignored[c.gameObject.layer] & (1 << o.gameObject.layer)) == 0 && c.GetShape().Overlaps(o.GetShape()))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
 		}
 
 		static void UpdateTriggers()

@@ -309,5 +309,23 @@ namespace Game.Tests
 				Assert.Contains("text FPS: 30", game.Host.Show());
 			}
 		}
+
+		// ---- the fight's sea floor ----
+
+		[Fact]
+		public void ACoinDroppedBySinkingAnEnemyLiesOnTheSeaFloorWhereATapPicksItUp()
+		{
+			using (TestGame game = Fight(1))
+			{
+				EnemyScript enemy = SpecialEffectsHelper.generator.currentPatternScript.GetAliveEnemies().First(e => e.IsOnCamera);
+				enemy.GetComponent<HealthScript>().Damage(1000f, 0f, 503);
+				game.Run("wait 3");
+				PiastreScript coin = Object.FindObjectsOfType<PiastreScript>().Single(c => c.gameObject.activeInHierarchy);
+				Vector3 at = Camera.main.WorldToScreenPoint(coin.transform.position);
+				Assert.InRange(at.y, 0f, 200f);
+				game.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", at.x, at.y));
+				Assert.Equal(1, LevelCompleteMenu.coinsPickup);
+			}
+		}
 	}
 }
