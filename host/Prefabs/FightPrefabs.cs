@@ -303,8 +303,10 @@ namespace Host
 			bool underwater = kind == "TorpedoLauncherScript";
 			SceneBuilder.Set(weapon, "minRotationAngle", underwater ? -45f : -10f);
 			SceneBuilder.Set(weapon, "maxRotationAngle", underwater ? 10f : 70f);
+			// The arcs fall slowly enough that a full pull from the rearmost slot reaches an enemy held at the
+			// right edge of the view, on the water or in the air.
 			bool arcs = kind == "CannonScript" || kind == "HarpoonScript";
-			SceneBuilder.Set(weapon, "gravity", arcs ? new Vector3(0f, -9.8f, 0f) : Vector3.zero);
+			SceneBuilder.Set(weapon, "gravity", arcs ? new Vector3(0f, -6f, 0f) : Vector3.zero);
 			// A versus opponent sails across the far side of the wide view: a full pull reaches it.
 			SceneBuilder.Set(weapon, "maxTesnionVs", 90f);
 			weapon.bulletPrefab = Template(PlayerShotName(kind));

@@ -310,7 +310,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- the fight's sea floor ----
+		// ---- the fight's sea floor and the weapons' reach ----
 
 		[Fact]
 		public void ACoinDroppedBySinkingAnEnemyLiesOnTheSeaFloorWhereATapPicksItUp()
@@ -325,6 +325,30 @@ namespace Game.Tests
 				Assert.InRange(at.y, 0f, 200f);
 				game.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", at.x, at.y));
 				Assert.Equal(1, LevelCompleteMenu.coinsPickup);
+			}
+		}
+
+		[Fact]
+		public void AFullPullOfAHarpoonOnTheRearmostSlotHitsTheBoatTheStripHolds()
+		{
+			using (TestGame game = new TestGame())
+			{
+				// A level-1 league fight from the harbour, with a harpoon on the hull's first slot.
+				game.Run("wait 4");
+				SecurePlayerPrefs.SetBool("cannon_is_learned", true);
+				game.Run("call LeagueTableMenu.Show", "wait 2", "call LeagueTableMenu.Fight");
+				BackendCommunicationHandler.ShipSetupData ship = JsonUtility.FromJson<BackendCommunicationHandler.ShipSetupData>(SecurePlayerPrefs.GetString("current_players_ship_setup"));
+				ship.ShipActiveSlots = new[] { true, false, false, false };
+				ship.InstalledItemNames[0] = "classic_harpoon";
+				SecurePlayerPrefs.SetString("current_players_ship_setup", JsonUtility.ToJson(ship));
+				game.Run("wait 18");
+				// The wave's last boat has stopped wholly in view at its right edge.
+				EnemyScript held = SpecialEffectsHelper.generator.currentPatternScript.GetAliveEnemies().OrderBy(e => e.transform.position.x).Last();
+				Assert.Equal(5.23f, held.transform.position.x, 2);
+				// The harpoon turned 35 degrees up (the drag at twice that), pulled beyond the full pull.
+				Vector3 at = Camera.main.WorldToScreenPoint(SpecialEffectsHelper.playerScript.CatSlots[0].transform.position);
+				game.Run(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} 1", at.x, at.y, at.x - 170f * Mathf.Cos(70f * Mathf.Deg2Rad), at.y - 170f * Mathf.Sin(70f * Mathf.Deg2Rad)), "wait 2");
+				Assert.Equal(0f, held.GetComponent<HealthScript>().hp);
 			}
 		}
 	}

@@ -158,7 +158,7 @@ namespace Game.Tests
 				Assert.Equal(0, SpecialEffectsHelper.currentTutorial);
 
 				// Pulled back and down as the tutorial's hand shows: the shot flies, time comes back, the tutorial is learned.
-				game.Run("drag 548 599 211 430 0.5");
+				game.Run("drag 548 599 211 565 0.5");
 				Assert.Contains(Object.FindObjectsOfType<PlayerShotScript>(), s => s.gameObject.activeInHierarchy && s.name == "CannonShot");
 				Assert.True(SecurePlayerPrefs.HasKey("cannon_is_learned"));
 				Assert.Equal(-1, SpecialEffectsHelper.currentTutorial);
@@ -237,7 +237,7 @@ namespace Game.Tests
 				game.Run("wait 15");
 				EnemyScript[] enemies = Enemies();
 				// The booster's button (its first tier's mana), then the tutorial's shot at the first ship.
-				game.Run("call UIConsumable.Activate", "wait 0.1", "drag 548 599 211 430 0.5", "wait 1.5");
+				game.Run("call UIConsumable.Activate", "wait 0.1", "drag 548 599 211 565 0.5", "wait 1.5");
 				Assert.Contains("text Count: " + (50 - price), game.Host.Show());
 				Assert.Equal(7f, Hp(enemies[0]));
 				if (booster == "stun_shots")
@@ -283,7 +283,7 @@ namespace Game.Tests
 		{
 			using (TestGame game = LeagueFight())
 			{
-				game.Run("wait 15", "drag 548 599 211 430 0.5", "wait 1.5", "drag 548 599 378 595 0.2", "wait 1.5", "drag 548 599 389 657 0.2", "wait 1.5");
+				game.Run("wait 15", "drag 548 599 211 565 0.5", "wait 1.5", "drag 548 599 378 595 0.2", "wait 1.5", "drag 548 599 389 657 0.2", "wait 1.5");
 				EnemyScript dead = Object.FindObjectsOfType<EnemyScript>().Single(e => e.Dead);
 				Assert.Equal("DeadEnemy", dead.tag);
 				Assert.Equal(0f, Hp(dead));
