@@ -1,4 +1,4 @@
-// Stand-in for the game's backend server: kept in memory, in process (its count of quick-fight requests in a file beside the game's saved state); it keeps what the game posts and seeds its own players.
+// Stand-in for the game's backend server: kept in memory, in process (its count of quick-fight requests in a file beside the game's saved state); it keeps (and logs) what the game posts and seeds its own players.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -181,6 +181,7 @@ namespace Backend
 		{
 			if (player == null || string.IsNullOrEmpty(player.DeviceId))
 				throw new ArgumentException("a player needs a device id");
+			UnityEngine.Debug.Log("Backend: ship setup of " + player.NickName + ": " + player.ShipName + " tier " + player.ShipTier + ", items [" + string.Join(",", player.InstalledItemNames) + "], trophies " + player.Trophies);
 			PlayerRecord stored = player.Clone();
 			stored.Id = "p_" + player.DeviceId;
 			PlayerRecord old;
@@ -324,6 +325,7 @@ namespace Backend
 		/// </summary>
 		public void PostFightResult(PlayerRecord player, string opponentId, int result, int trophies, string facebookId, int extra)
 		{
+			UnityEngine.Debug.Log("Backend: fight " + (result == 0 ? "won" : "lost") + " against " + opponentId + ", trophies " + trophies);
 			PlayerRecord me = PostPlayer(player);
 			FightRecord fight = new FightRecord();
 			fight.AtUtc = Now;
@@ -353,6 +355,7 @@ namespace Backend
 		/// <summary>Keeps a user's score on a level if it beats the user's best.</summary>
 		public void PostLevelScore(string userId, int level, int score)
 		{
+			UnityEngine.Debug.Log("Backend: level " + level + " score " + score + " of " + userId);
 			if (string.IsNullOrEmpty(userId))
 				return;
 			Dictionary<int, int> scores;

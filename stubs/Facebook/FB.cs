@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK: initialises at once and, when asked to log in, logs in one local user; records every call.
+// Stand-in for the Facebook SDK: initialises at once and, when asked to log in, logs in one local user; records and logs every call.
 using System.Collections.Generic;
 
 namespace Facebook.Unity
@@ -44,6 +44,13 @@ namespace Facebook.Unity
 
 		public static bool IsInitialized { get; private set; }
 
+		// Each call is kept and printed as it arrives.
+		static void Record(string call)
+		{
+			Calls.Add(call);
+			UnityEngine.Debug.Log("Facebook: " + call);
+		}
+
 		public static bool IsLoggedIn
 		{
 			get { return AccessToken.CurrentAccessToken != null; }
@@ -51,7 +58,7 @@ namespace Facebook.Unity
 
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
-			Calls.Add("Init()");
+			Record("Init()");
 			IsInitialized = true;
 			if (onInitComplete != null)
 				onInitComplete();
@@ -59,13 +66,13 @@ namespace Facebook.Unity
 
 		public static void ActivateApp()
 		{
-			Calls.Add("ActivateApp()");
+			Record("ActivateApp()");
 		}
 
 		/// <summary>Logs in the local user, as the player agreeing in the Facebook app would, then calls back.</summary>
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
-			Calls.Add("LogInWithReadPermissions(" + (permissions == null ? "" : string.Join(",", permissions)) + ")");
+			Record("LogInWithReadPermissions(" + (permissions == null ? "" : string.Join(",", permissions)) + ")");
 			AccessToken.LogIn(LocalUserId);
 			if (callback != null)
 				callback(new LoginResult(AccessToken.CurrentAccessToken));

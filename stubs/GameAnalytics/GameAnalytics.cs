@@ -1,4 +1,4 @@
-// Stand-in for the GameAnalytics SDK: records every event it is sent (nothing leaves the device).
+// Stand-in for the GameAnalytics SDK: records and logs every event it is sent (nothing leaves the device).
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -22,29 +22,36 @@ namespace GameAnalyticsSDK
 		/// <summary>Every call, in order, e.g. "design:Shared_Screenshot:3" or "resource:Source:Piastre:50:AdsDouble:double reward".</summary>
 		public static readonly List<string> Events = new List<string>();
 
+		// Each event is kept and printed as it arrives.
+		static void Record(string call)
+		{
+			Events.Add(call);
+			UnityEngine.Debug.Log("GameAnalytics: " + call);
+		}
+
 		public static void Initialize()
 		{
-			Events.Add("initialize");
+			Record("initialize");
 		}
 
 		public static void NewDesignEvent(string eventName)
 		{
-			Events.Add("design:" + eventName);
+			Record("design:" + eventName);
 		}
 
 		public static void NewDesignEvent(string eventName, float eventValue)
 		{
-			Events.Add("design:" + eventName + ":" + eventValue.ToString(CultureInfo.InvariantCulture));
+			Record("design:" + eventName + ":" + eventValue.ToString(CultureInfo.InvariantCulture));
 		}
 
 		public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01)
 		{
-			Events.Add("progression:" + progressionStatus + ":" + progression01);
+			Record("progression:" + progressionStatus + ":" + progression01);
 		}
 
 		public static void NewResourceEvent(GAResourceFlowType flowType, string currency, float amount, string itemType, string itemId)
 		{
-			Events.Add("resource:" + flowType + ":" + currency + ":" + amount.ToString(CultureInfo.InvariantCulture) + ":" + itemType + ":" + itemId);
+			Record("resource:" + flowType + ":" + currency + ":" + amount.ToString(CultureInfo.InvariantCulture) + ":" + itemType + ":" + itemId);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the social sharing plug-in: a component that records each share instead of opening the phone's share sheet.
+// Stand-in for the social sharing plug-in: a component that records and logs each share instead of opening the phone's share sheet.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,6 +23,7 @@ namespace IndigoBunting.SocialSharing
 		public void ShareTexture2D(string text, Texture2D texture)
 		{
 			Shares.Add(new Share { Text = text, Texture = texture });
+			Debug.Log("SocialSharing: " + Shares[Shares.Count - 1]);
 		}
 	}
 }
