@@ -42,7 +42,7 @@ namespace Host
 			}
 		}
 
-		/// <summary>Carries out one typed command; false when the player quits.</summary>
+		/// <summary>Carries out one typed command; false when the player quits or the game has quit.</summary>
 		public bool Execute(string line)
 		{
 			string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -95,7 +95,8 @@ namespace Host
 				}
 				output.WriteLine("error: " + line.Trim() + ": " + e.GetType().Name + ": " + e.Message);
 			}
-			return true;
+			// The game asked to quit (Application.Quit): its run ends there, as on a phone.
+			return !EngineHost.QuitRequested;
 		}
 
 		static float Number(string word)

@@ -201,6 +201,19 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void S4_YesOnTheExitPromptEndsTheRun()
+		{
+			using (TestGame game = new TestGame())
+			{
+				SetUpPlayer();
+				game.Run("wait 3", "key Escape", "wait 0.5");
+				Assert.Contains("BaseUIMenu(exit)", game.Host.Show());
+				game.Host.RunCommands(new System.IO.StringReader(TapOn("YesButton") + "\nshow\n"));
+				Assert.DoesNotContain("scene:", game.Output.ToString());
+			}
+		}
+
 		// ---- S5 ----
 
 		[Fact]
