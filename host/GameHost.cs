@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Host
 {
@@ -222,7 +223,7 @@ namespace Host
 			EngineHost.Step();
 		}
 
-		/// <summary>The scene, the active menus, the texts on screen, the currencies and lives.</summary>
+		/// <summary>The scene, the active menus, the texts on screen, what a finger can take and where, the currencies and lives.</summary>
 		public string Show()
 		{
 			StringBuilder text = new StringBuilder();
@@ -241,6 +242,7 @@ namespace Host
 					}
 				}
 			}
+			Targets(text, objects);
 			text.AppendLine(string.Format(CultureInfo.InvariantCulture, "piastres: {0}  rubies: {1}  lives: {2}  level: {3}  stars: {4}",
 				Pref("money"), Pref("ruby"), Pref("life_count"), Pref("current_avatar_lvl"), Pref("current_stars_count")));
 			foreach (var notification in Assets.SimpleAndroidNotifications.NotificationManager.ScheduledNotifications)
@@ -248,6 +250,85 @@ namespace Host
 				text.AppendLine("notification in " + notification.Delay.ToString(@"d\.hh\:mm", CultureInfo.InvariantCulture) + ": " + notification.Message);
 			}
 			return text.ToString();
+		}
+
+		/// <summary>
+		/// What a finger can take on screen, each at its screen point as `tap` takes it: the screen's buttons and cards,
+		/// the world's buttons and ship slots, the map's circles; in a fight the player's weapons, the enemies and a
+		/// versus opponent with their hit points, enemy rockets and coins. "(off)" marks what takes no tap now,
+		/// "(covered)" what lies under something else that takes it, "(reloading)" a weapon that takes no drag yet.
+		/// </summary>
+		static void Targets(StringBuilder text, List<GameObject> objects)
+		{
+			Camera camera = Camera.main;
+			string[] kinds = { "buttons", "world", "map circles", "weapons", "enemies", "rockets", "coins" };
+			Dictionary<string, List<string>> found = kinds.ToDictionary(k => k, k => new List<string>());
+			foreach (GameObject o in objects)
+			{
+				UnityEngine.UI.Button button = o.GetComponent<UnityEngine.UI.Button>();
+				Rect rect = EventSystem.ScreenRect(o.transform as RectTransform);
+				Vector2 at = new Vector2(rect.x + rect.width * 0.5f, rect.y + rect.height * 0.5f);
+				if ((button != null || o.GetComponent<IPointerDownHandler>() != null) && OnScreen(at))
+				{
+					found["buttons"].Add(o.name + At(at) + (button != null && !button.IsInteractable() ? " (off)" : EventSystem.PressTarget(EventSystem.HitAt(at)) != o ? " (covered)" : ""));
+				}
+				Collider2D collider = o.GetComponent<Collider2D>();
+				Vector3 world = o.transform.position + (Vector3)(collider != null ? collider.offset : Vector2.zero);
+				if (camera == null || rect.width >= 0f || !OnScreen(at = camera.WorldToScreenPoint(world)))
+				{
+					continue;
+				}
+				SpriteButton sprite = o.GetComponent<SpriteButton>();
+				AngryWeapon weapon = o.GetComponent<AngryWeapon>();
+				EnemyScript enemy = o.GetComponent<EnemyScript>();
+				PlayerScript ship = o.GetComponent<PlayerScript>();
+				if ((sprite != null || o.GetComponent<ShipWeaponClick>() != null))
+				{
+					bool on = sprite == null || (bool)SceneBuilder.Get(sprite, "objEnabled") && EscHandlerMainMenu.RequiredStuffShown;
+					int mask = sprite != null ? (LayerMask)SceneBuilder.Get(sprite, "collidLayerMask") : Physics2D.DefaultRaycastLayers;
+					bool top = Physics2D.OverlapPoint(world, mask) == collider && EventSystem.HitAt(at) == null;
+					found["world"].Add((sprite != null ? o.transform.parent.name + "/" : "") + o.name + At(at) + (!on ? " (off)" : !top ? " (covered)" : ""));
+				}
+				else if (o.GetComponent<MapLvlCircle>() != null)
+				{
+					found["map circles"].Add(o.GetComponent<MapLvlCircle>().Level + At(at));
+				}
+				else if (weapon != null && weapon.sightLine != null && SceneBuilder.Get(weapon, "touchCollider") is Collider2D slot)
+				{
+					at = camera.WorldToScreenPoint(slot.transform.position + (Vector3)slot.offset);
+					found["weapons"].Add(slot.name + " " + o.transform.parent.name + At(at) + ((bool)SceneBuilder.Get(weapon, "disabled") ? " (off)" : weapon.reloadingTimer > 0f || weapon.timerForNextShot > 0f ? " (reloading)" : ""));
+				}
+				else if (enemy != null && !enemy.Dead)
+				{
+					found["enemies"].Add((enemy is BossScript ? "boss " : "") + o.name + At(at) + " hp " + o.GetComponent<HealthScript>()?.hp.ToString("0.#", CultureInfo.InvariantCulture));
+				}
+				else if (ship != null && o.layer == LayerMask.NameToLayer("Enemy"))
+				{
+					found["enemies"].Add("opponent " + o.name + At(at) + " hp " + ((float)SceneBuilder.Get(ship, "currentHp")).ToString("0.#", CultureInfo.InvariantCulture));
+				}
+				else if (o.GetComponent<MoveRocketScript>() != null)
+				{
+					found["rockets"].Add(o.name + At(at));
+				}
+				else if (o.GetComponent<PiastreScript>() != null)
+				{
+					found["coins"].Add(At(at).Trim() + (o.GetComponentInChildren<Collider2D>().enabled ? "" : " (off)"));
+				}
+			}
+			foreach (string kind in kinds.Where(k => found[k].Count > 0))
+			{
+				text.AppendLine(kind + ": " + string.Join(", ", found[kind]));
+			}
+		}
+
+		static string At(Vector2 at)
+		{
+			return string.Format(CultureInfo.InvariantCulture, " {0:0} {1:0}", at.x, at.y);
+		}
+
+		static bool OnScreen(Vector2 at)
+		{
+			return at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height;
 		}
 
 		static string MenuId(Component menu)
@@ -269,13 +350,7 @@ namespace Host
 		/// <summary>A world text is on screen only inside the main camera's view.</summary>
 		static bool InView(Vector3 position)
 		{
-			Camera camera = Camera.main;
-			if (camera == null)
-			{
-				return false;
-			}
-			Vector3 screen = camera.WorldToScreenPoint(position);
-			return screen.x >= 0 && screen.x <= Screen.width && screen.y >= 0 && screen.y <= Screen.height;
+			return Camera.main != null && OnScreen(Camera.main.WorldToScreenPoint(position));
 		}
 
 		/// <summary>A saved value as it is stored, whatever its type.</summary>

@@ -154,7 +154,7 @@ namespace UnityEngine.EventSystems
 		}
 
 		// The first object up from the hit that takes a press: a pointer-down handler or a control.
-		private static GameObject PressTarget(GameObject hit)
+		public static GameObject PressTarget(GameObject hit)
 		{
 			for (Transform t = hit != null ? hit.transform : null; t != null; t = t.parent)
 			{
@@ -164,7 +164,7 @@ namespace UnityEngine.EventSystems
 		}
 
 		// The top-most active image of a screen canvas (the last drawn) whose rectangle holds the screen point.
-		private static GameObject HitAt(Vector2 point)
+		public static GameObject HitAt(Vector2 point)
 		{
 			GameObject hit = null;
 			foreach (GameObject go in EngineCore.HierarchyOrder())
@@ -190,7 +190,7 @@ namespace UnityEngine.EventSystems
 		}
 
 		// A screen canvas's element in screen pixels: its canvas (the top RectTransform) spans the screen.
-		internal static Rect ScreenRect(RectTransform rect)
+		public static Rect ScreenRect(RectTransform rect)
 		{
 			if (rect == null) return new Rect(0f, 0f, -1f, -1f);
 			RectTransform canvas = rect;
