@@ -462,7 +462,7 @@ namespace Host
 			SceneBuilder.Set(table, "loadingErrorStuff", Ui(screen, "LoadingError", -400f, 0f, 600f, 300f));
 			SceneBuilder.Set(table, "fightButton", OnClick(Btn(screen, "FightButton", 600f, -400f, 400f, 140f), table.Fight));
 			SceneBuilder.Set(table, "mapButton", OnClick(Btn(screen, "MapButton", 200f, -400f, 200f, 140f), () => escHandler.mapUi.Show(false)));
-			OnClick(Btn(screen, "RetryButton", -400f, -100f, 300f, 100f), table.RetryLoadHighscore);
+			OnClick(Btn(screen, "RetryButton", -400f, -470f, 300f, 100f), table.RetryLoadHighscore);
 			SceneBuilder.Set(table, "sceneTableStuffAnimator", sceneTableStuff);
 			SceneBuilder.Set(table, "tableShipContainer", tableShipContainer);
 			SceneBuilder.Set(table, "GoldColor", new Color32(255, 200, 40, 255));
