@@ -312,7 +312,7 @@ namespace Game.Tests
 
 		/// <summary>The league table's rows stand one under another, and a tap on one shows that player's ship.</summary>
 		[Fact]
-		public void H6_ATapOnALeagueTableRowShowsThatPlayer()
+		public void S8_ATapOnALeagueTableRowShowsThatPlayer()
 		{
 			using (TestGame game = PlayerAtHarbour(0))
 			{
