@@ -35,10 +35,11 @@ namespace Host
 			MapSceneBuilder.Box(missed, 1f, 12f).isTrigger = true;
 			missed.AddComponent<EnemyMissedCollider>();
 
-			// A narrow strip at the right edge of the fight's view: a boss waiting beyond it (announced, then put
-			// away) is never inside. It stays there when the camera follows the sinking ship.
+			// A narrow strip inside the right edge of the fight's view: a halting pattern stops once its last enemy
+			// has passed it, 2.5 units in, so the rockets that enemy fires (their first leg goes up to 2 units
+			// right) stay on screen. It stays there when the camera follows the sinking ship.
 			GameObject stop = scene.Root("StopEnemyPatternCollider");
-			stop.transform.position = new Vector3(HalfViewWidth + 0.9f, 0f, 0f);
+			stop.transform.position = new Vector3(HalfViewWidth - 1.1f, 0f, 0f);
 			MapSceneBuilder.Box(stop, 1.8f, 12f).isTrigger = true;
 			stop.AddComponent<StopEnemyPatternCollider>();
 		}

@@ -341,13 +341,13 @@ namespace Game.Tests
 				ship.ShipActiveSlots = new[] { true, false, false, false };
 				ship.InstalledItemNames[0] = "classic_harpoon";
 				SecurePlayerPrefs.SetString("current_players_ship_setup", JsonUtility.ToJson(ship));
-				game.Run("wait 18");
-				// The wave's last boat has stopped wholly in view at its right edge.
+				game.Run("wait 22");
+				// The wave's last boat has stopped in view, 2.5 units inside its right edge.
 				EnemyScript held = SpecialEffectsHelper.generator.currentPatternScript.GetAliveEnemies().OrderBy(e => e.transform.position.x).Last();
-				Assert.Equal(5.23f, held.transform.position.x, 2);
-				// The harpoon turned 35 degrees up (the drag at twice that), pulled beyond the full pull.
+				Assert.Equal(3.22f, held.transform.position.x, 2);
+				// The harpoon turned 22.5 degrees up (the drag at twice that), pulled beyond the full pull.
 				Vector3 at = Camera.main.WorldToScreenPoint(SpecialEffectsHelper.playerScript.CatSlots[0].transform.position);
-				game.Run(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} 1", at.x, at.y, at.x - 170f * Mathf.Cos(70f * Mathf.Deg2Rad), at.y - 170f * Mathf.Sin(70f * Mathf.Deg2Rad)), "wait 2");
+				game.Run(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {3} 1", at.x, at.y, at.x - 170f * Mathf.Cos(45f * Mathf.Deg2Rad), at.y - 170f * Mathf.Sin(45f * Mathf.Deg2Rad)), "wait 2");
 				Assert.Equal(0f, held.GetComponent<HealthScript>().hp);
 			}
 		}

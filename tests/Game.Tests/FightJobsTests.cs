@@ -271,6 +271,8 @@ namespace Game.Tests
 				Assert.NotNull(rocket);
 				Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "BossRocketTapHandTutorial" && t.gameObject.activeInHierarchy);
 				Vector3 at = Camera.main.WorldToScreenPoint(rocket.transform.position);
+				// The carrier is held where a rocket's first leg (up to 2 units right) keeps all of the rocket in view.
+				Assert.True(Enemies().Last().transform.position.x + 2.3f < Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, 0f, 0f)).x);
 				game.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", at.x, at.y), "wait 1.5");
 				Assert.True(SecurePlayerPrefs.HasKey("rocket_tap_is_learned"));
 				Assert.Equal(1f, Time.timeScale);
