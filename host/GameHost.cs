@@ -65,7 +65,7 @@ namespace Host
 						Tap(Number(words[1]), Number(words[2]));
 						break;
 					case "drag":
-						Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), Number(words[5]));
+						Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), Number(words[5]), words.Length > 6 ? Number(words[6]) : 0f);
 						break;
 					case "pinch":
 						Pinch(new Vector2(Number(words[1]), Number(words[2])), Number(words[3]), Number(words[4]), Number(words[5]));
@@ -164,11 +164,16 @@ namespace Host
 			Touch(at, Vector2.zero, TouchPhase.Ended);
 		}
 
-		public void Drag(Vector2 from, Vector2 to, float seconds)
+		/// <summary>A touch that rests where it begins for the hold, then moves to the end over the time.</summary>
+		public void Drag(Vector2 from, Vector2 to, float seconds, float hold = 0f)
 		{
 			int frames = Math.Max(1, (int)Math.Round(seconds / EngineHost.FrameTime));
 			Vector2 last = from;
 			Touch(from, Vector2.zero, TouchPhase.Began);
+			for (int i = (int)Math.Round(hold / EngineHost.FrameTime); i > 0; i--)
+			{
+				Touch(from, Vector2.zero, TouchPhase.Stationary);
+			}
 			for (int i = 1; i <= frames; i++)
 			{
 				Vector2 at = Vector2.Lerp(from, to, i / (float)frames);
@@ -263,14 +268,16 @@ namespace Host
 			Camera camera = Camera.main;
 			string[] kinds = { "buttons", "world", "map circles", "weapons", "enemies", "rockets", "coins" };
 			Dictionary<string, List<string>> found = kinds.ToDictionary(k => k, k => new List<string>());
+			// A button whose name others share (a pack's Buy) is named with its parent's name.
+			HashSet<string> shared = new HashSet<string>(objects.Where(o => o.GetComponent<UnityEngine.UI.Button>() != null).GroupBy(o => o.name).Where(g => g.Count() > 1).Select(g => g.Key));
 			foreach (GameObject o in objects)
 			{
 				UnityEngine.UI.Button button = o.GetComponent<UnityEngine.UI.Button>();
 				Rect rect = EventSystem.ScreenRect(o.transform as RectTransform);
 				Vector2 at = new Vector2(rect.x + rect.width * 0.5f, rect.y + rect.height * 0.5f);
-				if ((button != null || o.GetComponent<IPointerDownHandler>() != null) && OnScreen(at))
+				if ((button != null || o.GetComponent<IPointerDownHandler>() != null) && OnScreen(at) && EventSystem.Unmasked(o, at))
 				{
-					found["buttons"].Add(o.name + At(at) + (button != null && !button.IsInteractable() ? " (off)" : EventSystem.PressTarget(EventSystem.HitAt(at)) != o ? " (covered)" : ""));
+					found["buttons"].Add((shared.Contains(o.name) && o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + At(at) + (button != null && !button.IsInteractable() ? " (off)" : EventSystem.PressTarget(EventSystem.HitAt(at)) != o ? " (covered)" : ""));
 				}
 				Collider2D collider = o.GetComponent<Collider2D>();
 				Vector3 world = o.transform.position + (Vector3)(collider != null ? collider.offset : Vector2.zero);

@@ -2,6 +2,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 namespace Host
 {
@@ -223,6 +224,14 @@ namespace Host
 			scroll.vertical = false;
 			SnapScrolling snap = content.AddComponent<SnapScrolling>();
 			SceneBuilder.Set(snap, "scrollRect", scroll);
+			// The strip's drags tell the snapping when a finger holds the content.
+			EventTrigger drags = strip.AddComponent<EventTrigger>();
+			foreach (bool begin in new[] { true, false })
+			{
+				EventTrigger.Entry entry = new EventTrigger.Entry { eventID = begin ? EventTriggerType.BeginDrag : EventTriggerType.EndDrag };
+				entry.callback.AddListener(_ => snap.Scrolling(begin));
+				drags.triggers.Add(entry);
+			}
 			SceneBuilder.Set(harborScript, "inventoryScroll", scroll);
 			SceneBuilder.Set(harborScript, "inventoryScrollContent", (RectTransform)content.transform);
 			SceneBuilder.Set(harborScript, "inventoryElementsOffset", 30f);
@@ -451,18 +460,29 @@ namespace Host
 			LeagueTableMenu table = Menu<LeagueTableMenu>("LeagueTableScreen", "league_table", true);
 			leagueTable = table;
 			GameObject screen = table.gameObject;
-			// The rows' view: the content hangs from its top, where the table's scroll positions are measured from.
+			// The rows' view, a vertical scroll view that clips its rows: the content hangs from its top, where the
+			// table's scroll positions are measured from (at -880 the first row is at the top).
 			GameObject players = Ui(screen, "Players", -400f, 400f, 900f, 800f);
 			((RectTransform)players.transform).pivot = new Vector2(0.5f, 1f);
+			players.AddComponent<Image>();
+			players.AddComponent<RectMask2D>();
+			ScrollRect rows = players.AddComponent<ScrollRect>();
+			rows.horizontal = false;
 			SceneBuilder.Set(table, "playersTableStuff", players);
-			GameObject content = Ui(players, "Content", 0f, -880f, 900f, 1400f);
+			GameObject content = Ui(players, "Content", 0f, -880f, 900f, 1760f);
 			content.AddComponent<VerticalLayout>();
+			rows.content = (RectTransform)content.transform;
 			SceneBuilder.Set(table, "tableContent", (RectTransform)content.transform);
 			SceneBuilder.Set(table, "loadingObjStuff", Ui(screen, "Loading", -400f, 0f, 200f, 200f));
-			SceneBuilder.Set(table, "loadingErrorStuff", Ui(screen, "LoadingError", -400f, 0f, 600f, 300f));
+			// The loading error, with its Retry button, shows while the table's animator has it.
+			GameObject loadingError = Ui(screen, "LoadingError", -400f, 0f, 600f, 300f, false);
+			SceneBuilder.Set(table, "loadingErrorStuff", loadingError);
+			OnClick(Btn(loadingError, "RetryButton", 0f, -100f, 300f, 100f), table.RetryLoadHighscore);
+			ShownWhileAnimatorBool errorShown = screen.AddComponent<ShownWhileAnimatorBool>();
+			errorShown.parameter = "loading_error_visible";
+			errorShown.shown = loadingError;
 			SceneBuilder.Set(table, "fightButton", OnClick(Btn(screen, "FightButton", 600f, -400f, 400f, 140f), table.Fight));
 			SceneBuilder.Set(table, "mapButton", OnClick(Btn(screen, "MapButton", 200f, -400f, 200f, 140f), () => escHandler.mapUi.Show(false)));
-			OnClick(Btn(screen, "RetryButton", -400f, -470f, 300f, 100f), table.RetryLoadHighscore);
 			SceneBuilder.Set(table, "sceneTableStuffAnimator", sceneTableStuff);
 			SceneBuilder.Set(table, "tableShipContainer", tableShipContainer);
 			SceneBuilder.Set(table, "GoldColor", new Color32(255, 200, 40, 255));
@@ -613,7 +633,8 @@ namespace Host
 			NotEnoughCurrencyMenu notEnough = Menu<NotEnoughCurrencyMenu>("NotEnoughCurrency", "not_enough_currency", false);
 			escHandler.NotEnoughCurrency = notEnough;
 			Tmp(notEnough.gameObject, "Title", 0f, 300f, 1200f).text = "Not enough currency";
-			OnClick(Btn(notEnough.gameObject, "ShopButton", 0f, -300f), () => shopDialog.Show(false));
+			// Over the open shop, the Shop button only closes the dialog.
+			OnClick(Btn(notEnough.gameObject, "ShopButton", 0f, -300f), () => { if (shopDialog.isActiveAndEnabled) escHandler.BackByStack(); else shopDialog.Show(false); });
 			OnClick(Btn(notEnough.gameObject, "CloseButton", 700f, 350f, 100f, 100f), escHandler.BackByStack);
 		}
 

@@ -77,6 +77,18 @@ namespace Host
 		}
 	}
 
+	/// <summary>A part of a menu that its animator shows: on while the animator's bool is set (a loading error).</summary>
+	public class ShownWhileAnimatorBool : MonoBehaviour
+	{
+		public string parameter;
+		public GameObject shown;
+
+		void LateUpdate()
+		{
+			shown.SetActive(GetComponent<Animator>().GetBool(parameter));
+		}
+	}
+
 	/// <summary>The scene's vertical layout group on a list's content: its active rows one under another from its top.</summary>
 	public class VerticalLayout : MonoBehaviour
 	{

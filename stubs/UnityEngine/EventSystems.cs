@@ -21,6 +21,47 @@ namespace UnityEngine.EventSystems
 		void OnPointerUp(PointerEventData eventData);
 	}
 
+	public interface IBeginDragHandler : IEventSystemHandler
+	{
+		void OnBeginDrag(PointerEventData eventData);
+	}
+
+	public interface IEndDragHandler : IEventSystemHandler
+	{
+		void OnEndDrag(PointerEventData eventData);
+	}
+
+	public enum EventTriggerType
+	{
+		BeginDrag = 13,
+		EndDrag = 14
+	}
+
+	// The scene's event trigger: the callbacks set in it for the events the event system sends to its object.
+	public class EventTrigger : MonoBehaviour, IBeginDragHandler, IEndDragHandler
+	{
+		public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+
+		public class Entry
+		{
+			public EventTriggerType eventID;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+
+		public List<Entry> triggers = new List<Entry>();
+
+		private void Execute(EventTriggerType id, BaseEventData eventData)
+		{
+			foreach (Entry entry in triggers)
+			{
+				if (entry.eventID == id) entry.callback.Invoke(eventData);
+			}
+		}
+
+		public virtual void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
+		public virtual void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
+	}
+
 	public class BaseEventData
 	{
 		private readonly EventSystem m_EventSystem;
@@ -127,6 +168,7 @@ namespace UnityEngine.EventSystems
 				GameObject hit = HitAt(touch.position);
 				m_Pressed = PressTarget(hit);
 				m_DragScroll = hit != null ? hit.GetComponentInParent<UI.ScrollRect>() : null;
+				if (m_DragScroll != null && !m_DragScroll.enabled) m_DragScroll = null;
 				m_Dragging = false;
 				m_PressPosition = touch.position;
 				if (m_Pressed == null) return;
@@ -135,13 +177,28 @@ namespace UnityEngine.EventSystems
 			}
 			else if (touch.phase == TouchPhase.Moved)
 			{
-				// A drag goes to the scroll view under the press; a press that became a drag clicks nothing.
-				m_Dragging |= (touch.position - m_PressPosition).magnitude >= pixelDragThreshold;
+				// A drag goes to the scroll view under the press, which takes the touch from the pressed card or
+				// button (it gets OnPointerUp then); a press that became a drag clicks nothing.
+				if (!m_Dragging && (touch.position - m_PressPosition).magnitude >= pixelDragThreshold)
+				{
+					m_Dragging = true;
+					if (m_DragScroll == null) return;
+					foreach (IBeginDragHandler handler in m_DragScroll.GetComponents<IBeginDragHandler>()) handler.OnBeginDrag(data);
+					if (m_Pressed != null)
+					{
+						foreach (IPointerUpHandler handler in m_Pressed.GetComponents<IPointerUpHandler>()) handler.OnPointerUp(data);
+						m_Pressed = null;
+					}
+				}
 				if (m_Dragging && m_DragScroll != null) m_DragScroll.Drag(touch.deltaPosition, false);
 			}
 			else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 			{
 				if (m_DragScroll != null) m_DragScroll.Drag(Vector2.zero, true);
+				if (m_DragScroll != null && m_Dragging)
+				{
+					foreach (IEndDragHandler handler in m_DragScroll.GetComponents<IEndDragHandler>()) handler.OnEndDrag(data);
+				}
 				m_DragScroll = null;
 				if (m_Pressed == null) return;
 				GameObject pressed = m_Pressed;
@@ -171,9 +228,19 @@ namespace UnityEngine.EventSystems
 			{
 				if (!go.activeInHierarchy) continue;
 				UI.Graphic graphic = go.GetComponent<UI.Image>() ?? (UI.Graphic)go.GetComponent<UI.RawImage>();
-				if (graphic != null && graphic.enabled && ScreenRect(go.transform as RectTransform).Contains(point) && RaycastValid(go, point)) hit = go;
+				if (graphic != null && graphic.enabled && ScreenRect(go.transform as RectTransform).Contains(point) && RaycastValid(go, point) && Unmasked(go, point)) hit = go;
 			}
 			return hit;
+		}
+
+		// Whether the point lies inside the rectangle of every mask that clips the object (a scroll view's rows).
+		public static bool Unmasked(GameObject go, Vector2 point)
+		{
+			for (Transform t = go.transform; t != null; t = t.parent)
+			{
+				if (t.GetComponent<UI.RectMask2D>() != null && !ScreenRect(t as RectTransform).Contains(point)) return false;
+			}
+			return true;
 		}
 
 		// The raycast filters on the object and its parents may let the point through (e.g. a hole in an overlay).

@@ -201,6 +201,11 @@ namespace UnityEngine.UI
 	// decelerationRate while inertia is on and stopping at once when it is off; a content larger than the view
 	// is kept covering it (the clamped movement). onValueChanged tells of each move of the content, with its
 	// normalized position (0 to 1 along the scroll range; 0 at the left and at the bottom).
+	// Clips the UI under this object to its rectangle: what lies outside takes no touch.
+	public class RectMask2D : UIBehaviour
+	{
+	}
+
 	public class ScrollRect : UIBehaviour
 	{
 		public class ScrollRectEvent : UnityEvent<Vector2> { }
@@ -220,7 +225,7 @@ namespace UnityEngine.UI
 				for (int axis = 0; axis < 2; axis++)
 				{
 					float half = (content.sizeDelta[axis] - view.sizeDelta[axis]) * 0.5f;
-					if (half > 0f) normalized[axis] = Mathf.Clamp01((half - content.anchoredPosition[axis]) / (2f * half));
+					if (half > 0f) normalized[axis] = Mathf.Clamp01((half + Centred(view, axis) - content.anchoredPosition[axis]) / (2f * half));
 				}
 				return normalized;
 			}
@@ -253,6 +258,12 @@ namespace UnityEngine.UI
 			m_Velocity = dt > 0f ? delta / dt : Vector2.zero;
 		}
 
+		// The content's position that puts its centre on the view's centre (their pivots may lie elsewhere).
+		private float Centred(RectTransform view, int axis)
+		{
+			return (0.5f - view.pivot[axis]) * view.sizeDelta[axis] - (0.5f - content.pivot[axis]) * content.sizeDelta[axis];
+		}
+
 		// Keeps a content larger than the view covering it, along each axis (the view is this object's rect).
 		private void Clamp()
 		{
@@ -262,7 +273,7 @@ namespace UnityEngine.UI
 			for (int axis = 0; axis < 2; axis++)
 			{
 				float half = (content.sizeDelta[axis] - view.sizeDelta[axis]) * 0.5f;
-				if (half > 0f) pos[axis] = Mathf.Clamp(pos[axis], -half, half);
+				if (half > 0f) pos[axis] = Mathf.Clamp(pos[axis], Centred(view, axis) - half, Centred(view, axis) + half);
 			}
 			content.anchoredPosition = pos;
 		}

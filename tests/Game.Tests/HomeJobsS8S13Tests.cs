@@ -118,6 +118,27 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The rows scroll under a finger within their view; a tap on a row in the view shows that player, one outside it does nothing.</summary>
+		[Fact]
+		public void S8TheTableRowsScrollUnderAFingerAndATapOnARowShowsThatPlayer()
+		{
+			using (TestGame game = NewPlayerAtHarbour())
+			{
+				game.Run("call LeagueTableMenu.Show", "wait 2");
+				LeagueTableMenu table = UnityEngine.Object.FindObjectOfType<LeagueTableMenu>();
+				// Retry is for a failed load only.
+				Assert.DoesNotContain("RetryButton", game.Host.Show());
+				// The player's own row is the lowest in the view; the row above the view takes no tap.
+				game.Run("tap 560 370");
+				Assert.Equal(12, (int)Host.SceneBuilder.Get(table, "visibleShipIdx"));
+				game.Run("tap 560 970");
+				Assert.Equal(12, (int)Host.SceneBuilder.Get(table, "visibleShipIdx"));
+				// A drag down brings the first row to the view's top.
+				game.Run("drag 560 870 560 170 1", "wait 1", "tap 560 890");
+				Assert.Equal(0, (int)Host.SceneBuilder.Get(table, "visibleShipIdx"));
+			}
+		}
+
 		/// <summary>A won league fight posts its result: the trophies grow, the beaten opponent loses one, the table shows both.</summary>
 		[Fact]
 		public void S8AWonLeagueFightIsPostedAndChangesTheTable()

@@ -123,6 +123,21 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A drag over the strip carries the cards with the finger; a card is dragged out only after a hold.</summary>
+		[Fact]
+		public void H2ADragOverTheStripCarriesTheCardsWithTheFinger()
+		{
+			using (TestGame game = Returning(300f, Weapon("classic_torpedo"), Weapon("classic_harpoon"), Weapon("classic_sniper"), Weapon("metal_cannon")))
+			{
+				game.Run(OpenShipyard, "wait 1.5");
+				Transform card = Object.FindObjectsOfType<InventoryUIItem>().First(c => c.gameObject.activeInHierarchy).transform;
+				float before = card.position.x;
+				game.Run("drag 1500 160 900 160 2");
+				Assert.InRange(card.position.x, before - 620f, before - 590f);
+				Assert.Equal(new[] { "classic_torpedo@-1", "classic_harpoon@-1", "classic_sniper@-1", "metal_cannon@-1" }, Installed());
+			}
+		}
+
 		[Fact]
 		public void H2ACardShowsItsItemAndDraggingAHullAndAWeaponOntoTheShipFitsThem()
 		{
@@ -134,7 +149,7 @@ namespace Game.Tests
 				Assert.Contains("text Name: Iron boat", card);
 				Assert.Contains("index=6>157", card);
 
-				game.Run("drag 1740 160 960 405 1", "wait 0.5", ScrollStripToTheEnd, "wait 1", "drag 195 160 736 535 1", "wait 0.5");
+				game.Run("drag 1740 160 960 405 1 0.3", "wait 0.5", ScrollStripToTheEnd, "wait 1", "drag 195 160 736 535 1 0.3", "wait 0.5");
 				Assert.True(InventoryScript.hullsInventory.hullsList[1].selected);
 				Assert.Contains("classic_harpoon@0", Installed());
 
@@ -152,9 +167,9 @@ namespace Game.Tests
 			using (TestGame game = Returning(300f, Weapon("classic_torpedo"), Weapon("classic_harpoon"), Weapon("classic_sniper"), Weapon("metal_cannon")))
 			{
 				// The wooden boat's slot 1 takes torpedoes, snipers and cannons, not harpoons.
-				game.Run(OpenShipyard, "wait 1.5", ScrollStripToTheEnd, "wait 1", "drag 195 160 877 535 1", "wait 0.5");
+				game.Run(OpenShipyard, "wait 1.5", ScrollStripToTheEnd, "wait 1", "drag 195 160 877 535 1 0.3", "wait 0.5");
 				Assert.Contains("classic_harpoon@-1", Installed());
-				game.Run("drag 285 160 736 535 1", "wait 0.5");
+				game.Run("drag 195 160 736 535 1 0.3", "wait 0.5");
 				Assert.Contains("classic_harpoon@0", Installed());
 				game.Run("drag 736 535 877 535 0.5", "wait 0.5");
 				Assert.Contains("classic_harpoon@0", Installed());
@@ -175,7 +190,7 @@ namespace Game.Tests
 				SecurePlayerPrefs.SetString("weapon_inventory", "{\"weaponList\":[" + Weapon("classic_harpoon").Replace("-1", "0") + "]}");
 				game.Host.Start();
 				game.Run("wait 3");
-				game.Run(OpenShipyard, "wait 1.5", "drag 1740 160 960 405 1", "wait 0.5");
+				game.Run(OpenShipyard, "wait 1.5", "drag 1740 160 960 405 1 0.3", "wait 0.5");
 				// The submarine's slot 0 takes torpedoes and cannons only.
 				Assert.Equal(new[] { "classic_harpoon@-1" }, Installed());
 				// Started again, the shipyard opens on the hull on the ship.
@@ -209,7 +224,7 @@ namespace Game.Tests
 				game.Run(OpenShipyard, "wait 1.5");
 				Assert.True(InventoryUIItem.scrollDisabledForTutor);
 				Assert.NotNull(Object.FindObjectOfType<ConnectTutorialHand>());
-				game.Run("drag 960 160 736 535 1", "wait 0.5");
+				game.Run("drag 960 160 736 535 1 0.3", "wait 0.5");
 				Assert.Contains("classic_sniper@0", Installed());
 				Assert.False(SecurePlayerPrefs.HasKey("show_item_install_tutor"));
 				Assert.True(ShipyardUIScript.inExitShipyardTutorial);
@@ -229,7 +244,7 @@ namespace Game.Tests
 				// past the 50 of the first tier, for 60 * 3 piastres.
 				game.Run(OpenShipyard, "wait 1.5", ScrollStripToTheEnd, "wait 1", "tap 195 160", "wait 0.3");
 				Assert.Contains("index=10>18 ", game.Host.Show());
-				game.Run("drag 795 160 60 540 1", "wait 4");
+				game.Run("drag 795 160 60 540 1 0.3", "wait 4");
 				string upgraded = game.Host.Show();
 				Assert.Contains("text Title: Upgrade complete!", upgraded);
 				Assert.Equal(220f, SecurePlayerPrefs.GetFloat("money"));
@@ -239,7 +254,7 @@ namespace Game.Tests
 				Assert.DoesNotContain(InventoryScript.weaponInventory.weaponList, w => w.name == "golden_sniper");
 
 				// The upgraded sniper sold: (10 + 20 + 50) / 2 piastres, as the sell label says.
-				game.Run("call DropPreviewMenu.TakeDrop", "wait 1", "drag 495 160 1900 20 1", "wait 1");
+				game.Run("call DropPreviewMenu.TakeDrop", "wait 1", "drag 495 160 1900 20 1 0.3", "wait 1");
 				Assert.Contains("text SellPrice: <sprite=\"button_icons\" index=\"0\">40", game.Host.Show());
 				Assert.Equal(260f, SecurePlayerPrefs.GetFloat("money"));
 				Assert.Equal(3, InventoryScript.weaponInventory.weaponList.Count);
@@ -252,7 +267,7 @@ namespace Game.Tests
 		{
 			using (TestGame game = Returning(10f, Weapon("classic_torpedo"), Weapon("classic_harpoon"), Weapon("classic_sniper"), Weapon("metal_cannon"), Weapon("golden_sniper")))
 			{
-				game.Run(OpenShipyard, "wait 1.5", ScrollStripToTheEnd, "wait 1", "tap 195 160", "wait 0.3", "drag 795 160 60 540 1", "wait 2");
+				game.Run(OpenShipyard, "wait 1.5", ScrollStripToTheEnd, "wait 1", "tap 195 160", "wait 0.3", "drag 795 160 60 540 1 0.3", "wait 2");
 				Assert.Contains("NotEnoughCurrencyMenu(not_enough_currency)", game.Host.Show());
 				Assert.Equal(10f, SecurePlayerPrefs.GetFloat("money"));
 				Assert.Equal(5, InventoryScript.weaponInventory.weaponList.Count);
@@ -264,7 +279,7 @@ namespace Game.Tests
 		{
 			using (TestGame game = Returning(300f, Weapon("classic_torpedo"), Weapon("classic_harpoon"), Weapon("classic_sniper"), Weapon("metal_cannon")))
 			{
-				game.Run(OpenShipyard, "wait 1.5", ScrollStripToTheEnd, "wait 1", "tap 795 160", "wait 0.3", "drag 795 160 1900 20 1", "wait 1");
+				game.Run(OpenShipyard, "wait 1.5", ScrollStripToTheEnd, "wait 1", "tap 795 160", "wait 0.3", "drag 795 160 1900 20 1 0.3", "wait 1");
 				Assert.DoesNotContain(InventoryScript.weaponInventory.weaponList, w => w.name == "metal_cannon");
 				string output = game.Run("tap 630 160", "wait 0.3");
 				Assert.DoesNotContain("Exception", output);
@@ -277,7 +292,7 @@ namespace Game.Tests
 		{
 			using (TestGame game = Returning(300f))
 			{
-				game.Run(OpenShipyard, "wait 1.5", "tap 1740 160", "wait 0.3", "drag 1210 160 60 540 1", "wait 4");
+				game.Run(OpenShipyard, "wait 1.5", "tap 1740 160", "wait 0.3", "drag 1210 160 60 540 1 0.3", "wait 4");
 				InventoryScript.InventoryHullData left = InventoryScript.hullsInventory.hullsList.Single();
 				Assert.Equal("metal_boat", left.name);
 				Assert.True(left.selected);

@@ -109,7 +109,7 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Too few rubies: nothing is bought and the not-enough-currency menu names what was wanted.</summary>
+		/// <summary>Too few rubies: nothing is bought, the not-enough-currency menu names what was wanted, and its Shop button leads back to the shop.</summary>
 		[Fact]
 		public void H4_TooFewRubiesShowNotEnoughCurrencyForAPackOrABox()
 		{
@@ -123,6 +123,9 @@ namespace Game.Tests
 				Assert.Contains("piastres: -  rubies: 30", shown);
 				Assert.Contains("design:Not Enough Currency:Ruby, Place - buy piastre pack1", GameAnalytics.Events);
 				Assert.Contains("design:Not Enough Currency:Ruby, Place - buy lootbox1", GameAnalytics.Events);
+				// Its Shop button closes it over the open shop.
+				game.Run("tap 960 240", "wait 1");
+				Assert.Contains("menus: ShopDialog(shop)" + Environment.NewLine, game.Host.Show());
 			}
 		}
 
@@ -307,21 +310,6 @@ namespace Game.Tests
 				Vector3 at = Active("DoubleForVideo").transform.position;
 				game.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", at.x + 960f, at.y + 540f), "wait 5");
 				Assert.Contains("piastres: 160", game.Host.Show());
-			}
-		}
-
-		/// <summary>The league table's rows stand one under another, and a tap on one shows that player's ship.</summary>
-		[Fact]
-		public void S8_ATapOnALeagueTableRowShowsThatPlayer()
-		{
-			using (TestGame game = PlayerAtHarbour(0))
-			{
-				game.Run("tap 360 90", "wait 2");
-				LeagueTableMenu table = UnityEngine.Object.FindObjectOfType<LeagueTableMenu>();
-				// The player is last of thirteen; the table scrolls to the opponent, the row above, shown at y 290.
-				Assert.Equal(11, (int)Host.SceneBuilder.Get(table, "visibleShipIdx"));
-				game.Run("tap 900 490", "wait 0.5");
-				Assert.Equal(9, (int)Host.SceneBuilder.Get(table, "visibleShipIdx"));
 			}
 		}
 
