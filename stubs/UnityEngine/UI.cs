@@ -197,15 +197,15 @@ namespace UnityEngine.UI
 		}
 	}
 
-	// Keeps inertia and velocity: a finger's drag moves the content, a velocity carries it on, slowing with
-	// decelerationRate while inertia is on and stopping at once when it is off; a content larger than the view
-	// is kept covering it (the clamped movement). onValueChanged tells of each move of the content, with its
-	// normalized position (0 to 1 along the scroll range; 0 at the left and at the bottom).
 	// Clips the UI under this object to its rectangle: what lies outside takes no touch.
 	public class RectMask2D : UIBehaviour
 	{
 	}
 
+	// Keeps inertia and velocity: a finger's drag moves the content, a velocity carries it on, slowing with
+	// decelerationRate while inertia is on and stopping at once when it is off; a content larger than the view
+	// is kept covering it (the clamped movement). onValueChanged tells of each move of the content, with its
+	// normalized position (0 to 1 along the scroll range; 0 at the left and at the bottom).
 	public class ScrollRect : UIBehaviour
 	{
 		public class ScrollRectEvent : UnityEvent<Vector2> { }
