@@ -100,12 +100,13 @@ namespace Backend
 		}
 
 		// The game's item names (its upgrades data); weapon types 0 torpedo, 1 harpoon, 2 sniper, 3 cannon;
-		// materials 0 wooden/classic, 1 metal, 2 golden.
+		// materials 0 wooden/classic, 1 metal, 2 golden. A seeded player of level 1 sails the wooden boat with
+		// one slot, as a player who has just begun does.
 		static readonly HullSpec[] Hulls = new HullSpec[]
 		{
 			new HullSpec("wooden_boat", 0, 1, 5, "1,2,3|0,2,3|1,2,3|0,2,3"),
-			new HullSpec("metal_boat", 1, 1, 5, "1,2,3|0,1,3|1,2,3|0,2,3"),
-			new HullSpec("golden_boat", 2, 1, 5, "0,1,2,3|0,1,2,3|0,1,2,3|0,1,2,3"),
+			new HullSpec("metal_boat", 1, 2, 5, "1,2,3|0,1,3|1,2,3|0,2,3"),
+			new HullSpec("golden_boat", 2, 2, 5, "0,1,2,3|0,1,2,3|0,1,2,3|0,1,2,3"),
 			new HullSpec("wooden_frigate", 0, 3, 5, "0,1,2,3|1,3|2,3|0,3"),
 			new HullSpec("metal_submarine", 1, 4, 5, "0,3|0,1,3|0,2,3|0,1,3"),
 			new HullSpec("golden_airship", 2, 8, 5, "2,3|1,2,3|0,2,3|2,3"),
@@ -459,7 +460,7 @@ namespace Backend
 			p.ShipTier = rng.Next(0, Math.Min(hull.Tiers, 1 + level / 6));
 			p.ShipHpFromNominal = (float)(0.9 + 0.25 * rng.NextDouble());
 
-			int slots = Math.Max(1, Math.Min(PlayerRecord.SlotCount, 1 + level / 4 + rng.Next(0, 2)));
+			int slots = Math.Max(1, Math.Min(PlayerRecord.SlotCount, 1 + level / 4 + rng.Next(0, Math.Min(level, 2))));
 			List<int> free = new List<int> { 0, 1, 2, 3 };
 			for (int s = 0; s < slots; s++)
 			{

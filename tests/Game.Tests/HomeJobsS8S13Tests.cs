@@ -254,6 +254,23 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The backend's level-1 opponents hold what a level-1 player can: the wooden boat, one slot, a weapon that drops at level 1.</summary>
+		[Fact]
+		public void S8TheLevelOneOpponentsHoldWhatALevelOnePlayerCan()
+		{
+			using (TestGame game = NewPlayerAtHarbour())
+			{
+				game.Run("call LeagueTableMenu.Show", "wait 2");
+				foreach (BackendCommunicationHandler.ShipSetupData opponent in BackendCommunicationHandler.instance.LeagueHighscorePlayers.Where(p => p.NickName != "Captain"))
+				{
+					Assert.Equal(1, opponent.Lvl);
+					Assert.Equal("wooden_boat", opponent.ShipName);
+					Assert.InRange(opponent.ShipActiveSlots.Count(active => active), 1, 1);
+					Assert.All(opponent.InstalledItemNames.Where(item => !string.IsNullOrEmpty(item)), item => Assert.Equal(1, InventoryScript.weaponsData[item].availibleFrom));
+				}
+			}
+		}
+
 		// ---- S9 quick fight ----
 
 		/// <summary>The backend's opponent with its ship and level; a video swaps it through the roulette; Fight starts the quick fight.</summary>
