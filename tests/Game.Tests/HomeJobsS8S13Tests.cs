@@ -286,7 +286,7 @@ namespace Game.Tests
 				{
 					Assert.Equal(1, opponent.Lvl);
 					Assert.Equal("wooden_boat", opponent.ShipName);
-					Assert.InRange(opponent.ShipActiveSlots.Count(active => active), 1, 1);
+					Assert.Equal(1, opponent.ShipActiveSlots.Count(active => active));
 					Assert.All(opponent.InstalledItemNames.Where(item => !string.IsNullOrEmpty(item)), item => Assert.Equal(1, InventoryScript.weaponsData[item].availibleFrom));
 				}
 			}
