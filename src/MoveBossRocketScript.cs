@@ -70,6 +70,16 @@ public class MoveBossRocketScript : MoveRocketScript
 		}
 	}
 	
+	/// <summary>
+	/// A rocket that has gone back to the pool drops its pending hand, which would stop time with no
+	/// rocket left to tap, and its tutorial, which its launcher asked of this launch only.
+	/// </summary>
+	protected void OnDisable()
+	{
+		CancelInvoke("ShowTapTutorial");
+		showTapTutor = showBossTapTutor = false;
+	}
+
 	protected void ShowTapTutorial()
 	{
 		tutorialHand = QuickPool.ObjectsPool.Spawn("BossRocketTapHandTutorial", rocketTransform.position, Quaternion.identity);

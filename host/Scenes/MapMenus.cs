@@ -23,8 +23,9 @@ namespace Host
 			BuildHarbourScreen();
 			BuildMapMenu();
 			BuildShipyard();
-			BuildShop();
+			// The shop lies over the booster shop, which opens it when the rubies are too few.
 			BuildBoosterShop();
+			BuildShop();
 			BuildMissions();
 			BuildLeagueTable();
 			BuildLeagueEnd();
@@ -478,9 +479,7 @@ namespace Host
 			GameObject loadingError = Ui(screen, "LoadingError", -400f, 0f, 600f, 300f, false);
 			SceneBuilder.Set(table, "loadingErrorStuff", loadingError);
 			OnClick(Btn(loadingError, "RetryButton", 0f, -100f, 300f, 100f), table.RetryLoadHighscore);
-			ShownWhileAnimatorBool errorShown = screen.AddComponent<ShownWhileAnimatorBool>();
-			errorShown.parameter = "loading_error_visible";
-			errorShown.shown = loadingError;
+			ShownWhileAnimatorBool.Add(screen, screen.GetComponent<Animator>(), "loading_error_visible", loadingError);
 			SceneBuilder.Set(table, "fightButton", OnClick(Btn(screen, "FightButton", 600f, -400f, 400f, 140f), table.Fight));
 			SceneBuilder.Set(table, "mapButton", OnClick(Btn(screen, "MapButton", 200f, -400f, 200f, 140f), () => escHandler.mapUi.Show(false)));
 			SceneBuilder.Set(table, "sceneTableStuffAnimator", sceneTableStuff);
@@ -515,7 +514,10 @@ namespace Host
 			SceneBuilder.Set(quickFight, "opponentlvlText", Label(screen, "OpponentLevel", 500f, 220f, 200f, 60f));
 			SceneBuilder.Set(quickFight, "FightBtn", OnClick(Btn(screen, "FightButton", 0f, -400f, 400f, 140f), quickFight.Fight));
 			SceneBuilder.Set(quickFight, "ChangeOppForAdsBtn", OnClick(Btn(screen, "ChangeOpponentButton", 500f, -400f, 400f, 140f), quickFight.ChangeOpponentForAds));
-			OnClick(Btn(screen, "RetryButton", 0f, 0f, 300f, 100f), quickFight.RetryLoadOpponent);
+			// The loading error, with its Retry button, shows while the scenery's animator has it.
+			GameObject loadingError = Ui(screen, "LoadingError", 0f, 0f, 600f, 300f, false);
+			OnClick(Btn(loadingError, "RetryButton", 0f, 0f, 300f, 100f), quickFight.RetryLoadOpponent);
+			ShownWhileAnimatorBool.Add(screen, quickFightBg, "loading_error_visible", loadingError);
 			SceneBuilder.Set(quickFight, "playerContainer", quickFightPlayer);
 			SceneBuilder.Set(quickFight, "opponentContainer", quickFightOpponent);
 			SceneBuilder.Set(quickFight, "opponentDeck", quickFightOpponentDeck);

@@ -287,6 +287,11 @@ namespace Host
 		{
 			GameObject go = Ui(canvas, name, 0f, 0f, ScreenWidth, ScreenHeight, active);
 			go.AddComponent<Animator>();
+			if (!fullScreen)
+			{
+				// A pop-up's backdrop: it takes the taps meant for the screen beneath it.
+				go.AddComponent<Image>();
+			}
 			T menu = go.AddComponent<T>();
 			menu.menuId = menuId;
 			menu.fullScreen = fullScreen;

@@ -134,9 +134,10 @@ namespace Host
 				GameObject chest = scene.Child(harbourRoot, "LootboxChest" + i);
 				Place(chest, chestX[i], HarbourY - 2.3f);
 				chest.AddComponent<SpriteRenderer>();
-				chest.AddComponent<Animator>();
+				Animator animator = chest.AddComponent<Animator>();
 				LootboxHarborChest script = chest.AddComponent<LootboxHarborChest>();
 				GameObject labels = Ui(chest, "Panel", 0f, 0f, 200f, 100f);
+				ShownWhileAnimatorBool.Add(chest, animator, "panel_visible", labels);
 				script.timeText = Tmp(labels, "Chest" + i + "Timer", 0f, 30f, 200f, 40f);
 				script.openPrice = Tmp(labels, "Chest" + i + "OpenPrice", 0f, -20f, 200f, 40f);
 				GameObject button = scene.Child(chest, "Button");

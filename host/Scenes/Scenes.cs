@@ -77,15 +77,25 @@ namespace Host
 		}
 	}
 
-	/// <summary>A part of a menu that its animator shows: on while the animator's bool is set (a loading error).</summary>
+	/// <summary>A part that an animator shows: on while the animator's bool is set (a loading error, a chest's panel).</summary>
 	public class ShownWhileAnimatorBool : MonoBehaviour
 	{
+		public Animator animator;
 		public string parameter;
 		public GameObject shown;
 
+		/// <summary>Shows the part while the animator's bool is set, checked by a component on an object that is on meanwhile.</summary>
+		internal static void Add(GameObject on, Animator animator, string parameter, GameObject shown)
+		{
+			ShownWhileAnimatorBool shownWhile = on.AddComponent<ShownWhileAnimatorBool>();
+			shownWhile.animator = animator;
+			shownWhile.parameter = parameter;
+			shownWhile.shown = shown;
+		}
+
 		void LateUpdate()
 		{
-			shown.SetActive(GetComponent<Animator>().GetBool(parameter));
+			shown.SetActive(animator.GetBool(parameter));
 		}
 	}
 

@@ -313,7 +313,8 @@ namespace Backend
 			File.WriteAllText(QuickFightRequestsFile, (n + 1).ToString());
 			Random rng = new Random(Seed(level, -1 - n, StableHash(deviceId)));
 			int persona = (n + StableHash(deviceId)) % SeedPlayersCount;
-			int lvl = Math.Max(1, level + rng.Next(-1, 2));
+			// About the player's level; a level-1 player meets level-1 players only, as in the league.
+			int lvl = Math.Max(1, level + rng.Next(-1, level > 1 ? 2 : 1));
 			PlayerRecord bot = SeedPlayer(persona, lvl, rng);
 			bot.Id = "quick_" + n + "_" + persona;
 			bot.Trophies = rng.Next(0, 20);

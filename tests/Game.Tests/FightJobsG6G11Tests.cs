@@ -146,6 +146,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void G6_ARocketThatHitsTheShipBeforeItsHandShowsLeavesTheFightRunning()
+		{
+			using (TestGame game = Fight(5, 0, true, "boss_rocket_tap_is_learned"))
+			{
+				ClearWaves(game);
+				MoveBossRocketScript rocket = null;
+				for (int i = 0; i < 300 && rocket == null; i++)
+				{
+					game.Run("wait 0.1");
+					rocket = Object.FindObjectsOfType<MoveBossRocketScript>().FirstOrDefault(r => r.showTapTutor);
+				}
+				// On screen, its hand due in a second, it reaches the ship first and goes back to the pool.
+				game.Run("wait 0.2");
+				rocket.transform.position = SpecialEffectsHelper.playerScript.transform.position;
+				game.Run("wait 0.1");
+				Assert.False(rocket.gameObject.activeInHierarchy);
+				game.Run("wait 3");
+				Assert.Equal(1f, Time.timeScale);
+				Assert.False(SecurePlayerPrefs.HasKey("rocket_tap_is_learned"));
+			}
+		}
+
+		[Fact]
 		public void G6_LevelZeroBossWinsTakesTheCoinsAndResetsTheRubies()
 		{
 			using (TestGame game = Fight(0))
