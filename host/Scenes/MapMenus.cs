@@ -23,18 +23,19 @@ namespace Host
 			BuildHarbourScreen();
 			BuildMapMenu();
 			BuildShipyard();
-			// The shop lies over the booster shop, which opens it when the rubies are too few.
 			BuildBoosterShop();
-			BuildShop();
 			BuildMissions();
 			BuildLeagueTable();
 			BuildLeagueEnd();
 			BuildQuickFight();
 			BuildLootboxMenus();
+			BuildLifeRefill();
+			// The shop lies over the screens and dialogs that stay on under it when their not-enough
+			// dialog opens it, and that dialog, among the dialogs, over the shop.
+			BuildShop();
 			BuildDialogs();
 			BuildCaptainAbilities();
 			BuildPartShop();
-			BuildLifeRefill();
 			BuildCurtainAndBlackout();
 			WireHarbourButtons();
 		}
@@ -536,17 +537,22 @@ namespace Host
 			escHandler.lootboxInfoMenu = lootboxInfoMenu;
 			GameObject info = lootboxInfoMenu.gameObject;
 			SceneBuilder.Set(lootboxInfoMenu, "title", Tmp(info, "Title", 0f, 350f, 900f, 80f));
-			Button start = OnClick(Btn(info, "StartOpenButton", 0f, -250f, 400f, 120f), lootboxInfoMenu.StartOpenProcess);
+			// The start shows while the box can be started, the timer and the open-now buttons while it opens.
+			GameObject canOpen = Ui(info, "CanOpen", 0f, 0f, ScreenWidth, ScreenHeight, false);
+			ShownWhileAnimatorBool.Add(info, info.GetComponent<Animator>(), "can_open_box", canOpen);
+			GameObject opening = Ui(info, "OpenInProgress", 0f, 0f, ScreenWidth, ScreenHeight, false);
+			ShownWhileAnimatorBool.Add(info, info.GetComponent<Animator>(), "open_in_progress", opening);
+			Button start = OnClick(Btn(canOpen, "StartOpenButton", 0f, -250f, 400f, 120f), lootboxInfoMenu.StartOpenProcess);
 			SceneBuilder.Set(lootboxInfoMenu, "startOpenBtnRect", (RectTransform)start.transform);
 			SceneBuilder.Set(lootboxInfoMenu, "timeToOpen", Tmp(start.gameObject, "TimeToOpen"));
-			Button ruby = OnClick(Btn(info, "OpenForRubyButton", -250f, -250f, 400f, 120f), lootboxInfoMenu.SpeedupForRuby);
+			Button ruby = OnClick(Btn(opening, "OpenForRubyButton", -250f, -250f, 400f, 120f), lootboxInfoMenu.SpeedupForRuby);
 			SceneBuilder.Set(lootboxInfoMenu, "speedupRubyBtnTransform", (RectTransform)ruby.transform);
 			lootboxInfoSpeedupPrice = Tmp(ruby.gameObject, "OpenForRubyLabel");
-			Button ads = OnClick(Btn(info, "OpenForVideoButton", 250f, -250f, 400f, 120f), lootboxInfoMenu.SpeedupForAds);
+			Button ads = OnClick(Btn(opening, "OpenForVideoButton", 250f, -250f, 400f, 120f), lootboxInfoMenu.SpeedupForAds);
 			OnClick(Btn(info, "CloseButton", 700f, 350f, 100f, 100f), escHandler.BackByStack);
 			SceneBuilder.Set(lootboxInfoMenu, "speedupForAdsBtn", ads);
 			lootboxInfoSpeedupAds = Tmp(ads.gameObject, "OpenForVideoLabel");
-			lootboxInfoTimer = Tmp(info, "OpensIn", 0f, 100f, 500f, 60f);
+			lootboxInfoTimer = Tmp(opening, "OpensIn", 0f, 100f, 500f, 60f);
 			SceneBuilder.Set(lootboxInfoMenu, "startLootboxOpenTutorHand", Animated(info, "StartOpenHand", 0f, -150f, false));
 			SceneBuilder.Set(lootboxInfoMenu, "openForRubyTutorHand", Animated(info, "OpenForRubyHand", -250f, -150f, false));
 			foreach (LootboxHarborChest chest in chests)
