@@ -85,6 +85,20 @@ namespace Game.Tests
 			return ((TextMesh)Host.SceneBuilder.Get(ship, "hpText")).text;
 		}
 
+		/// <summary>The boss's first rocket, which its launcher gives the rocket-tap tutorial, once it is fired.</summary>
+		static MoveBossRocketScript RocketWithItsTutorial(TestGame game)
+		{
+			ClearWaves(game);
+			MoveBossRocketScript rocket = null;
+			for (int i = 0; i < 300 && rocket == null; i++)
+			{
+				game.Run("wait 0.1");
+				rocket = Object.FindObjectsOfType<MoveBossRocketScript>().FirstOrDefault(r => r.showTapTutor);
+			}
+			Assert.NotNull(rocket);
+			return rocket;
+		}
+
 		static void HitBoss(float damage)
 		{
 			SpecialEffectsHelper.generator.BossObject.GetComponent<HealthScript>().Damage(damage, 0f, 503);
@@ -127,14 +141,7 @@ namespace Game.Tests
 		{
 			using (TestGame game = Fight(5, 0, true, "boss_rocket_tap_is_learned"))
 			{
-				ClearWaves(game);
-				MoveBossRocketScript rocket = null;
-				for (int i = 0; i < 300 && rocket == null; i++)
-				{
-					game.Run("wait 0.1");
-					rocket = Object.FindObjectsOfType<MoveBossRocketScript>().FirstOrDefault(r => r.showTapTutor);
-				}
-				Assert.NotNull(rocket);
+				MoveBossRocketScript rocket = RocketWithItsTutorial(game);
 				// Tapped at once, before its tutorial hand shows.
 				Vector3 screen = Camera.main.WorldToScreenPoint(rocket.transform.position);
 				game.Host.Tap(screen.x, screen.y);
@@ -150,13 +157,7 @@ namespace Game.Tests
 		{
 			using (TestGame game = Fight(5, 0, true, "boss_rocket_tap_is_learned"))
 			{
-				ClearWaves(game);
-				MoveBossRocketScript rocket = null;
-				for (int i = 0; i < 300 && rocket == null; i++)
-				{
-					game.Run("wait 0.1");
-					rocket = Object.FindObjectsOfType<MoveBossRocketScript>().FirstOrDefault(r => r.showTapTutor);
-				}
+				MoveBossRocketScript rocket = RocketWithItsTutorial(game);
 				// On screen, its hand due in a second, it reaches the ship first and goes back to the pool.
 				game.Run("wait 0.2");
 				rocket.transform.position = SpecialEffectsHelper.playerScript.transform.position;
