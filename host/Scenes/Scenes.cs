@@ -84,7 +84,7 @@ namespace Host
 		public string parameter;
 		public GameObject shown;
 
-		/// <summary>Shows the part while the animator's bool is set, checked by a component on an object that is on meanwhile.</summary>
+		/// <summary>Shows the part while the animator's bool is set; the check runs on an object that stays on meanwhile.</summary>
 		internal static void Add(GameObject on, Animator animator, string parameter, GameObject shown)
 		{
 			ShownWhileAnimatorBool shownWhile = on.AddComponent<ShownWhileAnimatorBool>();
