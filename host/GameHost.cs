@@ -281,7 +281,18 @@ namespace Host
 				}
 				Collider2D collider = o.GetComponent<Collider2D>();
 				Vector3 world = o.transform.position + (Vector3)(collider != null ? collider.offset : Vector2.zero);
-				if (camera == null || rect.width >= 0f || !OnScreen(at = camera.WorldToScreenPoint(world)))
+				if (camera == null || rect.width >= 0f)
+				{
+					continue;
+				}
+				at = camera.WorldToScreenPoint(world);
+				// A thing at the edge, partly in view, is listed at the screen's nearest point that touches it.
+				Vector2 edge = new Vector2(Mathf.Clamp(at.x, 0f, Screen.width - 1), Mathf.Clamp(at.y, 0f, Screen.height - 1));
+				if (!OnScreen(at) && collider != null && collider.OverlapPoint(camera.ScreenToWorldPoint(edge)))
+				{
+					at = edge;
+				}
+				if (!OnScreen(at))
 				{
 					continue;
 				}

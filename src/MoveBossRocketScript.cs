@@ -71,12 +71,19 @@ public class MoveBossRocketScript : MoveRocketScript
 	}
 	
 	/// <summary>
-	/// A rocket that has gone back to the pool drops its pending hand, which would stop time with no
-	/// rocket left to tap, and its tutorial, which its launcher asked of this launch only.
+	/// A rocket that has gone back to the pool drops its pending hand, and gives back the time that its
+	/// shown hand was slowing, either of which would stop time with no rocket left to tap; and its
+	/// tutorial, which its launcher asked of this launch only. The fight's helper is gone when its scene
+	/// closes.
 	/// </summary>
 	protected void OnDisable()
 	{
 		CancelInvoke("ShowTapTutorial");
+		if ((showTapTutor || showBossTapTutor) && tutorialHand != null && Singletons.Get<SpecialEffectsHelper>() != null)
+		{
+			Singletons.Get<SpecialEffectsHelper>().RestoreTimeScale(2f);
+		}
+		tutorialHand = null;
 		showTapTutor = showBossTapTutor = false;
 	}
 

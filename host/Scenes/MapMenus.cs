@@ -44,10 +44,12 @@ namespace Host
 		void BuildTopPanel()
 		{
 			GameObject panel = Ui(canvas, "TopPanel", 0f, 480f, ScreenWidth, 120f);
-			panel.AddComponent<Animator>();
+			Animator animator = panel.AddComponent<Animator>();
 			topPanel = panel.AddComponent<UiTopPanel>();
 			topPanelBackBtn = Btn(panel, "BackButton", -860f, 0f, 120f, 100f);
 			topPanelBackBtn.onClick.AddListener(escHandler.BackByStack);
+			// As the game sets it for the harbour, until the first screen is shown.
+			topPanelBackBtn.interactable = false;
 			SceneBuilder.Set(topPanel, "backBtn", topPanelBackBtn);
 			SceneBuilder.Set(topPanel, "currencyLabel", Tmp(panel, "Currency", -500f, 0f, 500f, 80f));
 			addCurrencyButton = Btn(panel, "AddCurrencyButton", -150f, 0f, 80f, 80f);
@@ -60,6 +62,9 @@ namespace Host
 			SceneBuilder.Set(topPanel, "starCornerRect", (RectTransform)Ui(panel, "StarCorner", 470f, 0f, 60f, 60f).transform);
 			SceneBuilder.Set(topPanel, "gameplay", false);
 			GameObject settings = Ui(panel, "Settings", 860f, 0f, 120f, 400f);
+			// Shown at the start, as at the harbour; the game hides them for every other screen.
+			animator.SetBool("SettingsBtnsVisible", true);
+			ShownWhileAnimatorBool.Add(panel, animator, "SettingsBtnsVisible", settings);
 			Btn(settings, "SettingsButton", 0f, 0f, 100f, 100f).onClick.AddListener(topPanel.ToggleSettings);
 			Button music = Btn(settings, "MusicSfxButton", 0f, -120f, 100f, 100f);
 			music.onClick.AddListener(topPanel.ToggleMusicSfxMode);
@@ -86,6 +91,8 @@ namespace Host
 			hand.AddComponent<SpriteRenderer>();
 			hand.AddComponent<Animator>();
 			SceneBuilder.Set(harbour, "openLootboxTutorHand", hand);
+			// The open-box tutorial's cutout: the chest, and not the harbour's buttons below it.
+			SceneBuilder.Set(harbour, "tutorCutoutSize", 170);
 
 			harbourButtons = new Button[HarbourButtons.Length];
 			for (int i = 0; i < HarbourButtons.Length; i++)

@@ -126,13 +126,13 @@ namespace Host
 			Place(above, 0f, HarbourY + 1.2f);
 			aboveShipUi = above.transform;
 
-			// Loot-box chests on the quay: one per stored box, at most four.
+			// Loot-box chests on the quay, clear of the harbour's buttons: one per stored box, at most four.
 			chests = new LootboxHarborChest[4];
 			float[] chestX = { -4.6f, -3.2f, 3.2f, 4.6f };
 			for (int i = 0; i < chests.Length; i++)
 			{
 				GameObject chest = scene.Child(harbourRoot, "LootboxChest" + i);
-				Place(chest, chestX[i], HarbourY - 2.3f);
+				Place(chest, chestX[i], HarbourY - 1.8f);
 				chest.AddComponent<SpriteRenderer>();
 				Animator animator = chest.AddComponent<Animator>();
 				LootboxHarborChest script = chest.AddComponent<LootboxHarborChest>();

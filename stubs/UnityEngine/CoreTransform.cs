@@ -160,6 +160,18 @@ namespace UnityEngine
 			return m_Children.ToArray().GetEnumerator();
 		}
 
+		// Moves it to the end of its parent's children (a root, of the roots): drawn last, over its siblings.
+		public void SetAsLastSibling()
+		{
+			if (m_Parent == null)
+			{
+				EngineCore.BecameRoot(m_GameObject);
+				return;
+			}
+			m_Parent.m_Children.Remove(this);
+			m_Parent.m_Children.Add(this);
+		}
+
 		public void SetParent(Transform parent)
 		{
 			SetParent(parent, true);

@@ -170,6 +170,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void G6_ARocketThatLeavesTheViewWhileItsHandSlowsTimeLeavesTheFightRunning()
+		{
+			using (TestGame game = Fight(5, 0, true, "boss_rocket_tap_is_learned"))
+			{
+				MoveBossRocketScript rocket = RocketWithItsTutorial(game);
+				for (int i = 0; i < 30 && Time.timeScale == 1f; i++)
+				{
+					game.Run("wait 0.1");
+				}
+				Assert.True(Time.timeScale < 1f);
+				// Its hand shows and time slows; then it leaves play (a carrier's rocket past the edge) for the pool.
+				QuickPool.ObjectsPool.Despawn(rocket.gameObject);
+				game.Run("wait 3");
+				Assert.Equal(1f, Time.timeScale);
+				Assert.False(SecurePlayerPrefs.HasKey("rocket_tap_is_learned"));
+			}
+		}
+
+		[Fact]
 		public void G6_LevelZeroBossWinsTakesTheCoinsAndResetsTheRubies()
 		{
 			using (TestGame game = Fight(0))

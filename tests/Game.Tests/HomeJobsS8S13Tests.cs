@@ -369,7 +369,7 @@ namespace Game.Tests
 			using (TestGame game = NewPlayerAtHarbour(() => SaveBoxes(false)))
 			{
 				Assert.False(EscHandlerMainMenu.InOpenLootboxTutorial);
-				game.Run("tap 184 152", "wait 1", "tap 960 290", "wait 3");
+				game.Run("tap 184 236", "wait 1", "tap 960 290", "wait 3");
 				Assert.Contains("text Chest0Timer: <sprite=\"button_icons\" index=5>14M", game.Host.Show());
 			}
 		}

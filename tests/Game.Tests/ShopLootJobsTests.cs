@@ -294,7 +294,7 @@ namespace Game.Tests
 			using (TestGame game = PlayerAtHarbour(0, 1, () => { StoreBox(null, 4); SecurePlayerPrefs.DeleteKey("open_box_tutor_complete"); SecurePlayerPrefs.SetBool("prize_rubies_for_open_box", true); }))
 			{
 				// The fourth chest, at the quay's right end (world x 4.6).
-				game.Run("tap 1736 152", "wait 1");
+				game.Run("tap 1736 236", "wait 1");
 				Assert.DoesNotContain("LootboxInfoMenu", game.Host.Show());
 			}
 		}
