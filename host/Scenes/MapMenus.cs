@@ -44,7 +44,7 @@ namespace Host
 		void BuildTopPanel()
 		{
 			GameObject panel = Ui(canvas, "TopPanel", 0f, 480f, ScreenWidth, 120f);
-			Animator animator = panel.AddComponent<Animator>();
+			panel.AddComponent<Animator>();
 			topPanel = panel.AddComponent<UiTopPanel>();
 			topPanelBackBtn = Btn(panel, "BackButton", -860f, 0f, 120f, 100f);
 			topPanelBackBtn.onClick.AddListener(escHandler.BackByStack);
@@ -62,9 +62,6 @@ namespace Host
 			SceneBuilder.Set(topPanel, "starCornerRect", (RectTransform)Ui(panel, "StarCorner", 470f, 0f, 60f, 60f).transform);
 			SceneBuilder.Set(topPanel, "gameplay", false);
 			GameObject settings = Ui(panel, "Settings", 860f, 0f, 120f, 400f);
-			// Shown at the start, as at the harbour; the game hides them for every other screen.
-			animator.SetBool("SettingsBtnsVisible", true);
-			ShownWhileAnimatorBool.Add(panel, animator, "SettingsBtnsVisible", settings);
 			Btn(settings, "SettingsButton", 0f, 0f, 100f, 100f).onClick.AddListener(topPanel.ToggleSettings);
 			Button music = Btn(settings, "MusicSfxButton", 0f, -120f, 100f, 100f);
 			music.onClick.AddListener(topPanel.ToggleMusicSfxMode);

@@ -74,9 +74,8 @@ namespace Host
 			escHandler = managers.AddComponent<EscHandlerMainMenu>();
 			BuildCanvas();
 			BuildManagers();
-			// Over the screens and pop-ups, the menus built with the managers too: the top panel, whose buttons
-			// take their taps wherever they show; over it, the tutorials' blackout and the curtain.
-			topPanel.transform.SetAsLastSibling();
+			// Over the screens, the pop-ups and the top panel, the menus built with the managers too: the
+			// tutorials' blackout and the curtain.
 			escHandler.TutorBlackout.transform.SetAsLastSibling();
 			escHandler.LoadingScreen.transform.SetAsLastSibling();
 			BuildCameraScripts();
