@@ -69,6 +69,21 @@ public class MoveBossRocketScript : MoveRocketScript
 			Invoke("ShowTapTutorial", 2f);
 		}
 	}
+
+	/// <summary>
+	/// A rocket that leaves the view waits for its hand until it is back on screen; a hand that it
+	/// takes out of view goes, and gives back the time that it was slowing.
+	/// </summary>
+	void OnBecameInvisible()
+	{
+		CancelInvoke("ShowTapTutorial");
+		if (tutorialHand != null)
+		{
+			Singletons.Get<SpecialEffectsHelper>().RestoreTimeScale(2f);
+			QuickPool.ObjectsPool.Despawn(tutorialHand);
+			tutorialHand = null;
+		}
+	}
 	
 	/// <summary>
 	/// A rocket that has gone back to the pool drops its pending hand, and gives back the time that its

@@ -85,15 +85,15 @@ namespace Game.Tests
 			return ((TextMesh)Host.SceneBuilder.Get(ship, "hpText")).text;
 		}
 
-		/// <summary>The boss's first rocket, which its launcher gives the rocket-tap tutorial, once it is fired.</summary>
-		static MoveBossRocketScript RocketWithItsTutorial(TestGame game)
+		/// <summary>The boss's first rocket, which its launcher gives the rocket-tap tutorial (or the boss-rocket one), once it is fired.</summary>
+		static MoveBossRocketScript RocketWithItsTutorial(TestGame game, bool bossTutorial = false)
 		{
 			ClearWaves(game);
 			MoveBossRocketScript rocket = null;
 			for (int i = 0; i < 300 && rocket == null; i++)
 			{
 				game.Run("wait 0.1");
-				rocket = Object.FindObjectsOfType<MoveBossRocketScript>().FirstOrDefault(r => r.showTapTutor);
+				rocket = Object.FindObjectsOfType<MoveBossRocketScript>().FirstOrDefault(r => bossTutorial ? r.showBossTapTutor : r.showTapTutor);
 			}
 			Assert.NotNull(rocket);
 			return rocket;
@@ -185,6 +185,34 @@ namespace Game.Tests
 				game.Run("wait 3");
 				Assert.Equal(1f, Time.timeScale);
 				Assert.False(SecurePlayerPrefs.HasKey("rocket_tap_is_learned"));
+			}
+		}
+
+		[Fact]
+		public void G6_TheBossRocketsHandWaitsForItsRocketInViewWhoseTapIsLearned()
+		{
+			using (TestGame game = Fight(5, 0, true, "rocket_tap_is_learned"))
+			{
+				MoveBossRocketScript rocket = RocketWithItsTutorial(game, true);
+				// It climbs above the view and stays there past the time of its hand: time runs on.
+				for (int i = 0; i < 30; i++)
+				{
+					rocket.transform.position = Camera.main.ScreenToWorldPoint(new Vector3(1200f, 1300f, 0f));
+					game.Run("wait 0.1");
+				}
+				Assert.Equal(1f, Time.timeScale);
+				// Back in view, its hand comes and slows time; the tap on it lets the fight go on.
+				Vector3 screen = new Vector3(1200f, 700f, 0f);
+				for (int i = 0; i < 40 && Time.timeScale == 1f; i++)
+				{
+					rocket.transform.position = Camera.main.ScreenToWorldPoint(screen);
+					game.Run("wait 0.1");
+				}
+				Assert.True(Time.timeScale < 1f);
+				game.Host.Tap(screen.x, screen.y);
+				game.Run("wait 3");
+				Assert.Equal(1f, Time.timeScale);
+				Assert.True(SecurePlayerPrefs.HasKey("boss_rocket_tap_is_learned"));
 			}
 		}
 
