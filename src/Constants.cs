@@ -176,8 +176,8 @@ public static class Constants
 	public const float WeaponMaxCritChanceMult = 1.3f;
 
 	/// <summary>
-	/// Buy prices in piastres by position in the sections of Resources/upgrades. Hulls all use
-	/// the first ship price; snipers use the ship prices too.
+	/// Buy prices in piastres by position in the sections of Resources/upgrades; snipers use the
+	/// ship prices too.
 	/// </summary>
 	public static readonly int[] ShipsBuyPrices = new int[] { 500, 800, 1500, 2500, 4000, 6000 };
 	public static readonly int[] CannonsBuyPrices = new int[] { 300, 700, 1500, 0, 2500, 4000 };

@@ -168,8 +168,8 @@ public class HarborPreviewCameraControl : MonoBehaviour
                 // keeps the world point under the fingers in place while zooming.
                 _camera.transform.position += _camera.transform.TransformDirection((t0p + t1p - center) * _camera.orthographicSize / center.y);
                 _camera.orthographicSize += p * orthoZoomSpeed;
-                // The result always lies just below the clamp range, at most maxZoom - 0.001.
-                _camera.orthographicSize = Mathf.Clamp(_camera.orthographicSize, minZoom, maxZoom) - 0.001f;
+                // The result lies within the range, at most maxZoom - 0.001.
+                _camera.orthographicSize = Mathf.Clamp(_camera.orthographicSize, minZoom, maxZoom - 0.001f);
                 _camera.transform.position -= _camera.transform.TransformDirection((p0 + p1 - center) * _camera.orthographicSize / center.y);
             }
         }

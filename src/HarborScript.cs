@@ -560,12 +560,12 @@ public class HarborScript : MonoBehaviour
 
     /// <summary>
     /// Removes a card with a 0.15 s tween instead of a full relayout. Cards before it move right
-    /// and cards after it move left by half its width, and the later cards get their index lowered
-    /// by one. It must run after the inventory list entry is already removed.
+    /// and cards after it move left by half its width and spacing, and the later cards get their
+    /// index lowered by one. It must run after the inventory list entry is already removed.
     /// </summary>
     private void ImplodeSpaceForWastedItem(int itemIdx)
     {
-        float HalfItemWidth = currentInventoryItems[itemIdx].Width * 0.5f;
+        float HalfItemWidth = (currentInventoryItems[itemIdx].Width + inventoryElementsOffset) * 0.5f;
         scrollWidth -= currentInventoryItems[itemIdx].Width + inventoryElementsOffset;
         currentInventoryItems[itemIdx].Despawn();
         for (int i = 0; i < currentInventoryItems.Count; i++)
@@ -1007,11 +1007,10 @@ public class HarborScript : MonoBehaviour
         {
             float tmpF = drugFusePoints * Time.unscaledDeltaTime * fillSpeed;
             fusePointsToAdd -= tmpF;
-            // On overshoot the last step is replaced by the overshoot amount instead of the
-            // remaining part.
+            // On overshoot the last step adds only the remaining part.
             if (fusePointsToAdd < 0)
             {
-                tmpF = -fusePointsToAdd;
+                tmpF += fusePointsToAdd;
             }
 
             itemFuse += tmpF;
@@ -1150,9 +1149,15 @@ public class HarborScript : MonoBehaviour
         ImplodeSpaceForWastedItem(idx);
 
         // A sold selected card that was the last one leaves the selection on the new last card.
+        bool soldSelected = idx == selectedItemIdx;
         if (idx < selectedItemIdx || selectedItemIdx >= currentInventoryItems.Count)
         {
             selectedItemIdx--;
+        }
+        // The card that takes the sold card's selection is highlighted and shown.
+        if (soldSelected)
+        {
+            InventorySelectionChanged(selectedItemIdx);
         }
 
         tmpMoney += gainedPiasters;
@@ -1655,7 +1660,7 @@ public class HarborScript : MonoBehaviour
         DOTween.To(
                 () => { return onScreenShip.transform.position; },
                 x => { onScreenShip.transform.position = x; },
-                newPos, 0.33f).SetEase(Ease.OutExpo).Play();
+                newPos, 0.33f).SetEase(Ease.OutExpo).SetTarget(onScreenShip).Play();
     }
 
     /// <summary>

@@ -655,6 +655,7 @@ public class InventoryScript
 					}
 					// Hull keys are bare element names; a duplicate name makes Add throw.
 					hullsData.Add(child.Name, data);
+					idx++;
 				}
 			}
 			else if (node.Name.Equals("cannons")) {

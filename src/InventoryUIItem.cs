@@ -151,9 +151,9 @@ public class InventoryUIItem : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 			}
 		}
 
-		// Almost no sideways movement while moving down counts as a swipe, so the drag starts at
-		// once.
-		if (Mathf.Abs(touchStartPos.x - touchPos.x) < 0.04f && touchStartPos.y > touchPos.y) {
+		// Almost no sideways movement while moving down past a tap's tolerance counts as a swipe,
+		// so the drag starts at once.
+		if (Mathf.Abs(touchStartPos.x - touchPos.x) < 0.04f && touchStartPos.y - touchPos.y >= 0.005f) {
 			CancelInvoke("SpawnItemWorld");
 			
 			SpawnItemWorld();

@@ -169,29 +169,29 @@ public class LootboxHarborChest : MonoBehaviour {
 		// Setting Capacity to zero only shrinks to the current length, which is zero here.
 		stringBuilder.Capacity = 0;
 
-		if (ts.Hours > 0) {
-			stringBuilder.Append(ts.Hours + "H ");
+		if (ts.TotalHours >= 1) {
+			stringBuilder.Append((int)ts.TotalHours + "H ");
 		}
 		if (ts.Minutes > 0) {
 			stringBuilder.Append(ts.Minutes + "M ");
 		}
-		// Seconds are shown only under an hour; 3725 seconds gives "1H 2M ".
-		if (ts.Hours <= 0) {
+		// Seconds are shown only under an hour; 3725 seconds gives "1H 2M ", and days count as
+		// hours, so 90000 gives "25H ".
+		if (ts.TotalHours < 1) {
 			stringBuilder.Append(ts.Seconds + "S");
 		}
 		return stringBuilder.ToString();
 	}
 
 	/// <summary>
-	/// Piecewise linear price: minimum up to a minute, then ramps to the hour, day and week prices;
-	/// the first ramp starts at 1, not the minimum.
+	/// Piecewise linear price: minimum up to a minute, then ramps to the hour, day and week prices.
 	/// </summary>
 	public static int GetSpeedupPrice(int seconds) {
 		if (seconds <= 60) {
 			return Constants.MinSpeedUpBoxOpenPrice;
 		}
 		if (seconds <= 3600) {
-			return Mathf.RoundToInt( (Constants.HourSpeedUpBoxOpenPrice - Constants.MinSpeedUpBoxOpenPrice) / 3540f * (seconds-60) + 1);
+			return Mathf.RoundToInt( (Constants.HourSpeedUpBoxOpenPrice - Constants.MinSpeedUpBoxOpenPrice) / 3540f * (seconds-60) + Constants.MinSpeedUpBoxOpenPrice);
 		}
 		if (seconds <= 86400) {
 			return Mathf.RoundToInt((Constants.DaySpeedUpBoxOpenPrice - Constants.HourSpeedUpBoxOpenPrice) / 82800f * (seconds-3600) + Constants.HourSpeedUpBoxOpenPrice);

@@ -27,7 +27,7 @@ public class ShipWeaponClick : MonoBehaviour
     {
         // Touches over a UI element belong to the UI, so a tap through a panel never selects a
         // slot.
-        if (EventSystem.current.IsPointerOverGameObject())
+        if (Input.touchCount > 0 && EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId))
             return;
 
         if (Input.touchCount > 0)

@@ -149,6 +149,13 @@ namespace DG.Tweening
 			return t;
 		}
 
+		public static T SetTarget<T>(this T t, object target) where T : Tween
+		{
+			if (t != null && t.active)
+				t.target = target;
+			return t;
+		}
+
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
 		{
 			if (t != null && t.active)
