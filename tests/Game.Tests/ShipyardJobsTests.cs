@@ -139,6 +139,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void H2ATapWhoseFingerSlipsATinyBitDownSelectsTheCard()
+		{
+			using (TestGame game = Returning(300f))
+			{
+				game.Run(OpenShipyard, "wait 1.5", "drag 1740 160 1740 159.5 0.1", "wait 0.5");
+				Assert.Contains("text Name: Iron boat", game.Host.Show());
+				Assert.Null(Object.FindObjectOfType<InventoryWorldItem>());
+			}
+		}
+
+		[Fact]
 		public void H2ACardShowsItsItemAndDraggingAHullAndAWeaponOntoTheShipFitsThem()
 		{
 			using (TestGame game = Returning(300f, Weapon("classic_torpedo"), Weapon("classic_harpoon"), Weapon("classic_sniper"), Weapon("metal_cannon")))
@@ -216,6 +227,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void H2TwoFingersHeldStillKeepTheZoom()
+		{
+			using (TestGame game = Returning(300f))
+			{
+				game.Run(OpenShipyard, "wait 1.5", "pinch 960 700 400 400 0.1");
+				float size = Camera.main.orthographicSize;
+				game.Run("pinch 960 700 400 400 3");
+				Assert.Equal(size, Camera.main.orthographicSize, 3);
+			}
+		}
+
+		[Fact]
 		public void H2TheInstallTutorialEndsWhenItsWeaponIsOnTheShip()
 		{
 			using (TestGame game = ReturningToTutorial(300f, "classic_sniper", Weapon("classic_torpedo"), Weapon("classic_harpoon"), Weapon("classic_sniper"), Weapon("metal_cannon")))
@@ -284,6 +307,17 @@ namespace Game.Tests
 				string output = game.Run("tap 630 160", "wait 0.3");
 				Assert.DoesNotContain("Exception", output);
 				Assert.Contains("text Name: Sniper rifle", game.Host.Show());
+			}
+		}
+
+		[Fact]
+		public void H3SellingTheSelectedCardShowsTheCardThatTakesItsPlace()
+		{
+			using (TestGame game = Returning(300f, Weapon("classic_torpedo"), Weapon("classic_harpoon"), Weapon("classic_sniper"), Weapon("metal_cannon")))
+			{
+				game.Run(OpenShipyard, "wait 1.5", ScrollStripToTheEnd, "wait 1", "tap 495 160", "wait 0.3", "drag 495 160 1900 20 1 0.3", "wait 1");
+				Assert.DoesNotContain(InventoryScript.weaponInventory.weaponList, w => w.name == "classic_sniper");
+				Assert.Contains("text Name: Iron cannon", game.Host.Show());
 			}
 		}
 

@@ -267,6 +267,16 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A box of 30 hours started now shows all its hours.</summary>
+		[Fact]
+		public void H6_AChestWithMoreThanADayLeftShowsAllItsHours()
+		{
+			using (TestGame game = PlayerAtHarbour(0, 1, () => { StoreBox(TimeSpan.Zero); InventoryScript.Lootbox box = InventoryScript.lootboxesInventory.lootboxesList[0]; box.secToOpen = 30 * 3600; InventoryScript.lootboxesInventory.lootboxesList[0] = box; }))
+			{
+				Assert.Contains("text Chest0Timer: <sprite=\"button_icons\" index=5>29H 59M ", game.Host.Show());
+			}
+		}
+
 		/// <summary>Too few rubies keep the box; a video opens it free.</summary>
 		[Fact]
 		public void H6_TooFewRubiesKeepTheBoxAndAVideoOpensItFree()
