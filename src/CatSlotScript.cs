@@ -276,7 +276,7 @@ public class CatSlotScript : MonoBehaviour
 		if (touch.phase == TouchPhase.Began)
 		{
 			touchStarted = mCollider.OverlapPoint(worldPos)
-				&& (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject());
+				&& (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject(touch.fingerId));
 			touchStartPos = touch.position;
 		}
 		else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)

@@ -227,18 +227,18 @@ public class LootboxInfoMenu : BaseUIMenu, IRewardedVideoAdListener {
 
 	/// <summary>
 	/// Hours are shown without seconds, and seconds only when under an hour: 3725 gives "1H 2M ",
-	/// 125 gives "2M 5S". Whole days are dropped from the text.
+	/// 125 gives "2M 5S". Whole days count as hours: 90000 gives "25H ".
 	/// </summary>
 	private string FormatTimeSpan (int seconds) {
 		TimeSpan t = new TimeSpan(0, 0, 0, seconds);
 		System.Text.StringBuilder sb = new System.Text.StringBuilder ();
-		if (t.Hours > 0) {
-			sb.Append (t.Hours + "H ");
+		if (t.TotalHours >= 1) {
+			sb.Append ((int)t.TotalHours + "H ");
 		}
 		if (t.Minutes > 0) {
 			sb.Append (t.Minutes + "M ");
 		}
-		if (t.Hours <= 0) {
+		if (t.TotalHours < 1) {
 			sb.Append (t.Seconds + "S");
 		}
 

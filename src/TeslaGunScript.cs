@@ -126,7 +126,7 @@ public class TeslaGunScript : MonoBehaviour
 		{
 			return;
 		}
-		if (EventSystem.current != null && EventSystem.current.IsPointerOverGameObject())
+		if (EventSystem.current != null && EventSystem.current.IsPointerOverGameObject(touch.fingerId))
 		{
 			return;
 		}

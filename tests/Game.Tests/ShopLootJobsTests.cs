@@ -267,12 +267,15 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A box of 30 hours started now shows all its hours.</summary>
+		/// <summary>A box of 30 hours shows all its hours before and after it starts opening.</summary>
 		[Fact]
 		public void H6_AChestWithMoreThanADayLeftShowsAllItsHours()
 		{
-			using (TestGame game = PlayerAtHarbour(0, 1, () => { StoreBox(TimeSpan.Zero); InventoryScript.Lootbox box = InventoryScript.lootboxesInventory.lootboxesList[0]; box.secToOpen = 30 * 3600; InventoryScript.lootboxesInventory.lootboxesList[0] = box; }))
+			using (TestGame game = PlayerAtHarbour(0, 1, () => { StoreBox(null); InventoryScript.Lootbox box = InventoryScript.lootboxesInventory.lootboxesList[0]; box.secToOpen = 30 * 3600; InventoryScript.lootboxesInventory.lootboxesList[0] = box; }))
 			{
+				game.Run("tap 184 236", "wait 1");
+				Assert.Contains("text TimeToOpen: Unlock <sprite=\"button_icons\" index=5>30H ", game.Host.Show());
+				game.Run("tap 960 290", "wait 1");
 				Assert.Contains("text Chest0Timer: <sprite=\"button_icons\" index=5>29H 59M ", game.Host.Show());
 			}
 		}
