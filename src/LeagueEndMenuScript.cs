@@ -51,9 +51,10 @@ public class LeagueEndMenuScript : BaseUIMenu
         lootbox.SetActive(leagueResult);
         looseStuff.SetActive(!leagueResult);
 
-        // A win adds a box only while fewer than 4 are held. Otherwise the screen still shows the
-        // box but nothing is added.
-        if (leagueResult && InventoryScript.lootboxesInventory.lootboxesList.Count < 4)
+        // A win adds a box only while fewer than 4 are held, and only when the screen is first
+        // shown, not when back returns to it. Otherwise the screen still shows the box but nothing
+        // is added.
+        if (leagueResult && !goingBack && InventoryScript.lootboxesInventory.lootboxesList.Count < 4)
         {
             InventoryScript.Lootbox newLootbox = InventoryScript.Lootbox.DefaultValue();
             newLootbox.secToOpen = Constants.LootboxSecToOpenBase;
@@ -68,13 +69,13 @@ public class LeagueEndMenuScript : BaseUIMenu
             newLootbox.randItemsCount = 3;
             newLootbox.imgIdx = 2;
             // This adds one random item per two leagues: randItemsCount = 3 + (league-1)/2, so
-            // league 5 gives 5. The loop counts leagueNumber down to zero or below. It must
-            // therefore stay after every other use of it, and the next Show reads the saved result
-            // instead.
+            // league 5 gives 5. The loop counts a copy of leagueNumber down, so a later Show still
+            // shows this result.
+            int leaguesLeft = leagueNumber;
             while (true)
             {
-                leagueNumber -= 2;
-                if (leagueNumber <= 0)
+                leaguesLeft -= 2;
+                if (leaguesLeft <= 0)
                     break;
                 newLootbox.randItemsCount++;
             }

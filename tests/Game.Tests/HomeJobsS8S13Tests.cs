@@ -257,6 +257,21 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>Back from the shop opened over the league's end shows the same result again and grants no second box.</summary>
+		[Fact]
+		public void S8BackFromTheShopOverTheLeagueEndShowsTheSameResult()
+		{
+			using (TestGame game = LeaguePlayerAtHarbour(10))
+			{
+				game.Run("tap 750 1020", "wait 1", "key Escape", "wait 1");
+				string shown = game.Host.Show();
+				Assert.Contains("text Title: League 1 is over", shown);
+				Assert.Contains("text OkLabel: Grab", shown);
+				Assert.Single(InventoryScript.lootboxesInventory.lootboxesList);
+				Assert.DoesNotContain("Exception", game.Output.ToString());
+			}
+		}
+
 		/// <summary>When the backend's league time runs out at the harbour, the result shows: a loss out of the prize places gives no box.</summary>
 		[Fact]
 		public void S8ALeagueThatRunsOutAtTheHarbourShowsItsResult()
