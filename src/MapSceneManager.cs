@@ -143,7 +143,7 @@ public class MapSceneManager : MonoBehaviour
 			if (dailyRewardDay == 7) {
 				SecurePlayerPrefs.SetInt ("daily_reward_idx", 0);
 			}
-			SecurePlayerPrefs.SetString ("last_run_time", now.ToString (format));
+			SecurePlayerPrefs.SetString ("last_run_time", now.ToString (format, CultureInfo.InvariantCulture));
 		}
 	}
 

@@ -108,7 +108,7 @@ public class MissionsControllerScript : MonoBehaviour {
 
         AddNewMissions();
 
-        SecurePlayerPrefs.SetString("last_missions_upd_time", now.ToString(format));
+        SecurePlayerPrefs.SetString("last_missions_upd_time", now.ToString(format, CultureInfo.InvariantCulture));
         SaveActiveMissions();
     }
 

@@ -400,6 +400,24 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void S7_MissionsSavedOnAPhoneThatWritesTimesWithDotsLoadOnTheNextStart()
+		{
+			using (TestGame game = new TestGame())
+			{
+				SetUpPlayer();
+				// The game was opened once before, so the daily reward's time is saved too.
+				SecurePlayerPrefs.SetBool("first_enter_ever", true);
+				CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+				game.Run("wait 3");
+				game.Host.Start();
+				CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+				game.Run("wait 3");
+				Assert.DoesNotContain("Exception", game.Output.ToString());
+				Assert.Equal(4, MissionsControllerScript.GetActiveMissions().Count);
+			}
+		}
+
 		// ---- S9 ----
 
 		[Fact]
