@@ -102,6 +102,7 @@ public class EscHandlerMainMenu : EscHandler
 			menuStack.Push(harborUi);
 			topPanel.SetAddCurrencyBtnVisiblility(!InStartLeagueTutor && !InSetupItemTutorial);
 			topPanel.SetBackButtonVisiblility(false);
+			topPanel.SetSettingsBtnVisibility(true);
 			topPanel.SetVisiblity(true);
 		}
 		else

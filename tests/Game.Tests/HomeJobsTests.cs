@@ -246,6 +246,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void S5_TheSettingsShowAtTheHarbourReachedAfterTheNameAndTheStory()
+		{
+			using (TestGame game = new TestGame())
+			{
+				game.Run("wait 3", "call InputNicknameMenu.OnNicknameChanged Captain", "call InputNicknameMenu.Confirm", "wait 0.5");
+				for (int line = 0; line < 10 && game.Host.Show().Contains("DialogsMenu(dialog)"); line++)
+				{
+					game.Run("call DialogsMenu.Next", "wait 0.5");
+				}
+				game.Run("wait 1");
+				Assert.Contains("HarborUIScript(harbor)", game.Host.Show());
+				Assert.True(UnityEngine.Object.FindObjectOfType<UiTopPanel>().GetComponent<Animator>().GetBool("SettingsBtnsVisible"));
+			}
+		}
+
+		[Fact]
 		public void WithNoLivesLeftTheLivesFullNotificationIsDueWhenTheLastBottleRefills()
 		{
 			using (TestGame game = new TestGame())
