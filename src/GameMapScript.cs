@@ -241,9 +241,9 @@ public class GameMapScript : MonoBehaviour {
     {
         BackendCommunicationHandler.OnFriendsMarkersLoad -= FBFriendsMapMarkersLoaded;
 
-        // Assumes at least as many scene markers as loaded friends; extra friends index past the
-        // list. A friend whose max level matches no circle gets a picture but no balloon.
-        for (int i = 0; i < BackendCommunicationHandler.instance.FriendsMapMarkers.markers.Count; i++)
+        // Friends beyond the scene's markers get none. A friend whose max level matches no circle
+        // gets a picture but no balloon.
+        for (int i = 0; i < BackendCommunicationHandler.instance.FriendsMapMarkers.markers.Count && i < friendsMapMarkers.Count; i++)
         {
             FBFriendMapMarker mapMarker = friendsMapMarkers[i];
             if (mapMarker == null) {
