@@ -39,9 +39,9 @@ public class LeagueAndLootboxTimeoutsHandler : MonoBehaviour
             strBuilder.Length = 0;
             strBuilder.Capacity = 0;
             spanToLeagueEnd = spanToLeagueEnd.Add(new TimeSpan(0, 0, -1));
-            if (spanToLeagueEnd.Hours > 0)
+            if (spanToLeagueEnd.TotalHours >= 1.0)
             {
-                strBuilder.Append(spanToLeagueEnd.Hours + "H ");
+                strBuilder.Append((int)spanToLeagueEnd.TotalHours + "H ");
             }
             if (spanToLeagueEnd.Minutes > 0)
             {

@@ -225,6 +225,22 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A league with three days left shows them in the harbour's hours.</summary>
+		[Fact]
+		public void S8TheLeagueTimerCountsTheDaysLeftInHours()
+		{
+			using (TestGame game = NewPlayerAtHarbour(() =>
+			{
+				BackendServer server = BackendServer.Instance;
+				server.LeagueDuration = TimeSpan.FromDays(7);
+				TimeSpan shift = server.LeagueEndAt(DateTime.UtcNow) - TimeSpan.FromDays(3) - DateTime.UtcNow;
+				server.Clock = () => DateTime.UtcNow + shift;
+			}))
+			{
+				Assert.StartsWith("71H 59M ", EngineHost.AllObjects().First(o => o.name == "LeagueEndsIn").GetComponent<TMPro.TextMeshProUGUI>().text);
+			}
+		}
+
 		/// <summary>Reaching the trophy goal ends the league at the next harbour visit: first place, a box, a level and an ability point.</summary>
 		[Fact]
 		public void S8TheTrophyGoalWinsTheLeagueWithALootbox()
