@@ -520,9 +520,9 @@ public class LeagueTableMenu : BaseUIMenu
 		stringBuilder.Length = 0;
 		stringBuilder.Capacity = 0;
 		tmpSpan = BackendCommunicationHandler.instance.SpanToLeagueEnd;
-		if (tmpSpan.Hours > 0)
+		if (tmpSpan.TotalHours >= 1.0)
 		{
-			stringBuilder.Append(tmpSpan.Hours + "H ");
+			stringBuilder.Append((int)tmpSpan.TotalHours + "H ");
 		}
 		if (tmpSpan.Minutes > 0)
 		{
