@@ -26,9 +26,11 @@ public class NotificationHandler : MonoBehaviour
 			{
 				value = SecurePlayerPrefs.GetBool("current_notification_mode");
 			}
-			// Nothing is scheduled while the player has turned notifications off.
+			// Nothing is scheduled while the player has turned notifications off; achievement
+			// progress is still saved.
 			if (!value)
 			{
+				AchievementHandler.SaveAchivementProgress();
 				return;
 			}
 			// Existing reminders are cancelled first so repeated pauses do not pile up duplicates.

@@ -262,6 +262,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void S5_WithNotificationsOffLeavingTheAppStillSavesTheAchievements()
+		{
+			using (TestGame game = new TestGame())
+			{
+				SetUpPlayer();
+				SecurePlayerPrefs.SetBool("current_notification_mode", false);
+				game.Run("wait 3", "call LeagueTableMenu.Show", "wait 1.5", "call LeagueTableMenu.Fight", "wait 14");
+				SpecialEffectsHelper.generator.currentPatternScript.GetAliveEnemies()[0].GetComponent<HealthScript>().Damage(1000f, 0f, 503);
+				game.Run("key Escape", "wait 0.5", "call PauseMenuScript.ToMainMenu", "wait 6", "app pause");
+				Assert.Contains("\"enemiesKilled\":1,", SecurePlayerPrefs.GetString("achievements_progress"));
+			}
+		}
+
+		[Fact]
 		public void WithNoLivesLeftTheLivesFullNotificationIsDueWhenTheLastBottleRefills()
 		{
 			using (TestGame game = new TestGame())
