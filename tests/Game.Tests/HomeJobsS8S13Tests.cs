@@ -225,6 +225,22 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A league with three days left shows them in the harbour's hours.</summary>
+		[Fact]
+		public void S8TheLeagueTimerCountsTheDaysLeftInHours()
+		{
+			using (TestGame game = NewPlayerAtHarbour(() =>
+			{
+				BackendServer server = BackendServer.Instance;
+				server.LeagueDuration = TimeSpan.FromDays(7);
+				TimeSpan shift = server.LeagueEndAt(DateTime.UtcNow) - TimeSpan.FromDays(3) - DateTime.UtcNow;
+				server.Clock = () => DateTime.UtcNow + shift;
+			}))
+			{
+				Assert.StartsWith("71H 59M ", EngineHost.AllObjects().First(o => o.name == "LeagueEndsIn").GetComponent<TMPro.TextMeshProUGUI>().text);
+			}
+		}
+
 		/// <summary>Reaching the trophy goal ends the league at the next harbour visit: first place, a box, a level and an ability point.</summary>
 		[Fact]
 		public void S8TheTrophyGoalWinsTheLeagueWithALootbox()
@@ -252,6 +268,21 @@ namespace Game.Tests
 			{
 				game.Run("tap 960 160", "wait 4.5", "key Escape", "wait 1");
 				Assert.DoesNotContain("league_end", game.Host.Show());
+				Assert.Single(InventoryScript.lootboxesInventory.lootboxesList);
+				Assert.DoesNotContain("Exception", game.Output.ToString());
+			}
+		}
+
+		/// <summary>Back from the shop opened over the league's end shows the same result again and grants no second box.</summary>
+		[Fact]
+		public void S8BackFromTheShopOverTheLeagueEndShowsTheSameResult()
+		{
+			using (TestGame game = LeaguePlayerAtHarbour(10))
+			{
+				game.Run("tap 750 1020", "wait 1", "key Escape", "wait 1");
+				string shown = game.Host.Show();
+				Assert.Contains("text Title: League 1 is over", shown);
+				Assert.Contains("text OkLabel: Grab", shown);
 				Assert.Single(InventoryScript.lootboxesInventory.lootboxesList);
 				Assert.DoesNotContain("Exception", game.Output.ToString());
 			}

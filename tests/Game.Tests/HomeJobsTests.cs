@@ -246,6 +246,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void S5_TheSettingsShowAtTheHarbourReachedAfterTheNameAndTheStory()
+		{
+			using (TestGame game = new TestGame())
+			{
+				game.Run("wait 3", "call InputNicknameMenu.OnNicknameChanged Captain", "call InputNicknameMenu.Confirm", "wait 0.5");
+				for (int line = 0; line < 10 && game.Host.Show().Contains("DialogsMenu(dialog)"); line++)
+				{
+					game.Run("call DialogsMenu.Next", "wait 0.5");
+				}
+				game.Run("wait 1");
+				Assert.Contains("HarborUIScript(harbor)", game.Host.Show());
+				Assert.True(UnityEngine.Object.FindObjectOfType<UiTopPanel>().GetComponent<Animator>().GetBool("SettingsBtnsVisible"));
+			}
+		}
+
+		[Fact]
+		public void S5_WithNotificationsOffLeavingTheAppStillSavesTheAchievements()
+		{
+			using (TestGame game = new TestGame())
+			{
+				SetUpPlayer();
+				SecurePlayerPrefs.SetBool("current_notification_mode", false);
+				game.Run("wait 3", "call LeagueTableMenu.Show", "wait 1.5", "call LeagueTableMenu.Fight", "wait 14");
+				SpecialEffectsHelper.generator.currentPatternScript.GetAliveEnemies()[0].GetComponent<HealthScript>().Damage(1000f, 0f, 503);
+				game.Run("key Escape", "wait 0.5", "call PauseMenuScript.ToMainMenu", "wait 6", "app pause");
+				Assert.Contains("\"enemiesKilled\":1,", SecurePlayerPrefs.GetString("achievements_progress"));
+			}
+		}
+
+		[Fact]
 		public void WithNoLivesLeftTheLivesFullNotificationIsDueWhenTheLastBottleRefills()
 		{
 			using (TestGame game = new TestGame())
@@ -397,6 +427,24 @@ namespace Game.Tests
 				var again = MissionsControllerScript.GetActiveMissions().Where(m => before.ContainsKey(m.Key)).ToList();
 				Assert.NotEmpty(again);
 				Assert.All(again, m => Assert.Equal(before[m.Key], m.Value.target));
+			}
+		}
+
+		[Fact]
+		public void S7_MissionsSavedOnAPhoneThatWritesTimesWithDotsLoadOnTheNextStart()
+		{
+			using (TestGame game = new TestGame())
+			{
+				SetUpPlayer();
+				// The game was opened once before, so the daily reward's time is saved too.
+				SecurePlayerPrefs.SetBool("first_enter_ever", true);
+				CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+				game.Run("wait 3");
+				game.Host.Start();
+				CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+				game.Run("wait 3");
+				Assert.DoesNotContain("Exception", game.Output.ToString());
+				Assert.Equal(4, MissionsControllerScript.GetActiveMissions().Count);
 			}
 		}
 
