@@ -85,6 +85,13 @@ public class MissionsDialog : BaseUIMenu, IRewardedVideoAdListener
     {
         // Stops any running countdown first so a repeat refresh doesn't tick twice per second.
         CancelInvoke("DecrementTimerToMissionUpdate");
+        // A repeat refresh (after a reroll) fills the slots afresh, so claims match activeMissions.
+        foreach (GameObject view in missionViewsOnScreen)
+        {
+            view.SetActive(false);
+        }
+        missionViewsOnScreen.Clear();
+        missionViewScripts.Clear();
         MissionsControllerScript.LoadActiveMissions();
         activeMissions = MissionsControllerScript.GetActiveMissions();
         

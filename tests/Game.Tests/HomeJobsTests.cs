@@ -400,6 +400,25 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void S7_AClaimAfterARerollPaysTheMissionInItsSlot()
+		{
+			using (TestGame game = new TestGame())
+			{
+				SetUpPlayer();
+				SecurePlayerPrefs.SetBool("mission_claim_learned", true);
+				game.Run("wait 3", "call MissionsDialog.Show", "wait 0.5");
+				var first = MissionsControllerScript.GetActiveMissions().First();
+				game.Run("call MissionsControllerScript.IncrementMissionProgressIfActive " + first.Key + " " + first.Value.target,
+					"call MissionsDialog.ClaimRewardForMission Mission0", "wait 1", "call MissionsDialog.UpdateMissions", "wait 1.5");
+				var rerolled = MissionsControllerScript.GetActiveMissions().First();
+				game.Run("call MissionsControllerScript.IncrementMissionProgressIfActive " + rerolled.Key + " " + rerolled.Value.target,
+					"call MissionsDialog.ClaimRewardForMission Mission0", "wait 1");
+				Assert.False(MissionsControllerScript.GetActiveMissions().ContainsKey(rerolled.Key));
+				Assert.Equal(30, (int)(SecurePlayerPrefs.GetFloat("money") + SecurePlayerPrefs.GetFloat("ruby")));
+			}
+		}
+
 		// ---- S9 ----
 
 		[Fact]
