@@ -84,6 +84,7 @@ public class DropPreviewMenu : BaseUIMenu
 			return;
 		
 		base.Show(goingBack);
+		allDropTaken = false;
 		ShowNextDrop ();
     }
 

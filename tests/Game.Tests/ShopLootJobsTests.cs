@@ -37,10 +37,11 @@ namespace Game.Tests
 			return game;
 		}
 
-		/// <summary>A stored league box of 15 minutes, with two random items and a cannon; started that long ago, or not; count of them.</summary>
-		static void StoreBox(TimeSpan? startedAgo, int count = 1)
+		/// <summary>A stored league box of 15 minutes, with two random items and a cannon (and these piastres); started that long ago, or not; count of them.</summary>
+		static void StoreBox(TimeSpan? startedAgo, int count = 1, int piastres = 0)
 		{
 			InventoryScript.Lootbox box = InventoryScript.Lootbox.DefaultValue();
+			box.piastres = piastres;
 			box.name = "League 1 chest";
 			box.secToOpen = 900;
 			box.randItemsCount = 2;
@@ -249,6 +250,24 @@ namespace Game.Tests
 				game.Run("call DropPreviewMenu.TakeDrop", "wait 1");
 				Assert.Contains("menus: HarborUIScript(harbor)", game.Host.Show());
 				Assert.DoesNotContain("error:", game.Output.ToString());
+			}
+		}
+
+		/// <summary>A second box opened in the same visit shows its items after its piastres, as the first did.</summary>
+		[Fact]
+		public void H6_ASecondBoxOfTheVisitShowsItsItemsAfterItsPiastres()
+		{
+			using (TestGame game = PlayerAtHarbour(10, 1, () => StoreBox(null, 2, 50)))
+			{
+				for (int box = 0; box < 2; box++)
+				{
+					game.Run("call LootboxHarborChest.OpenDetailsMenu", "wait 1", "call LootboxInfoMenu.StartOpenProcess", "wait 1", "call LootboxInfoMenu.SpeedupForRuby", "wait 1",
+						"call OpenLootboxMenuScript.OpenLootbox", "wait 1.5", "call DropPreviewMenu.TakeDrop", "wait 1");
+					Assert.Contains("menus: DropPreviewMenu(item_preview)", game.Host.Show());
+					game.Run("call DropPreviewMenu.TakeDrop", "wait 1");
+					Assert.Contains("menus: HarborUIScript(harbor)", game.Host.Show());
+				}
+				Assert.Contains("piastres: 100", game.Host.Show());
 			}
 		}
 
