@@ -326,7 +326,8 @@ public class QuickFightMenuScript : BaseUIMenu, IRewardedVideoAdListener {
 			BackendCommunicationHandler.OnQuickFightOpponentLoaded += QuickOpponentLoadComplete;
 			shouldStartRullete = true;
 		} else {
-			// Skipped ad: only the swap button is re-enabled.
+			// Skipped ad: the same opponent stays, so Fight comes back and the swap button if an ad can show.
+			FightBtn.interactable = true;
 			ChangeOppForAdsBtn.interactable = Appodeal.canShow (Appodeal.REWARDED_VIDEO);
 		}
 		MusicControllerScript.instance.PlayMenuMusic ();

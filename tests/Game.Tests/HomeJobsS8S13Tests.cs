@@ -321,6 +321,19 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A swap video skipped before its end keeps the opponent, and the tap on Fight starts the fight.</summary>
+		[Fact]
+		public void S9ASkippedSwapVideoLeavesFightOn()
+		{
+			using (TestGame game = LeaguePlayerAtHarbour(0))
+			{
+				// The ad plug-in tells of a skipped video by closing it unfinished.
+				game.Run("call QuickFightMenuScript.Show", "wait 1", "call QuickFightMenuScript.ChangeOpponentForAds", "call QuickFightMenuScript.onRewardedVideoClosed false", "wait 2");
+				game.Run("tap 960 140", "wait 8");
+				Assert.Contains("scene: Gameplay", game.Host.Show());
+			}
+		}
+
 		/// <summary>Fight while the opponent is still loading stays at the harbour.</summary>
 		[Fact]
 		public void S9FightWhileTheOpponentLoadsIsIgnored()
