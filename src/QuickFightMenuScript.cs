@@ -126,8 +126,9 @@ public class QuickFightMenuScript : BaseUIMenu, IRewardedVideoAdListener {
 			bgStuffAnimator.SetBool ("loading_error_visible", false);
 			bgStuffAnimator.SetBool ("content_visible", false);
 			oppContainerAnimator.SetBool ("visible", false);
-			// Re-subscribes while a load is in flight; the handler unsubscribes itself when
-			// called.
+			// Subscribes once while a load is in flight (Show may have already); the handler
+			// unsubscribes itself when called.
+			BackendCommunicationHandler.OnQuickFightOpponentLoaded -= QuickOpponentLoadComplete;
 			BackendCommunicationHandler.OnQuickFightOpponentLoaded += QuickOpponentLoadComplete;
 		} else if (BackendCommunicationHandler.instance.QuickFightOppLoadedOk) {
 			if(EscHandlerMainMenu.InStartQuickFightTutor) {
