@@ -157,16 +157,15 @@ public class ShopDialog : BaseUIMenu
 
     public void ToggleFilter(int type)
     {
-        // User scrolling is off during the tween so a drag cannot fight it; the tween's completion
-        // turns it back on.
-        scroll.enabled = false;
-
         for (i = 0; i < partitionMarkers.Length; i++)
         {
             // Only the marker flagged as its section's start is used as the scroll target; the tab
             // toggles change even if none matches.
             if(partitionMarkers[i].Type == type && partitionMarkers[i].isStart)
             {
+                // User scrolling is off during the tween so a drag cannot fight it; the tween's
+                // completion turns it back on.
+                scroll.enabled = false;
                 // set pos to partition start
                 Vector2 contentPos = contentRect.anchoredPosition;
                 // Moves the marker's x to the canvas's left half-width mark, then shifts it 550
