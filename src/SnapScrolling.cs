@@ -60,8 +60,8 @@ public class SnapScrolling : MonoBehaviour
         }
 
         lastSelectedIdx = -1;
-        // Nothing runs until there is at least one item, as FixedUpdate reads pansPos[0].
-        if (pans.Count > 0) inited = true;
+        // Nothing runs while there is no item, as FixedUpdate reads pansPos[0].
+        inited = pans.Count > 0;
     }
 
     void FixedUpdate()
