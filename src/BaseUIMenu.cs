@@ -37,7 +37,7 @@ public class BaseUIMenu : MonoBehaviour
         this.visible = true;
         base.gameObject.SetActive(true);
         // Cancels any pending hide so a quick reopen is not switched off by the previous close.
-        base.CancelInvoke("StartHideTimeout");
+        base.StopCoroutine("StartHideTimeout");
         if (this.hasAnimator)
         {
             this.mAnimator.SetBool("visible", this.visible);
@@ -76,12 +76,11 @@ public class BaseUIMenu : MonoBehaviour
         // finish before the object turns off.
         if (disableSelfAfterHide)
         {
-            // StopCoroutine by name does not stop a coroutine started from an IEnumerator, so the
-            // earlier timer can keep running; the visible check inside it stops a reopened menu
-            // from being disabled.
+            // Started by name, so StopCoroutine by name ends an earlier timer and only one counts
+            // down.
             StopCoroutine("StartHideTimeout");
             this.hideTimer = this.visibilityChangeDuration;
-            base.StartCoroutine(this.StartHideTimeout());
+            base.StartCoroutine("StartHideTimeout");
         }
     }
 
