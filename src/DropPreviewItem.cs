@@ -359,8 +359,8 @@ public class DropPreviewItem : MonoBehaviour, IRewardedVideoAdListener
     }
 
     /// <summary>
-    /// Stops a running count animation. The coroutine clears the flag when it sees it. Also returns
-    /// the icon to the pool.
+    /// Stops a running count animation. The coroutine clears the flag when it sees it, and a new
+    /// count clears it when it starts. Also returns the icon to the pool, once.
     /// </summary>
     public void Release ()
     {
@@ -368,6 +368,7 @@ public class DropPreviewItem : MonoBehaviour, IRewardedVideoAdListener
         CancelInvoke("ShowFuseSequence");
         if(itemIcon != null)
             QuickPool.ObjectsPool.Despawn(itemIcon);
+        itemIcon = null;
     }
 
     /// <summary>
@@ -436,6 +437,7 @@ public class DropPreviewItem : MonoBehaviour, IRewardedVideoAdListener
             SecurePlayerPrefs.SetInt("current_mana", curr);
         }
 
+        breakDoubleRewardSequence = false;
         StartCoroutine(ShowFuseSequence());
     }
 
