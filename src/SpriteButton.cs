@@ -132,9 +132,9 @@ public class SpriteButton : MonoBehaviour
             else if((touch.phase == TouchPhase.Canceled || touch.phase == TouchPhase.Ended) && active)
             {
                 active = false;
-                // A click needs the release on the button and at most 24 pixels of drift from
-                // where it began, so drags do not count.
-                if (CheckTouch(touch.position) && Vector2.Distance(touchStartPositon, touch.position) < 24.0f)
+                // A click needs a release (not a cancel) on the button and at most 24 pixels of
+                // drift from where it began, so drags do not count.
+                if (touch.phase == TouchPhase.Ended && CheckTouch(touch.position) && Vector2.Distance(touchStartPositon, touch.position) < 24.0f)
                     {
                         m_OnClick.Invoke();
                     }
