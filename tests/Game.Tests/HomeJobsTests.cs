@@ -385,22 +385,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void S7_ARerollDrawsAMissionAgainWithTheSameTarget()
-		{
-			using (TestGame game = new TestGame())
-			{
-				SetUpPlayer();
-				game.Run("wait 3", "call MissionsDialog.Show", "wait 0.5");
-				var before = MissionsControllerScript.GetActiveMissions().ToDictionary(m => m.Key, m => m.Value.target);
-				game.Run(TapOn("RerollButton"), "wait 8");
-				// Four of the five missions open at level 1 are drawn each time, so some come again.
-				var again = MissionsControllerScript.GetActiveMissions().Where(m => before.ContainsKey(m.Key)).ToList();
-				Assert.NotEmpty(again);
-				Assert.All(again, m => Assert.Equal(before[m.Key], m.Value.target));
-			}
-		}
-
-		[Fact]
 		public void S7_AClaimAfterARerollPaysTheMissionInItsSlot()
 		{
 			using (TestGame game = new TestGame())
@@ -416,6 +400,22 @@ namespace Game.Tests
 					"call MissionsDialog.ClaimRewardForMission Mission0", "wait 1");
 				Assert.False(MissionsControllerScript.GetActiveMissions().ContainsKey(rerolled.Key));
 				Assert.Equal(30, (int)(SecurePlayerPrefs.GetFloat("money") + SecurePlayerPrefs.GetFloat("ruby")));
+			}
+		}
+
+		[Fact]
+		public void S7_ARerollDrawsAMissionAgainWithTheSameTarget()
+		{
+			using (TestGame game = new TestGame())
+			{
+				SetUpPlayer();
+				game.Run("wait 3", "call MissionsDialog.Show", "wait 0.5");
+				var before = MissionsControllerScript.GetActiveMissions().ToDictionary(m => m.Key, m => m.Value.target);
+				game.Run(TapOn("RerollButton"), "wait 8");
+				// Four of the five missions open at level 1 are drawn each time, so some come again.
+				var again = MissionsControllerScript.GetActiveMissions().Where(m => before.ContainsKey(m.Key)).ToList();
+				Assert.NotEmpty(again);
+				Assert.All(again, m => Assert.Equal(before[m.Key], m.Value.target));
 			}
 		}
 
