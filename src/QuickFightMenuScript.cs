@@ -126,8 +126,9 @@ public class QuickFightMenuScript : BaseUIMenu, IRewardedVideoAdListener {
 			bgStuffAnimator.SetBool ("loading_error_visible", false);
 			bgStuffAnimator.SetBool ("content_visible", false);
 			oppContainerAnimator.SetBool ("visible", false);
-			// Re-subscribes while a load is in flight; the handler unsubscribes itself when
-			// called.
+			// Subscribes once while a load is in flight (Show may have already); the handler
+			// unsubscribes itself when called.
+			BackendCommunicationHandler.OnQuickFightOpponentLoaded -= QuickOpponentLoadComplete;
 			BackendCommunicationHandler.OnQuickFightOpponentLoaded += QuickOpponentLoadComplete;
 		} else if (BackendCommunicationHandler.instance.QuickFightOppLoadedOk) {
 			if(EscHandlerMainMenu.InStartQuickFightTutor) {
@@ -326,7 +327,8 @@ public class QuickFightMenuScript : BaseUIMenu, IRewardedVideoAdListener {
 			BackendCommunicationHandler.OnQuickFightOpponentLoaded += QuickOpponentLoadComplete;
 			shouldStartRullete = true;
 		} else {
-			// Skipped ad: only the swap button is re-enabled.
+			// Skipped ad: the same opponent stays, so Fight comes back and the swap button if an ad can show.
+			FightBtn.interactable = true;
 			ChangeOppForAdsBtn.interactable = Appodeal.canShow (Appodeal.REWARDED_VIDEO);
 		}
 		MusicControllerScript.instance.PlayMenuMusic ();
