@@ -216,9 +216,9 @@ public class AngryWeapon : BaseWeaponScript {
         xDist = 0f;
         dist = 0f;
         vectorsDiff = Vector3.zero;
-        // The anchor is the tail's screen position; all drag distances below are in screen pixels
-        // relative to it.
-        startPos = mCamera.WorldToScreenPoint(tailSprite.transform.position);
+        // The anchor is the tail's screen position (the weapon's own without a tail); all drag
+        // distances below are in screen pixels relative to it.
+        startPos = mCamera.WorldToScreenPoint((haveTail ? tailTransform : mTransform).position);
         tempRay.origin = startPos;
         sightLine.enabled = true;
         CorrectTouchEffect();
@@ -247,11 +247,13 @@ public class AngryWeapon : BaseWeaponScript {
             vectorsDiff = startPos - pos;
 
             // The stretch sound and vibration fire once per drag; the flag is cleared when the
-            // touch ends.
+            // touch ends or the drag is cancelled.
             if (!maxStetchPlayed) {
                 maxStetchPlayed = true;
                 Singletons.Get<SfxManager>().PlayMaxStretchSound();
-                Vibration.Vibrate(20);
+                if (isVibrationEnabled) {
+                    Vibration.Vibrate(20);
+                }
             }
         }
 
@@ -334,6 +336,7 @@ public class AngryWeapon : BaseWeaponScript {
         }
         
         touchStarted = false;
+        maxStetchPlayed = false;
         sightLine.positionCount = 0;
         sightLine.enabled = false;
     }
@@ -451,6 +454,7 @@ public class AngryWeapon : BaseWeaponScript {
             return;
         }
 
+        CancelDrag();
         vectorsDiff = Vector3.zero;
         xDist = 0;
         sightLine.enabled = false;

@@ -186,6 +186,7 @@ public class BaseWeaponScript : MonoBehaviour
 			this.shotsLeft = this.maxMultishot;
 			this.shotsFromRoundStillAlive = this.shotsLeft;
 			this.shotFromRoundHit = false;
+			this.prevTarget = null;
 		}
 		this.shotsLeft--;
 		// With maxMultishot 3 the first call leaves 2, so the next shot is queued 0.3 s later; the
@@ -257,8 +258,8 @@ public class BaseWeaponScript : MonoBehaviour
 			this.timerForNextShot -= Time.deltaTime;
 			if (this.timerForNextShot <= 0f)
 			{
-				// A stored prevTarget keeps burst shots aimed at the first target; it is never
-				// cleared, so later bursts can still use it.
+				// A stored prevTarget keeps burst shots aimed at the first target; an untargeted
+				// burst clears it.
 				if (this.prevTarget != null)
 				{
 					this.Attack(this.prevTarget);

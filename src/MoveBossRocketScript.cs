@@ -167,7 +167,10 @@ public class MoveBossRocketScript : MoveRocketScript
 				
 				if(showTapTutor || showBossTapTutor)
 				{
-					Singletons.Get<SpecialEffectsHelper>().RestoreTimeScale(2f);
+					if(tutorialHand != null)
+					{
+						Singletons.Get<SpecialEffectsHelper>().RestoreTimeScale(2f);
+					}
 					CancelInvoke("ShowTapTutorial");
 					// During the tutorial the rocket stays alive one more second so the hand can
 					// play its hide animation before both are despawned.

@@ -36,7 +36,7 @@ public class MoveHarpoonArrowScript : MoveProjectileScript {
 
 		firingAngle = transform.eulerAngles.z;
 
-		if(firingAngle < 0 || firingAngle > 20f)
+		if(firingAngle <= 0 || firingAngle > 20f)
 		{
 			firingAngle = 20f;
 		}

@@ -371,6 +371,8 @@ public class PlayerScript : MonoBehaviour
 			{
 				GameObject weapon = ObjectsPool.Spawn(ship.InstalledItemNames[i] + "_level_" + (ship.InstalledItemTiers[i] + 1), Vector3.zero,
 					Quaternion.identity);
+				installedCats.Add(weapon);
+				catsOrigNames.Add(weapon.name);
 				weapon.transform.parent = CatSlots[i].transform;
 				weapon.transform.localPosition = Vector3.zero;
 				weapon.transform.localScale = Vector3.one;
@@ -773,13 +775,13 @@ public class PlayerScript : MonoBehaviour
 
 	/// <summary>
 	/// Enabling fails while tesla already runs, or when there are no live enemies outside a versus
-	/// fight. Passing afterRessurect keeps the remaining time rather than restarting it.
+	/// fight. Passing afterRessurect resumes it with the remaining time rather than restarting it.
 	/// </summary>
 	public bool SetTeslaGunEnabled(bool isEnabled, float duration = 10f, bool afterRessurect = false)
 	{
 		if (isEnabled)
 		{
-			if (teslaActivationTimer > 0f || (generator.currentPatternScript == null || generator.currentPatternScript.GetAliveEnemies().Count == 0) && !MpFight)
+			if (teslaActivationTimer > 0f && !afterRessurect || (generator.currentPatternScript == null || generator.currentPatternScript.GetAliveEnemies().Count == 0) && !MpFight)
 			{
 				return false;
 			}
@@ -806,7 +808,7 @@ public class PlayerScript : MonoBehaviour
 			rageProgressChangeTimer = rageChangeTime;
 
 			StopCoroutine("SmoothTeslaProgress");
-			StartCoroutine(SmoothTeslaProgress());
+			StartCoroutine("SmoothTeslaProgress");
 		}
 		else
 		{
@@ -821,7 +823,7 @@ public class PlayerScript : MonoBehaviour
 				rageProgressChangeTimer = rageChangeTime;
 
 				StopCoroutine("SmoothTeslaProgress");
-				StartCoroutine(SmoothTeslaProgress());
+				StartCoroutine("SmoothTeslaProgress");
 			}
 
 		}
@@ -878,7 +880,7 @@ public class PlayerScript : MonoBehaviour
 			{
 				healthScript.Damage(Damage, 0f, ULTRA_WEAPON, 0);
 				specialEffectsHelper.ThunderHit(healthScript.transform.position);
-				escHandler.lvlComplete.MakeDamage = healthScript.hp;
+				escHandler.lvlComplete.MakeDamage = Damage;
 
 				return true;
 			}
@@ -948,7 +950,8 @@ public class PlayerScript : MonoBehaviour
 				LevelOneComplete();
 			}
 
-			if (Time.timeScale < 1f)
+			// A slow motion ends here; the pause of a death outside versus (time scale 0) stays.
+			if (Time.timeScale > 0f && Time.timeScale < 1f)
 			{
 				SpecialEffectsHelper.SlowMotion(1f);
 			}

@@ -117,6 +117,7 @@ public class PlayerShotScript : MonoBehaviour {
 		}
 		weaponScript = wep;
 		mCollider.enabled = true;
+		if(haveRigidBody)rigidBody.simulated = true;
 		if (isPlayerRocket && SecPlayerPrefs.SecurePlayerPrefs.HasKey ("CurrentRocketPowerColor")) {
 			int clr = SecPlayerPrefs.SecurePlayerPrefs.GetInt ("CurrentRocketPowerColor");
 			// Clamped to index 9, so shotSprites needs at least 10 entries; a negative stored

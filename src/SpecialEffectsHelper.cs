@@ -399,6 +399,7 @@ public class SpecialEffectsHelper : MonoSingleton<SpecialEffectsHelper>
         SlowMotion(0.5f);
 
         isBulletTimeActive = true;
+        disableBulletTimeInvoked = false;
 
         if(!isBossFatality)
         {
@@ -432,8 +433,6 @@ public class SpecialEffectsHelper : MonoSingleton<SpecialEffectsHelper>
 
     public void DisableBulletTimeIfMissedEnemy()
     {
-        // Neither path resets disableBulletTimeInvoked, so once it is set this fallback stays off
-        // for later bullet-time runs.
         if(isBulletTimeActive && !disableBulletTimeInvoked)
         {
             float cameraSize = 3.2f;
@@ -638,7 +637,7 @@ public class SpecialEffectsHelper : MonoSingleton<SpecialEffectsHelper>
         slowTimeScaleTimer = -1;
         StopCoroutine("RestoreTime");
         StopCoroutine("SlowTime");
-        StartCoroutine(RestoreTime());
+        StartCoroutine("RestoreTime");
     }
 
     public void SlowTimeScale(float slowingRate = 1.0f, bool notFullStop = false)
@@ -651,7 +650,7 @@ public class SpecialEffectsHelper : MonoSingleton<SpecialEffectsHelper>
         timeScaleRestoreTimer = -1;
         StopCoroutine("RestoreTime");
         StopCoroutine("SlowTime");
-        StartCoroutine(SlowTime());
+        StartCoroutine("SlowTime");
     }
 
     public void StopTimeSlowing()

@@ -14,7 +14,7 @@ public class TeslaTutorialHint : MonoBehaviour
 
 	public void ShowHandAnimation(Vector3 endPosition){
 		sequence2 = DOTween.Sequence ();
-		// -1 means endless loops; Yoyo moves the hand to endPosition and back until it is paused.
+		// -1 means endless loops; Yoyo moves the hand to endPosition and back until it is killed.
 		sequence2.SetLoops (-1, LoopType.Yoyo);
 		// Runs on unscaled time, so the hand keeps moving while the game's time scale is slowed or
 		// stopped.
@@ -24,8 +24,8 @@ public class TeslaTutorialHint : MonoBehaviour
 	}
 
   public void HideHandAnimation() {
-    sequence2.Pause();
-    DOTween.To(()=> { return sprite.color; }, x=> { sprite.color = x; }, new Color(1, 1, 1, 0), 0.5f).Play();
+    sequence2.Kill();
+    DOTween.To(()=> { return sprite.color; }, x=> { sprite.color = x; }, new Color(1, 1, 1, 0), 0.5f).OnComplete(FadeFinished).Play();
   }
 
   void FadeFinished() {

@@ -1,4 +1,4 @@
-// Stand-in for the DOTween tweening library: DOTween.To/Sequence/Kill, the settings and control extensions, and the frame runner.
+// Stand-in for the DOTween tweening library: DOTween.To/Sequence/Kill, the settings and control extensions (Play, Pause, Kill), and the frame runner.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -181,6 +181,16 @@ namespace DG.Tweening
 			if (t != null && t.active && !t.isSequenced)
 				t.isPlaying = false;
 			return t;
+		}
+
+		/// <summary>Stops the tween for good (completing it first if asked); a killed tween is never updated again.</summary>
+		public static void Kill(this Tween t, bool complete = false)
+		{
+			if (t == null || !t.active)
+				return;
+			if (complete)
+				t.Complete();
+			DOTween.KillTween(t);
 		}
 	}
 }
