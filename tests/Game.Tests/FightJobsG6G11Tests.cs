@@ -133,6 +133,8 @@ namespace Game.Tests
 				Assert.Contains("LevelCompleteMenu(lvl_complete)", game.Host.Show());
 				// The level is taken down behind the menu without an error (a boss level has no opponent).
 				Assert.DoesNotContain("Exception", game.Output.ToString());
+				// The ship's weapons, the slot's cannon too, have gone back to their pools.
+				Assert.Empty(SpecialEffectsHelper.playerScript.GetComponentsInChildren<AngryWeapon>(true));
 			}
 		}
 
@@ -146,6 +148,9 @@ namespace Game.Tests
 				Vector3 screen = Camera.main.WorldToScreenPoint(rocket.transform.position);
 				game.Host.Tap(screen.x, screen.y);
 				Assert.True(SecurePlayerPrefs.HasKey("rocket_tap_is_learned"));
+				// No hand has slowed time, so none is given back: time runs on at its speed.
+				game.Run("wait 0.1");
+				Assert.Equal(1f, Time.timeScale);
 				game.Run("wait 3");
 				Assert.False(rocket.gameObject.activeInHierarchy);
 				Assert.Equal(1f, Time.timeScale);
@@ -283,6 +288,20 @@ namespace Game.Tests
 					game.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", at.x, at.y), "wait 0.3");
 				}
 				Assert.Equal(0f, enemy.GetComponent<HealthScript>().hp);
+			}
+		}
+
+		[Fact]
+		public void G7_TheTeslaGunCutShortBySinkingResumesAfterTheResurrection()
+		{
+			using (TestGame game = Fight(2, 10, true, "rocket_tap_is_learned", "tesla_is_learned"))
+			{
+				PlayerScript player = SpecialEffectsHelper.playerScript;
+				Assert.True(player.SetTeslaGunEnabled(true));
+				game.Run("wait 2", "call PlayerScript.Damage 9999", "wait 3");
+				Assert.Contains("LevelFailedScript(lvl_failed)", game.Host.Show());
+				game.Run("call PlayerScript.ContinueButtonPresssed", "call EscHandler.BackByStack", "wait 1");
+				Assert.True(((TeslaGunScript)Host.SceneBuilder.Get(player, "teslaGunScript")).IsEnabled);
 			}
 		}
 

@@ -169,6 +169,35 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void G3_TheCannonTutorialSlowsTimeToAStopOverASecond()
+		{
+			using (TestGame game = LeagueFight())
+			{
+				for (int i = 0; i < 200 && Time.timeScale == 1f; i++)
+				{
+					game.Run("wait 0.1");
+				}
+				game.Run("wait 0.5");
+				Assert.True(Time.timeScale > 0f);
+				game.Run("wait 0.8");
+				Assert.Equal(0f, Time.timeScale);
+			}
+		}
+
+		[Fact]
+		public void G3_AFullPullWithVibrationOffDoesNotVibrate()
+		{
+			using (TestGame game = LeagueFight(1, true))
+			{
+				SecurePlayerPrefs.SetBool("vibration_enabled", false);
+				game.Run("wait 16");
+				int before = AndroidJavaObject.CallLog.Count;
+				game.Run("drag 548 599 211 565 0.5");
+				Assert.DoesNotContain(AndroidJavaObject.CallLog.Skip(before), c => c.EndsWith(".vibrate(20)"));
+			}
+		}
+
 		/// <summary>
 		/// Where a player pulls a weapon to hit an enemy: from the weapon's slot, away from the aim at twice its
 		/// angle (the weapon turns half as far as the finger), farther than the full pull; the enemy's way
@@ -344,6 +373,17 @@ namespace Game.Tests
 				// Back to the harbour.
 				game.Run("call LevelFailedScript.ToMainMenu", "wait 4");
 				Assert.Contains("scene: Map", game.Host.Show());
+			}
+		}
+
+		[Fact]
+		public void G5_TheSunkShipsPauseHoldsUntilTheFailedMenu()
+		{
+			using (TestGame game = LeagueFight(1, true))
+			{
+				game.Run("wait 16", "call PlayerScript.Damage 9999", "wait 1");
+				Assert.DoesNotContain("LevelFailedScript", game.Host.Show());
+				Assert.Equal(0f, Time.timeScale);
 			}
 		}
 
