@@ -210,7 +210,7 @@ public class AngryWeapon : BaseWeaponScript {
         if (headSpriteRenderer != null) {
             headSpriteRenderer.sprite = faceStates[1];
             confusedTimeOut = 0.85f;
-            StartCoroutine(StartConfusedTimeout());
+            StartCoroutine("StartConfusedTimeout");
         }
 
         xDist = 0f;
@@ -491,9 +491,9 @@ public class AngryWeapon : BaseWeaponScript {
 
     public void HandleAquariumActivation() {
         if (aquarium != null) {
-            // The aquarium is shown only when the tail is mirrored vertically (negative world y
-            // scale).
-            aquarium.SetActive(tailTransform.lossyScale.y < 0f);
+            // The aquarium is shown only when the tail (the weapon without a tail) is mirrored
+            // vertically (negative world y scale).
+            aquarium.SetActive((haveTail ? tailTransform : mTransform).lossyScale.y < 0f);
         }
     }
 

@@ -123,7 +123,7 @@ public class UIConsumable : MonoBehaviour {
       gameHud.ManaChanged ();
       cooldownTimer = consumableCooldown;
       StopCoroutine ("StartCooldown");
-      StartCoroutine (StartCooldown ());
+      StartCoroutine ("StartCooldown");
       mButton.interactable = false;
     }
   }
