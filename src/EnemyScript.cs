@@ -384,6 +384,7 @@ public class EnemyScript : MonoBehaviour
         dead = false;
         AnouncementEnemy = false;
         aimed = false;
+        rocketShootInVolley = 0;
         killedByWeapon = 0;
         if(hpScript != null)
         {

@@ -118,6 +118,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void G2_ARocketCarrierSunkMidVolleyFiresAgainWhenThePoolBringsItBack()
+		{
+			// Every pattern but one has two carriers of rocket volleys.
+			using (TestGame game = LeagueFight(7, true, "pattern_base_boat_3D,pattern_base_sub_3D,pattern_base_air_3D,pattern_base_boat_1"))
+			{
+				SecurePlayerPrefs.SetBool("rocket_tap_is_learned", true);
+				EnemyScript[] sunk = null;
+				bool cleared = false, fired = false;
+				for (int i = 0; i < 200 && !fired; i++)
+				{
+					game.Run("wait 0.5");
+					bool rockets = Object.FindObjectsOfType<MoveRocketScript>().Any(r => r.gameObject.activeInHierarchy);
+					EnemyScript[] carriers = Enemies().Where(e => e.DynamicEnemy && e.IsOnCamera).ToArray();
+					if (sunk == null && rockets && carriers.Length > 0)
+					{
+						// The carriers on screen are sunk with the first rockets of their volley in the air.
+						sunk = carriers;
+					}
+					cleared |= sunk != null && !rockets;
+					fired = cleared && rockets && carriers.Any(c => sunk.Contains(c));
+					foreach (EnemyScript enemy in Enemies().Where(e => e.IsOnCamera && (!e.DynamicEnemy || !cleared && sunk != null)))
+					{
+						enemy.GetComponent<HealthScript>().Damage(1000f, 0f, 503);
+					}
+				}
+				// Back from the pool in a later pattern, they fire again.
+				Assert.True(fired);
+			}
+		}
+
+		[Fact]
 		public void G2_ABoosterOfTheShipBringsItsTutorialPatternFirstAndItsButtonEndsIt()
 		{
 			using (TestGame game = LeagueFight(7, true))
