@@ -110,9 +110,9 @@ public class MoveExplosiveBarellScript : BaseMoveScript
 				splashAudioPlayed = true;
 			}
 			
-			// At -1.3 the dive turns to surfacing with timing restarted, half the vertical speed
+			// At -1.8 the dive turns to surfacing with timing restarted, half the vertical speed
 			// and 30 percent gravity.
-			if(Projectile.position.y <= -1.3f)
+			if(Projectile.position.y <= -1.8f)
 			{
 				stage = 1;
 				elapse_time = 0f;
@@ -122,8 +122,8 @@ public class MoveExplosiveBarellScript : BaseMoveScript
 		}
 		else if(stage > 0)
 		{
-			// Surfacing ends above -1.8; the stage switch stops the coroutine on its next step.
-			if(Projectile.position.y > -1.8f)
+			// Surfacing ends above -1.3; the stage switch stops the coroutine on its next step.
+			if(Projectile.position.y > -1.3f)
 			{
 				stage = 0;
 				if(forwardMoveScript != null)
