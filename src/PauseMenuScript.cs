@@ -205,10 +205,6 @@ public class PauseMenuScript : BaseUIMenu
 
             looseStartTimer = 2.6f;
             StartCoroutine(LooseStarAnimationComplete());
-
-            // This starts a 1 s countdown in Update, and the coroutine sets it to 1 again once the
-            // animation ends.
-            timerToLoadingStart = 1;
         }
         else
         {

@@ -320,7 +320,10 @@ namespace Game.Tests
 				Assert.DoesNotContain("PauseMenuScript", game.Host.Show());
 				// Leaving a league fight with stars costs one of them (lives go only when the app is left mid-fight).
 				SecurePlayerPrefs.SetInt("current_stars_count", 2);
-				game.Run("key Escape", "wait 1", "call PauseMenuScript.ToMainMenu", "wait 4");
+				game.Run("key Escape", "wait 1", "call PauseMenuScript.ToMainMenu", "wait 2");
+				// The star breaks (2.6 s) before the loading screen shows and the scene changes.
+				Assert.Contains("menus: PauseMenuScript(pause)\n", game.Host.Show());
+				game.Run("wait 3");
 				string shown = game.Host.Show();
 				Assert.Contains("scene: Map", shown);
 				Assert.Contains("lives: 5  level: 2  stars: 1", shown);
