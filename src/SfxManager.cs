@@ -492,8 +492,10 @@ public class SfxManager : MonoSingleton<SfxManager>
             rocketHitAudio.Stop();
         }
 
-        rocketHitAudio.volume += UnityEngine.Random.Range(-0.1f, 0.1f);
-        rocketHitAudio.pitch += UnityEngine.Random.Range(-0.2f, 0.2f);
+        // Each hit varies around full volume and around the time scale, the pitch that slow motion
+        // gives every sound, so the variations do not add up from hit to hit.
+        rocketHitAudio.volume = UnityEngine.Random.Range(0.9f, 1f);
+        rocketHitAudio.pitch = Time.timeScale + UnityEngine.Random.Range(-0.2f, 0.2f);
         rocketHitAudio.Play();
     }
 

@@ -149,6 +149,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void G2_EachRocketHitSoundsAroundTheSamePitchAndVolume()
+		{
+			using (TestGame game = LeagueFight(7, true))
+			{
+				game.Run("wait 16");
+				AudioSource hit = (AudioSource)Host.SceneBuilder.Get(SpecialEffectsHelper.sfxManager, "rocketHitAudio");
+				for (int i = 0; i < 40; i++)
+				{
+					SpecialEffectsHelper.RocketHitExplosion(SpecialEffectsHelper.playerScript.transform.position);
+					Assert.InRange(hit.pitch, 0.8f, 1.2f);
+					Assert.InRange(hit.volume, 0.9f, 1f);
+				}
+			}
+		}
+
+		[Fact]
 		public void G2_ABoosterOfTheShipBringsItsTutorialPatternFirstAndItsButtonEndsIt()
 		{
 			using (TestGame game = LeagueFight(7, true))
