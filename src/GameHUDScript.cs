@@ -181,7 +181,9 @@ public class GameHUDScript : BaseUIMenu {
 		manaText.text = SpecialEffectsHelper.playerShip.Mana.ToString();
 		for (int i = 0; i < consumables.Length; i++) {
             if (consumables[i].isActiveAndEnabled) {
-				consumables[i].SetInteractable(true);
+				// Controls deactivated (the pause button with them) stay so, and a tutorial keeps only
+				// its own button usable, as in ActivateControls.
+				consumables[i].SetInteractable(PauseButton.interactable && (SpecialEffectsHelper.currentTutorial<0 || (SpecialEffectsHelper.currentTutorial % 1000) == consumables[i].ID));
 			}
 		}
 	}

@@ -182,6 +182,29 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void G2_TheTeslaTutorialsPressLeavesTheOtherBoostersOffUntilItEnds()
+		{
+			using (TestGame game = LeagueFight(2, true))
+			{
+				SecurePlayerPrefs.SetInt("tesla_current_tier", 0);
+				SecurePlayerPrefs.SetInt("shield_current_tier", 0);
+				SecurePlayerPrefs.SetBool("shield_is_learned", true);
+				BackendCommunicationHandler.ShipSetupData ship = JsonUtility.FromJson<BackendCommunicationHandler.ShipSetupData>(SecurePlayerPrefs.GetString("current_players_ship_setup"));
+				ship.Mana = 10;
+				SecurePlayerPrefs.SetString("current_players_ship_setup", JsonUtility.ToJson(ship));
+				game.Run("wait 16");
+				Assert.Equal(9, SpecialEffectsHelper.currentTutorial);
+				Assert.Contains("Consumable_shield/Button 260 140 (off), Consumable_tesla/Button 435 140,", game.Host.Show());
+				// The tesla's button, as its hand shows: the mana is spent and the tutorial goes on to its kill.
+				game.Run("tap 435 140", "wait 0.5");
+				string shown = game.Host.Show();
+				Assert.Contains("text Count: 5", shown);
+				Assert.Equal(9, SpecialEffectsHelper.currentTutorial);
+				Assert.Contains("Consumable_shield/Button 260 140 (off)", shown);
+			}
+		}
+
 		static string HpLine(string shown)
 		{
 			return shown.Split('\n').First(l => l.StartsWith("text HpText"));
