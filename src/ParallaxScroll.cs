@@ -37,7 +37,7 @@ public class ParallaxScroll : MonoBehaviour
 			num = SecurePlayerPrefs.GetInt("current_avatar_lvl");
 		}
 		LevelsLibrary.LoadLevelData(num);
-		if (Time.timeScale < 0f)
+		if (Time.timeScale < 1f)
 		{
 			SpecialEffectsHelper.SlowMotion(1f);
 		}
