@@ -72,11 +72,11 @@ public class EnemyPatternScript : MonoBehaviour {
         // Cleared rather than replaced so callers holding the list from GetAliveEnemies see the
         // new contents.
         enemies.Clear();
-        // Announcement spawns skip modifiers entirely, so movementModifiersObjects keeps whatever
-        // the previous spawn left in it.
+        // Announcement spawns skip modifiers entirely; their list starts empty, so a failed
+        // announcement despawns no modifier of an earlier spawn.
+        movementModifiersObjects = new List<GameObject>();
         if (!enemyAnouncement) {
             movementModifiersData = new List<MovementModifierData>();
-            movementModifiersObjects = new List<GameObject>();
             for(int i = 0; i < MoveModifiers.Length; i++) {
                 if ((object)MoveModifiers[i] == null) {
                     // A null entry keeps modifier indexes aligned with enemy indexes.
@@ -147,9 +147,11 @@ public class EnemyPatternScript : MonoBehaviour {
             }
         }
         if (!enemyAnouncement) {
-            enemies[enemies.Count - 1].ShoudStopPatternWhenAppearOnScreen = StopWhenAppear;
             if(enemies.Count <= 0) {
                 DespawnSelf();
+            }
+            else {
+                enemies[enemies.Count - 1].ShoudStopPatternWhenAppearOnScreen = StopWhenAppear;
             }
             SpecialEffectsHelper.generator.OnEnemyPatternSpawned(isTutor);
         }
