@@ -50,8 +50,9 @@ public class EnemyShotScript : MonoBehaviour
     
     private void OnBecameInvisible()
     {
-        // Boss rockets survive going off screen and expire only by lifetime or hit.
-        if(!IsBossRocket)
+        // Boss rockets survive going off screen and expire only by lifetime or hit. A shot whose
+        // sprite OnHit has hidden keeps its delayed despawn.
+        if(!IsBossRocket && sprite.enabled)
         {
             if(particle != null)
             {
