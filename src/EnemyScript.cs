@@ -357,7 +357,7 @@ public class EnemyScript : MonoBehaviour
         CancelInvoke("Teleport");
         tag = "Enemy";
         Invoke("DeactivateSelf", 0.5f);
-        StopCoroutine(SimulateProjectile());
+        StopCoroutine("SimulateProjectile");
     }
     
     /// <summary>
@@ -506,7 +506,8 @@ public class EnemyScript : MonoBehaviour
     protected void ThrowBack()
     {
         throw_elapse_time = 0f;
-        StartCoroutine(SimulateProjectile());
+        // Started by name so that StopCoroutine("SimulateProjectile") can stop it.
+        StartCoroutine("SimulateProjectile");
     }
     
     protected IEnumerator SimulateProjectile()

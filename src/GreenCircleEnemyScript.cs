@@ -28,7 +28,7 @@ public class GreenCircleEnemyScript : EnemyScript
         moveScript.ResetSpeed();
         mAnimator.SetTrigger("spawned");
 
-        StopCoroutine(SimulateProjectile());
+        StopCoroutine("SimulateProjectile");
     }
 
     /// <summary>
@@ -77,7 +77,7 @@ public class GreenCircleEnemyScript : EnemyScript
         mAnimator.SetBool("turn_to_ship", false);
         CancelInvoke("Unfreeze");
 
-        StopCoroutine(SimulateProjectile());
+        StopCoroutine("SimulateProjectile");
         Invoke("DespawnSelf", 0.5f);
     }
 
