@@ -570,7 +570,6 @@ public class GeneratorScript : MonoBehaviour
 			if (shoreEndX < farLEFT || shoreBeginX > farRIGHT)
 			{
 				objectsToRemove.Add(currentShoreBlocks[i]);
-				return;
 			}
 			else
 			{
@@ -647,7 +646,6 @@ public class GeneratorScript : MonoBehaviour
 			if (midgroundEndX < farLEFT || midgroundBeginX > farRIGHT)
 			{
 				objectsToRemove.Add(currentMidgroundBlocks[i]);
-				return;
 			}
 			else
 			{
@@ -1047,8 +1045,9 @@ public class GeneratorScript : MonoBehaviour
 				tmpObj.transform.parent = groundConteiner;
 				tmpObj.GetComponent<ReturnParticleSysToPool>().InitEffect();
 			}
-			timerToNextBubbleSpawn = UnityEngine.Random.Range (bubblesSpawnTimeMin, bubblesSpawnTimeMax);
 		}
+		// At the cap the timer still runs, so spawning goes on once bubbles are gone.
+		timerToNextBubbleSpawn = UnityEngine.Random.Range (bubblesSpawnTimeMin, bubblesSpawnTimeMax);
 	}
 	
 	WaitForSecondsRealtime waitTime;
