@@ -139,7 +139,7 @@ public class LevelCompleteMenu : BaseUIMenu
     {
         // The screenshot is captured once and reused, so sharing twice does not read the render
         // texture again.
-        if (ReferenceEquals(screenshot, null))
+        if (screenshot == null)
         {
             screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
             // Waits nine frames before reading pixels from the generator's render texture.
