@@ -234,6 +234,7 @@ public class EnemyScript : MonoBehaviour
         CancelInvoke("AttackRocketLauncher");
         CancelInvoke("ShootRocket");
         CancelInvoke("Teleport");
+        CancelInvoke("Unfreeze");
         
         // Unfreeze first so freeze is false; the move script still stays stopped by StopMovement
         // below.
