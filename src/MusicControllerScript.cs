@@ -100,6 +100,9 @@ public class MusicControllerScript : MonoBehaviour
 			vsJingle.Stop();
 		}
 		vsJingle.Play();
+		// A fade-out timer of zero ends a fade-out still running on its next frame, without the stop
+		// that a timer running out gives.
+		vsJingleFadeOutTimer = 0f;
 		// Volume is zeroed after Play, and the fade coroutine raises it over the next frames.
 		vsJingle.volume = 0f;
 		vsJingleFadeInTimer = 1f;
