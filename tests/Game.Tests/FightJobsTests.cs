@@ -149,6 +149,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void G2_ACarrierThatTeleportsIntoTheWaterLaneIsNotPlacedInTheAir()
+		{
+			using (TestGame game = LeagueFight(7, true, "pattern_base_boat_1D,pattern_base_air_1D,pattern_base_sub_1D,pattern_base_air_2D"))
+			{
+				SecurePlayerPrefs.SetBool("rocket_tap_is_learned", true);
+				int inWater = 0;
+				for (int i = 0; i < 120; i++)
+				{
+					game.Run("wait 0.25");
+					foreach (EnemyScript carrier in Enemies().Where(e => e.DynamicEnemy && e.IsOnCamera && e.ExposedWeaponType == 2001))
+					{
+						// Exposed to what hits the water lane (2001), it sits below the air lanes (from 0.6 up).
+						Assert.True(carrier.transform.localPosition.y < 0.6f, carrier.transform.localPosition.ToString());
+						inWater++;
+					}
+				}
+				Assert.True(inWater > 0);
+			}
+		}
+
+		[Fact]
 		public void G2_EachRocketHitSoundsAroundTheSamePitchAndVolume()
 		{
 			using (TestGame game = LeagueFight(7, true))
