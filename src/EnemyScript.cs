@@ -234,6 +234,7 @@ public class EnemyScript : MonoBehaviour
         CancelInvoke("AttackRocketLauncher");
         CancelInvoke("ShootRocket");
         CancelInvoke("Teleport");
+        CancelInvoke("Unfreeze");
         
         // Unfreeze first so freeze is false; the move script still stays stopped by StopMovement
         // below.
@@ -357,7 +358,7 @@ public class EnemyScript : MonoBehaviour
         CancelInvoke("Teleport");
         tag = "Enemy";
         Invoke("DeactivateSelf", 0.5f);
-        StopCoroutine(SimulateProjectile());
+        StopCoroutine("SimulateProjectile");
     }
     
     /// <summary>
@@ -384,6 +385,7 @@ public class EnemyScript : MonoBehaviour
         dead = false;
         AnouncementEnemy = false;
         aimed = false;
+        rocketShootInVolley = 0;
         killedByWeapon = 0;
         if(hpScript != null)
         {
@@ -505,7 +507,8 @@ public class EnemyScript : MonoBehaviour
     protected void ThrowBack()
     {
         throw_elapse_time = 0f;
-        StartCoroutine(SimulateProjectile());
+        // Started by name so that StopCoroutine("SimulateProjectile") can stop it.
+        StartCoroutine("SimulateProjectile");
     }
     
     protected IEnumerator SimulateProjectile()

@@ -118,6 +118,74 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void G2_ARocketCarrierSunkMidVolleyFiresAgainWhenThePoolBringsItBack()
+		{
+			// Every pattern but one has two carriers of rocket volleys.
+			using (TestGame game = LeagueFight(7, true, "pattern_base_boat_3D,pattern_base_sub_3D,pattern_base_air_3D,pattern_base_boat_1"))
+			{
+				SecurePlayerPrefs.SetBool("rocket_tap_is_learned", true);
+				EnemyScript[] sunk = null;
+				bool cleared = false, fired = false;
+				for (int i = 0; i < 200 && !fired; i++)
+				{
+					game.Run("wait 0.5");
+					bool rockets = Object.FindObjectsOfType<MoveRocketScript>().Any(r => r.gameObject.activeInHierarchy);
+					EnemyScript[] carriers = Enemies().Where(e => e.DynamicEnemy && e.IsOnCamera).ToArray();
+					if (sunk == null && rockets && carriers.Length > 0)
+					{
+						// The carriers on screen are sunk with the first rockets of their volley in the air.
+						sunk = carriers;
+					}
+					cleared |= sunk != null && !rockets;
+					fired = cleared && rockets && carriers.Any(c => sunk.Contains(c));
+					foreach (EnemyScript enemy in Enemies().Where(e => e.IsOnCamera && (!e.DynamicEnemy || !cleared && sunk != null)))
+					{
+						enemy.GetComponent<HealthScript>().Damage(1000f, 0f, 503);
+					}
+				}
+				// Back from the pool in a later pattern, they fire again.
+				Assert.True(fired);
+			}
+		}
+
+		[Fact]
+		public void G2_ACarrierThatTeleportsIntoTheWaterLaneIsNotPlacedInTheAir()
+		{
+			using (TestGame game = LeagueFight(7, true, "pattern_base_boat_1D,pattern_base_air_1D,pattern_base_sub_1D,pattern_base_air_2D"))
+			{
+				SecurePlayerPrefs.SetBool("rocket_tap_is_learned", true);
+				int inWater = 0;
+				for (int i = 0; i < 120; i++)
+				{
+					game.Run("wait 0.25");
+					foreach (EnemyScript carrier in Enemies().Where(e => e.DynamicEnemy && e.IsOnCamera && e.ExposedWeaponType == 2001))
+					{
+						// Exposed to what hits the water lane (2001), it sits below the air lanes (from 0.6 up).
+						Assert.True(carrier.transform.localPosition.y < 0.6f, carrier.transform.localPosition.ToString());
+						inWater++;
+					}
+				}
+				Assert.True(inWater > 0);
+			}
+		}
+
+		[Fact]
+		public void G2_EachRocketHitSoundsAroundTheSamePitchAndVolume()
+		{
+			using (TestGame game = LeagueFight(7, true))
+			{
+				game.Run("wait 16");
+				AudioSource hit = (AudioSource)Host.SceneBuilder.Get(SpecialEffectsHelper.sfxManager, "rocketHitAudio");
+				for (int i = 0; i < 40; i++)
+				{
+					SpecialEffectsHelper.RocketHitExplosion(SpecialEffectsHelper.playerScript.transform.position);
+					Assert.InRange(hit.pitch, 0.8f, 1.2f);
+					Assert.InRange(hit.volume, 0.9f, 1f);
+				}
+			}
+		}
+
+		[Fact]
 		public void G2_ABoosterOfTheShipBringsItsTutorialPatternFirstAndItsButtonEndsIt()
 		{
 			using (TestGame game = LeagueFight(7, true))
@@ -132,6 +200,29 @@ namespace Game.Tests
 				Assert.Equal(-1, SpecialEffectsHelper.currentTutorial);
 				Assert.True(SecurePlayerPrefs.HasKey("shield_is_learned"));
 				Assert.Equal(1f, Time.timeScale);
+			}
+		}
+
+		[Fact]
+		public void G2_TheTeslaTutorialsPressLeavesTheOtherBoostersOffUntilItEnds()
+		{
+			using (TestGame game = LeagueFight(2, true))
+			{
+				SecurePlayerPrefs.SetInt("tesla_current_tier", 0);
+				SecurePlayerPrefs.SetInt("shield_current_tier", 0);
+				SecurePlayerPrefs.SetBool("shield_is_learned", true);
+				BackendCommunicationHandler.ShipSetupData ship = JsonUtility.FromJson<BackendCommunicationHandler.ShipSetupData>(SecurePlayerPrefs.GetString("current_players_ship_setup"));
+				ship.Mana = 10;
+				SecurePlayerPrefs.SetString("current_players_ship_setup", JsonUtility.ToJson(ship));
+				game.Run("wait 16");
+				Assert.Equal(9, SpecialEffectsHelper.currentTutorial);
+				Assert.Contains("Consumable_shield/Button 260 140 (off), Consumable_tesla/Button 435 140,", game.Host.Show());
+				// The tesla's button, as its hand shows: the mana is spent and the tutorial goes on to its kill.
+				game.Run("tap 435 140", "wait 0.5");
+				string shown = game.Host.Show();
+				Assert.Contains("text Count: 5", shown);
+				Assert.Equal(9, SpecialEffectsHelper.currentTutorial);
+				Assert.Contains("Consumable_shield/Button 260 140 (off)", shown);
 			}
 		}
 
