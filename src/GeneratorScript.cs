@@ -570,6 +570,7 @@ public class GeneratorScript : MonoBehaviour
 			if (shoreEndX < farLEFT || shoreBeginX > farRIGHT)
 			{
 				objectsToRemove.Add(currentShoreBlocks[i]);
+				continue;
 			}
 			else
 			{
@@ -646,6 +647,7 @@ public class GeneratorScript : MonoBehaviour
 			if (midgroundEndX < farLEFT || midgroundBeginX > farRIGHT)
 			{
 				objectsToRemove.Add(currentMidgroundBlocks[i]);
+				continue;
 			}
 			else
 			{

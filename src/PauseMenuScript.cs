@@ -205,6 +205,9 @@ public class PauseMenuScript : BaseUIMenu
 
             looseStartTimer = 2.6f;
             StartCoroutine(LooseStarAnimationComplete());
+
+            // No countdown runs in Update until the coroutine sets it to 1 once the animation ends.
+            timerToLoadingStart = 0;
         }
         else
         {
