@@ -234,6 +234,7 @@ public class EnemyScript : MonoBehaviour
         CancelInvoke("AttackRocketLauncher");
         CancelInvoke("ShootRocket");
         CancelInvoke("Teleport");
+        CancelInvoke("RealTeleport");
         CancelInvoke("Unfreeze");
         
         // Unfreeze first so freeze is false; the move script still stays stopped by StopMovement
@@ -356,6 +357,7 @@ public class EnemyScript : MonoBehaviour
         CancelInvoke("AttackRocketLauncher");
         CancelInvoke("ShootRocket");
         CancelInvoke("Teleport");
+        CancelInvoke("RealTeleport");
         tag = "Enemy";
         Invoke("DeactivateSelf", 0.5f);
         StopCoroutine("SimulateProjectile");
@@ -486,6 +488,7 @@ public class EnemyScript : MonoBehaviour
         CancelInvoke("AttackRocketLauncher");
         CancelInvoke("ShootRocket");
         CancelInvoke("Teleport");
+        CancelInvoke("RealTeleport");
     }
     
     private void ShowTutorial()
