@@ -119,7 +119,7 @@ public class PlayerScript : MonoBehaviour
 
 	public Collider2D hullCollider;
 
-	int piastreBusrstsCounter;
+	int piastreBurstsCounter;
 
 	float shipHp;
 
@@ -130,7 +130,7 @@ public class PlayerScript : MonoBehaviour
 
 	SfxManager sfxMngr;
 
-	float showLvlFaildedTimer;
+	float showLvlFailedTimer;
 
 	public Image RageProgress;
 	Animator rageProgressAnimator;
@@ -142,7 +142,7 @@ public class PlayerScript : MonoBehaviour
 
 	public bool MPOpponent;
 	bool MpFight;
-	bool versusAnaunceShown;
+	bool versusAnnounceShown;
 	PlayerAutoAttackScript autoAttackScript;
 	PlayerAutoAttackScript opponentAutoAttackScript;
 
@@ -583,12 +583,12 @@ public class PlayerScript : MonoBehaviour
 			return;
 		}
 
-		if (showLvlFaildedTimer > 0f)
+		if (showLvlFailedTimer > 0f)
 		{
-			showLvlFaildedTimer -= Time.unscaledDeltaTime;
-			if (showLvlFaildedTimer <= 0f)
+			showLvlFailedTimer -= Time.unscaledDeltaTime;
+			if (showLvlFailedTimer <= 0f)
 			{
-				ShowLvlFaildMenu();
+				ShowLvlFailedMenu();
 			}
 		}
 
@@ -1189,7 +1189,7 @@ public class PlayerScript : MonoBehaviour
 
 		PauseTime();
 
-		showLvlFaildedTimer = 2f;
+		showLvlFailedTimer = 2f;
 
 		if (generator.currentPatternScript != null)
 		{
@@ -1204,7 +1204,7 @@ public class PlayerScript : MonoBehaviour
 		ResetCombo();
 	}
 
-	void ShowLvlFaildMenu()
+	void ShowLvlFailedMenu()
 	{
 		escHandler.failedMenu.Show();
 	}
@@ -1694,7 +1694,7 @@ public class PlayerScript : MonoBehaviour
 		SecurePlayerPrefs.SetInt("current_selected_harpoon", 0);
 		SecurePlayerPrefs.SetFloat("ruby", Constants.StartRubies);
 
-        piastreBusrstsCounter = 0;
+        piastreBurstsCounter = 0;
         SpawnCoinsBurst();
 	}
 
@@ -1721,8 +1721,8 @@ public class PlayerScript : MonoBehaviour
 			}
 		}
 		
-		piastreBusrstsCounter++;
-		if (piastreBusrstsCounter != 4)
+		piastreBurstsCounter++;
+		if (piastreBurstsCounter != 4)
 		{
 			Invoke("SpawnCoinsBurst", UnityEngine.Random.Range(.8f, 1f));
 		}
