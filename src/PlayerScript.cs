@@ -86,17 +86,17 @@ public class PlayerScript : MonoBehaviour
 	Material SailHPMaterial;
 	float hpChangeTimer;
 	/// <summary>
-	/// lastHpPercent, currentHpPercent and tmp drive the sail flag: tmp is the shown value, moved
-	/// from last to current over hpChangeTime.
+	/// lastHpPercent, currentHpPercent and shownHpPercent drive the sail flag: the shown value is
+	/// moved from last to current over hpChangeTime.
 	/// </summary>
 	float lastHpPercent;
 	float currentHpPercent;
-	float tmp;
+	float shownHpPercent;
 
 	float rageProgressChangeTimer;
 	float lastRagePercent;
 	float currentRagePercent;
-	float tmpRage;
+	float shownRagePercent;
 
 	[SerializeField] Collider2D shieldCollider;
 	bool isShieldActivated;
@@ -314,7 +314,7 @@ public class PlayerScript : MonoBehaviour
 		hpText.text = (int) shipHp + "";
 		currentHp = shipHp;
 		currentHpPercent = 1f;
-		tmp = currentHpPercent;
+		shownHpPercent = currentHpPercent;
 
         // The cap cannon level is clamped to tiers.Count - 1 and its stats read from
         // tiers[weaponLevel - 1], so level 1 uses tier 0; a ship with Lvl 0 would index tier -1.
@@ -912,7 +912,7 @@ public class PlayerScript : MonoBehaviour
 
 		dmgTaken += damageCount;
 
-		lastHpPercent = tmp;
+		lastHpPercent = shownHpPercent;
 
 		currentHp -= damageCount;
 		if (currentHp < 0f)
@@ -1744,19 +1744,19 @@ public class PlayerScript : MonoBehaviour
 
 			if (lastHpPercent > currentHpPercent)
 			{
-				tmp -= (lastHpPercent - currentHpPercent)*Time.unscaledDeltaTime/hpChangeTime;
+				shownHpPercent -= (lastHpPercent - currentHpPercent)*Time.unscaledDeltaTime/hpChangeTime;
 			}
 			else
 			{
-				tmp += (currentHpPercent - lastHpPercent)*Time.unscaledDeltaTime/hpChangeTime;
+				shownHpPercent += (currentHpPercent - lastHpPercent)*Time.unscaledDeltaTime/hpChangeTime;
 			}
 
 			if (hpChangeTimer <= 0f)
 			{
-				tmp = currentHpPercent;
+				shownHpPercent = currentHpPercent;
 			}
 
-			SailHPMaterial.SetFloat("_Progress", tmp);
+			SailHPMaterial.SetFloat("_Progress", shownHpPercent);
 
 			yield return null;
 		}
@@ -1774,19 +1774,19 @@ public class PlayerScript : MonoBehaviour
 			// follows the last hp change.
 			if (lastHpPercent > currentHpPercent)
 			{
-				tmpRage -= (lastRagePercent - currentRagePercent)*Time.unscaledDeltaTime/rageChangeTime;
+				shownRagePercent -= (lastRagePercent - currentRagePercent)*Time.unscaledDeltaTime/rageChangeTime;
 			}
 			else
 			{
-				tmpRage += (currentRagePercent - lastRagePercent)*Time.unscaledDeltaTime/rageChangeTime;
+				shownRagePercent += (currentRagePercent - lastRagePercent)*Time.unscaledDeltaTime/rageChangeTime;
 			}
 
 			if (rageProgressChangeTimer <= 0f)
 			{
-				tmpRage = currentRagePercent;
+				shownRagePercent = currentRagePercent;
 			}
 
-			RageProgress.fillAmount = tmpRage;
+			RageProgress.fillAmount = shownRagePercent;
 
 			yield return null;
 		}
