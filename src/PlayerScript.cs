@@ -378,36 +378,36 @@ public class PlayerScript : MonoBehaviour
 				weapon.transform.localScale = Vector3.one;
 				weapon.transform.localRotation = Quaternion.identity;
 				weapon.name = ship.InstalledItemNames[i];
-				AngryWeapon script1 = weapon.GetComponentInChildren<AngryWeapon>();
+				AngryWeapon weaponScript = weapon.GetComponentInChildren<AngryWeapon>();
 
-				script1.damage = InventoryScript.weaponsData[ship.InstalledItemNames[i]].tiers[ship.InstalledItemTiers[i]].dmg *
+				weaponScript.damage = InventoryScript.weaponsData[ship.InstalledItemNames[i]].tiers[ship.InstalledItemTiers[i]].dmg *
                     ship.ItemsDmg[i];
                 
-                script1.extraDamage = InventoryScript.weaponsData[ship.InstalledItemNames[i]].tiers[ship.InstalledItemTiers[i]].extraDmg *
+                weaponScript.extraDamage = InventoryScript.weaponsData[ship.InstalledItemNames[i]].tiers[ship.InstalledItemTiers[i]].extraDmg *
                     ship.ItemsExtraDmg[i];
 
-                script1.reloadTime = InventoryScript.weaponsData[ship.InstalledItemNames[i]].tiers[ship.InstalledItemTiers[i]].reload * ship.ItemsReload[i];
+                weaponScript.reloadTime = InventoryScript.weaponsData[ship.InstalledItemNames[i]].tiers[ship.InstalledItemTiers[i]].reload * ship.ItemsReload[i];
 
-                script1.criticalChance = InventoryScript.weaponsData[ship.InstalledItemNames[i]].tiers[ship.InstalledItemTiers[i]].critChance * ship.ItemsCritChance[i];
+                weaponScript.criticalChance = InventoryScript.weaponsData[ship.InstalledItemNames[i]].tiers[ship.InstalledItemTiers[i]].critChance * ship.ItemsCritChance[i];
 
-                script1.maxMultishot = InventoryScript.weaponsData[ship.InstalledItemNames[i]].multishot;
+                weaponScript.maxMultishot = InventoryScript.weaponsData[ship.InstalledItemNames[i]].multishot;
 
 				if (!MPOpponent)
 				{
-					script1.sightLine = sightLine;
+					weaponScript.sightLine = sightLine;
 				}
 				else
 				{
-					autoAttackScript.items.Add(script1);
+					autoAttackScript.items.Add(weaponScript);
 				}
 
-				script1.PlayerScript = this;
+				weaponScript.PlayerScript = this;
 
-				script1.IsEnemy = MPOpponent;
+				weaponScript.IsEnemy = MPOpponent;
 
-				thunderstrikeScript.DamageToOpponent += (int) script1.damage*script1.maxMultishot;
+				thunderstrikeScript.DamageToOpponent += (int) weaponScript.damage*weaponScript.maxMultishot;
 
-				CatSlots[i].SetupWeapon(script1);
+				CatSlots[i].SetupWeapon(weaponScript);
 			}
 		}
 
