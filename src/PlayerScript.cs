@@ -752,7 +752,7 @@ public class PlayerScript : MonoBehaviour
 			foreach (EnemyScript enemyScript in generator.currentPatternScript.GetAliveEnemies())
 			{
 				if (enemyScript != null && enemyScript.IsOnCamera &&
-					(int) enemyScript.ExposedWeaponType%10 == type)
+					enemyScript.ExposedWeaponType%10 == type)
 				{
 					onScreenList.Add(enemyScript);
 
@@ -867,7 +867,7 @@ public class PlayerScript : MonoBehaviour
 		foreach (EnemyScript enemyScript in generator.currentPatternScript.GetAliveEnemies())
 		{
 			if (enemyScript != null && enemyScript.IsOnCamera && !enemyScript.Dead &&
-				(int) enemyScript.ExposedWeaponType%10 == type)
+				enemyScript.ExposedWeaponType%10 == type)
 			{
 				onScreenList.Add(enemyScript);
 			}
