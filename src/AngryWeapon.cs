@@ -101,7 +101,7 @@ public class AngryWeapon : BaseWeaponScript {
 
     protected bool canReturn = true,
                     init,
-                    maxStetchPlayed;
+                    maxStretchPlayed;
 
     private static Touch touch;
 
@@ -248,8 +248,8 @@ public class AngryWeapon : BaseWeaponScript {
 
             // The stretch sound and vibration fire once per drag; the flag is cleared when the
             // touch ends or the drag is cancelled.
-            if (!maxStetchPlayed) {
-                maxStetchPlayed = true;
+            if (!maxStretchPlayed) {
+                maxStretchPlayed = true;
                 Singletons.Get<SfxManager>().PlayMaxStretchSound();
                 if (isVibrationEnabled) {
                     Vibration.Vibrate(20);
@@ -264,7 +264,7 @@ public class AngryWeapon : BaseWeaponScript {
     }
 
     private void ResetMaxStretchPlayed() {
-        maxStetchPlayed = false;
+        maxStretchPlayed = false;
     }
 
     protected virtual bool CheckEndTouch(Vector3 pos) {
@@ -285,7 +285,7 @@ public class AngryWeapon : BaseWeaponScript {
         }
 
         touchStarted = false;
-        maxStetchPlayed = false;
+        maxStretchPlayed = false;
         sightLine.positionCount = 0;
         sightLine.enabled = false;
 
@@ -336,7 +336,7 @@ public class AngryWeapon : BaseWeaponScript {
         }
         
         touchStarted = false;
-        maxStetchPlayed = false;
+        maxStretchPlayed = false;
         sightLine.positionCount = 0;
         sightLine.enabled = false;
     }

@@ -38,7 +38,7 @@ public class BaseWeaponScript : MonoBehaviour
 
 	private bool isEnemy;
 
-	protected static Rigidbody2D tmpRigigdbody;
+	protected static Rigidbody2D tmpRigidbody;
 
 	protected static GameObject tmpShotObj;
 

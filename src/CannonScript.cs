@@ -94,14 +94,14 @@ public class CannonScript : AngryWeapon
 		tmpPlayerShotScript.gameObject.layer = LayerMask.NameToLayer(IsEnemy ? "EnemyBullet" : "Bullet");
 		tmpPlayerShotScript.InitShot(this);
 
-		tmpRigigdbody = tmpShotObj.GetComponentInChildren<Rigidbody2D>();
-		if (tmpRigigdbody != null)
+		tmpRigidbody = tmpShotObj.GetComponentInChildren<Rigidbody2D>();
+		if (tmpRigidbody != null)
 		{
 			// A free body falling with this weapon's gravity, the one the preview used.
-			tmpRigigdbody.simulated = true;
-			tmpRigigdbody.isKinematic = false;
-			tmpRigigdbody.gravityScale = Mathf.Abs(Physics2D.gravity.y) > 0.0001f ? gravity.y / Physics2D.gravity.y : 0f;
-			tmpRigigdbody.velocity = velocity;
+			tmpRigidbody.simulated = true;
+			tmpRigidbody.isKinematic = false;
+			tmpRigidbody.gravityScale = Mathf.Abs(Physics2D.gravity.y) > 0.0001f ? gravity.y / Physics2D.gravity.y : 0f;
+			tmpRigidbody.velocity = velocity;
 			if (tmpPlayerShotScript.MoveScript != null)
 			{
 				tmpPlayerShotScript.MoveScript.SetSpeed(0f);
