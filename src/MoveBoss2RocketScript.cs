@@ -19,7 +19,7 @@ public class MoveBoss2RocketScript : MoveBossRocketScript {
         Points.Add(posA);
 
         trajectoryPoints = Points;
-        currrentWayPointIdx = 0;
+        currentWayPointIdx = 0;
         CurrentWaypoint = trajectoryPoints[0];
         deflection = 0;
         canMove = true;

@@ -51,7 +51,7 @@ public class MoveBossRocketScript : MoveRocketScript
 		Points.Add(p0);
 
 		trajectoryPoints = Points;
-		currrentWayPointIdx = 0;
+		currentWayPointIdx = 0;
 		CurrentWaypoint = trajectoryPoints[0];
 		canMove = true;
 	}

@@ -13,7 +13,7 @@ public class MoveRocketScript : MonoBehaviour
 	public float MaxSpeed;
 	public GameObject Target;
 	
-	protected int currrentWayPointIdx;
+	protected int currentWayPointIdx;
 	
 	protected List<Vector3> Points;
 
@@ -85,7 +85,7 @@ public class MoveRocketScript : MonoBehaviour
 		Points.Add(p0);
 
 		trajectoryPoints = Points;
-		currrentWayPointIdx = 0;
+		currentWayPointIdx = 0;
 		CurrentWaypoint = trajectoryPoints[0];
 		canMove = true;
 	}
@@ -117,7 +117,7 @@ public class MoveRocketScript : MonoBehaviour
 		}
 
 		// The last waypoint tracks the target's current position, moved left by deflection.
-		if (currrentWayPointIdx == trajectoryPoints.Count - 1) // last trajectory waypoint	 
+		if (currentWayPointIdx == trajectoryPoints.Count - 1) // last trajectory waypoint	 
 		{
 			CurrentWaypoint.x = Target.transform.position.x - deflection;
 			CurrentWaypoint.y = Target.transform.position.y;
@@ -144,10 +144,10 @@ public class MoveRocketScript : MonoBehaviour
 		dist = (rocketTransform.position - CurrentWaypoint).sqrMagnitude;
 		// Squared distance, so 0.5 means within about 0.71 units. The last waypoint is never
 		// passed.
-		if (dist <= 0.5f && currrentWayPointIdx < trajectoryPoints.Count - 1)
+		if (dist <= 0.5f && currentWayPointIdx < trajectoryPoints.Count - 1)
 		{
-			currrentWayPointIdx++;
-			CurrentWaypoint = trajectoryPoints[currrentWayPointIdx];
+			currentWayPointIdx++;
+			CurrentWaypoint = trajectoryPoints[currentWayPointIdx];
 		}
 		
 		rocketRigid.AddForce(steeringForce);
