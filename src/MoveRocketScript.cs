@@ -126,9 +126,8 @@ public class MoveRocketScript : MonoBehaviour
 		rot = rocketTransform.rotation;
 
 		direction = (CurrentWaypoint - rocketTransform.position).normalized;
-		float xx = Mathf.Atan2(CurrentWaypoint.y - rocketTransform.position.y,
+		tempEulerAngle.z = Mathf.Atan2(CurrentWaypoint.y - rocketTransform.position.y,
 			CurrentWaypoint.x - rocketTransform.position.x) * Mathf.Rad2Deg;
-		tempEulerAngle.z = xx; 
 		// Facing is snapped to the waypoint, then blended back from the previous rotation for a
 		// smooth turn.
 		rocketTransform.eulerAngles = tempEulerAngle;
