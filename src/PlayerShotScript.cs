@@ -139,15 +139,15 @@ public class PlayerShotScript : MonoBehaviour {
 
 			// The pierce trail is parented to the shot so it follows it, and is detached in
 			// DespawnSelf so it can finish fading on its own.
-			GameObject chain = ObjectsPool.Spawn ("BreakThroughTrail", transform.position, Quaternion.identity);
-			if (chain != null) {
-				chain.transform.parent = this.transform;
+			GameObject trailObj = ObjectsPool.Spawn ("BreakThroughTrail", transform.position, Quaternion.identity);
+			if (trailObj != null) {
+				trailObj.transform.parent = this.transform;
 
-				breakThroughTrail = chain.GetComponent<SmoothTrail> ();
+				breakThroughTrail = trailObj.GetComponent<SmoothTrail> ();
 				if (breakThroughTrail != null) {
 					breakThroughTrail.Emit = true;
 				}
-				breakThruReturn = chain.GetComponent<ReturnParticleSysToPool> ();
+				breakThruReturn = trailObj.GetComponent<ReturnParticleSysToPool> ();
 				
 			}
 			modifier = 2;
@@ -224,9 +224,9 @@ public class PlayerShotScript : MonoBehaviour {
 				Collider2D[] hitColliders=Physics2D.OverlapCircleAll(transform.position, 10, ElectricDamageLayers);
 				for(int i = 0; i < hitColliders.Length; i++) {
 					tmpEnemy = hitColliders[i].GetComponentInParent<EnemyScript>();
-					HealthScript tmpHealth2=hitColliders[i].GetComponentInParent<HealthScript>();
-					if(tmpHealth2!=null && !tmpHealth2.isBoss && !tmpHealth2.Equals(tmpHealth) && tmpEnemy!=null && tmpEnemy.IsOnCamera && !tmpEnemy.Dead) {
-						tmpHealth2.Damage(damage/2, 0, TESLA_WEAPON, 3);
+					HealthScript nearbyHealth=hitColliders[i].GetComponentInParent<HealthScript>();
+					if(nearbyHealth!=null && !nearbyHealth.isBoss && !nearbyHealth.Equals(tmpHealth) && tmpEnemy!=null && tmpEnemy.IsOnCamera && !tmpEnemy.Dead) {
+						nearbyHealth.Damage(damage/2, 0, TESLA_WEAPON, 3);
 						GameObject electricChainObj = ObjectsPool.Spawn ("ElectricChain", Vector3.zero, Quaternion.identity);
 						electricChainObj.transform.parent = otherCollider.transform;
 						electricChainObj.transform.localPosition = Vector3.zero;
