@@ -46,14 +46,14 @@ public class PlayerAutoAttackScript : UnityEngine.MonoBehaviour
         enemy = obj;
         // A RocketTargerMarker must exist under the enemy; all aiming uses its position rather
         // than the enemy root.
-        fireTarger = enemy.GetComponentInChildren<RocketTargerMarker>().gameObject;
+        fireTarget = enemy.GetComponentInChildren<RocketTargerMarker>().gameObject;
     }
 
     public UnityEngine.GameObject GetEnemy()
     {
         return enemy;
     }
-    private UnityEngine.GameObject fireTarger;
+    private UnityEngine.GameObject fireTarget;
     private int currentWeaponIdx;
     
     private float cdBetweenShots;
@@ -121,13 +121,13 @@ public class PlayerAutoAttackScript : UnityEngine.MonoBehaviour
 
         cdShotsTimer = cdBetweenShots;
         currentWeaponIdx = 0;
-        StartRandomSwiming();
+        StartRandomSwimming();
     }
     /// <summary>
     /// Builds ten random move-and-hold legs, then a final leg back to the position at build time,
     /// and loops forever. Positions are sampled once, so every loop repeats the same route.
     /// </summary>
-    private void StartRandomSwiming()
+    private void StartRandomSwimming()
     {
         var sequence = DOTween.Sequence();
         sequence.SetLoops(-1);
@@ -196,7 +196,7 @@ public class PlayerAutoAttackScript : UnityEngine.MonoBehaviour
             {
                 // Weapons fire strictly in list order, one per cooldown; the index wraps to 0
                 // after the last item. An empty items list makes this index out of range.
-                items[currentWeaponIdx].Attack(fireTarger);
+                items[currentWeaponIdx].Attack(fireTarget);
                 currentWeaponIdx++;
                 if (currentWeaponIdx >= items.Count)
                     currentWeaponIdx = 0;
@@ -264,7 +264,7 @@ public class PlayerAutoAttackScript : UnityEngine.MonoBehaviour
         // degrees.
         if ((cdTimer <= 0.5f || cdBetweenShotsTimer >= 0) && itemsId[currentWeaponIdx] == SniperId)
         {
-            SmoothRotate(rotation, fireTarger.transform.position, 15.0f, 30, -30, 0, rotation.lossyScale.y > 0);   
+            SmoothRotate(rotation, fireTarget.transform.position, 15.0f, 30, -30, 0, rotation.lossyScale.y > 0);   
         }
         else
         {
@@ -278,7 +278,7 @@ public class PlayerAutoAttackScript : UnityEngine.MonoBehaviour
     {
         if ((cdTimer <= 0.7f || cdBetweenShotsTimer >= 0) && itemsId[currentWeaponIdx] == CannonId)
         {
-            SmoothRotate(rotation, fireTarger.transform.position, 7.0f, 50, -5, 20, rotation.lossyScale.y < 0);
+            SmoothRotate(rotation, fireTarget.transform.position, 7.0f, 50, -5, 20, rotation.lossyScale.y < 0);
         }
         else
         {
@@ -290,7 +290,7 @@ public class PlayerAutoAttackScript : UnityEngine.MonoBehaviour
     {
         if ((cdTimer <= 0.7f || cdBetweenShotsTimer >= 0) && itemsId[currentWeaponIdx] == HarpoonId)
         {
-            SmoothRotate(rotation, fireTarger.transform.position, 7.0f, 50, -15, 0, rotation.lossyScale.y > 0);
+            SmoothRotate(rotation, fireTarget.transform.position, 7.0f, 50, -15, 0, rotation.lossyScale.y > 0);
         }
         else
         {
@@ -302,7 +302,7 @@ public class PlayerAutoAttackScript : UnityEngine.MonoBehaviour
     {
         if ((cdTimer <= 0.7f || cdBetweenShotsTimer >= 0) && itemsId[currentWeaponIdx] == TorpedoId)
         {
-            SmoothRotate(rotation, fireTarger.transform.position, 7.0f, 7f, -20, 0, rotation.lossyScale.y > 0);
+            SmoothRotate(rotation, fireTarget.transform.position, 7.0f, 7f, -20, 0, rotation.lossyScale.y > 0);
         }
         else
         {
