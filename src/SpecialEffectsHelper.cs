@@ -61,7 +61,7 @@ public class SpecialEffectsHelper : MonoSingleton<SpecialEffectsHelper>
     [SerializeField] private Transform Ground;
     public static Transform groundContainer;
 
-    private string enemyPrivewName;
+    private string enemyPreviewName;
 
     public static SfxManager sfxManager;
 
@@ -516,7 +516,7 @@ public class SpecialEffectsHelper : MonoSingleton<SpecialEffectsHelper>
 
         // Restarts the slowdown as a full stop, replacing any not-full-stop run begun above.
         SlowTimeScale(1.0f);
-        Vector3 connectHandSPawn = Vector3.zero;
+        Vector3 connectHandSpawn = Vector3.zero;
         Vector3 connectHandTarget = Vector3.zero;
 
         // Indices of 1000 and up reuse the low three digits; only 0 sets up a hand path, others
@@ -527,12 +527,12 @@ public class SpecialEffectsHelper : MonoSingleton<SpecialEffectsHelper>
         }
         if (tutorialIdx == 0)
         {
-            connectHandSPawn = playerScript.CapSlot.transform.position;
-            connectHandTarget = connectHandSPawn + new Vector3(-2, -1, 0);
+            connectHandSpawn = playerScript.CapSlot.transform.position;
+            connectHandTarget = connectHandSpawn + new Vector3(-2, -1, 0);
             playerScript.EnableCannon();
         }
 
-        GameObject connectTutorialHand = QuickPool.ObjectsPool.Spawn("ConnectTutorialHand", connectHandSPawn,
+        GameObject connectTutorialHand = QuickPool.ObjectsPool.Spawn("ConnectTutorialHand", connectHandSpawn,
             Quaternion.identity);
         if (connectTutorialHand != null)
         {
@@ -595,7 +595,7 @@ public class SpecialEffectsHelper : MonoSingleton<SpecialEffectsHelper>
 
     public void ShowEnemyPreview(string enemyName)
     {
-        enemyPrivewName = enemyName;
+        enemyPreviewName = enemyName;
         // Shown half a second later; a second call within that window overwrites the name, so both
         // Invokes show the latest enemy.
         Invoke("RealShowEnemyPreview", 0.5f);
@@ -603,7 +603,7 @@ public class SpecialEffectsHelper : MonoSingleton<SpecialEffectsHelper>
 
     void RealShowEnemyPreview()
     {
-        escHandler.enemyPreview.Show(enemyPrivewName, false);
+        escHandler.enemyPreview.Show(enemyPreviewName, false);
     }
 
     public bool ShowStartLvlDialogIfExists()
