@@ -5,13 +5,13 @@ using System.Collections;
 
 public class UIConsumable : MonoBehaviour {
 
-  static short ThunderstikeUndrWaterID = 6;
-  static short ThunderstikeWaterID     = 16;
-  static short ThunderstikeAirID       = 26;
+  static short ThunderstrikeUnderwaterID = 6;
+  static short ThunderstrikeWaterID    = 16;
+  static short ThunderstrikeAirID      = 26;
   static short SlowMoID                = 7;
   static short ShieldID                = 8;
   static short TeslaID                 = 9;
-  static short BreakthrougShotsID      = 15;
+  static short BreakthroughShotsID     = 15;
   static short StunShotsID             = 25;
   static short ElectricShotsID         = 35;
 
@@ -106,7 +106,7 @@ public class UIConsumable : MonoBehaviour {
     else if (ID == TeslaID) {
       activated = SpecialEffectsHelper.playerScript.SetTeslaGunEnabled (true, duration, false);
     } 
-    else if (ID == BreakthrougShotsID) {
+    else if (ID == BreakthroughShotsID) {
       activated = SpecialEffectsHelper.playerScript.ActivateBreakThroughShots (duration);
     } 
     else if (ID == StunShotsID) {
