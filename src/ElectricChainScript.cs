@@ -45,7 +45,7 @@ public class ElectricChainScript : MonoBehaviour
 			this.mTransform.localScale = this.tempVector;
 			this.tempVector = this.targetTransform.position - this.parentTransform.position;
 			// Radians to degrees, used as the z rotation.
-			this.angle = Mathf.Atan2(this.tempVector.y, this.tempVector.x) * 57.29578f;
+			this.angle = Mathf.Atan2(this.tempVector.y, this.tempVector.x) * Mathf.Rad2Deg;
 			this.tempVector.x = 0f;
 			this.tempVector.y = 0f;
 			this.tempVector.z = this.angle;
