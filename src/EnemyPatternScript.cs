@@ -62,10 +62,10 @@ public class EnemyPatternScript : MonoBehaviour {
     }
 
     public void Reset(bool isTutor, bool enemyAnouncement = false) {
-        StartCoroutine(SpawnPatternСontent(isTutor, enemyAnouncement));
+        StartCoroutine(SpawnPatternContent(isTutor, enemyAnouncement));
     }
 
-    IEnumerator SpawnPatternСontent(bool isTutor, bool enemyAnouncement = false) {
+    IEnumerator SpawnPatternContent(bool isTutor, bool enemyAnouncement = false) {
         if (enemies == null) {
             enemies = new List<EnemyScript>();
         }
@@ -128,7 +128,7 @@ public class EnemyPatternScript : MonoBehaviour {
                     BaseMovementModifier modifier = movementModifiersObjects[i].GetComponent<BaseMovementModifier>();
                     // Each call advances the shared per-name start argument, so enemies earlier in
                     // the list get the earlier offsets.
-                    modifier.startArgument = GetYMoveStartArgumentForMovmentModifierByName(modifier.name, modifier.shouldIncreaseStartArgument, modifier.shouldOppositeStartArgument, modifier.sameStartArgument, modifier.MinArgument, modifier.MaxArgument, modifier.DoNotCountEnemies);
+                    modifier.startArgument = GetYMoveStartArgumentForMovementModifierByName(modifier.name, modifier.shouldIncreaseStartArgument, modifier.shouldOppositeStartArgument, modifier.sameStartArgument, modifier.MinArgument, modifier.MaxArgument, modifier.DoNotCountEnemies);
                     movementModifiersObjects[i].transform.parent = enemyObj.transform;
                     enemyScript.MovementModifier = movementModifiersObjects[i];
                 }
@@ -210,7 +210,7 @@ public class EnemyPatternScript : MonoBehaviour {
     /// modifiers and dontCount 1, results run min, min+2, min+4. Opposite alternates between min
     /// and max. If no record matches, argumentMin is returned.
     /// </summary>
-    float GetYMoveStartArgumentForMovmentModifierByName(string Name, bool isSmoothIncrement, bool isOpposit, bool isSame, float argumentMin, float argumentMax, int dontCount) {
+    float GetYMoveStartArgumentForMovementModifierByName(string Name, bool isSmoothIncrement, bool isOpposite, bool isSame, float argumentMin, float argumentMax, int dontCount) {
         float result = argumentMin;
         for (int i = 0; i < movementModifiersData.Count; i++) {
             if (movementModifiersData[i].Name.Equals(Name)) {
@@ -228,7 +228,7 @@ public class EnemyPatternScript : MonoBehaviour {
                 else if (isSame) {
                     result = data.currentStartArgument;
                 }
-                else if (isOpposit) {
+                else if (isOpposite) {
                     if (data.currentStartArgument < argumentMin + 0.1f) {
                         data.currentStartArgument = argumentMax;
                     }
