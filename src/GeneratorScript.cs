@@ -90,12 +90,12 @@ public class GeneratorScript : MonoBehaviour
 		// Patterns are drawn without replacement from a copy, so one level never repeats a
 		// pattern. With fewer unlocked than patternsInLvl (two boats before the quick-fight drop
 		// guarantee), all the unlocked ones are drawn.
-		List<string> tmpPattern = new List<string>(LevelsLibrary.unlockedPatterns);
-		for (int i = 0; i < LevelsLibrary.patternsInLvl && tmpPattern.Count > 0; ++i)
+		List<string> undrawnPatterns = new List<string>(LevelsLibrary.unlockedPatterns);
+		for (int i = 0; i < LevelsLibrary.patternsInLvl && undrawnPatterns.Count > 0; ++i)
 		{
-			int rnd = UnityEngine.Random.Range(0, tmpPattern.Count);
-			availablePatterns.Add(tmpPattern[rnd]);
-			tmpPattern.RemoveAt(rnd);
+			int rnd = UnityEngine.Random.Range(0, undrawnPatterns.Count);
+			availablePatterns.Add(undrawnPatterns[rnd]);
+			undrawnPatterns.RemoveAt(rnd);
 		}
 		
 		if (LevelsLibrary.weatherEffectsIdx == 1)
@@ -475,7 +475,7 @@ public class GeneratorScript : MonoBehaviour
 		currentMidgroundBlocks.Add(tmpObj);
 	}
 	
-	void AddGround(float farhtestGroundEndX)
+	void AddGround(float farthestGroundEndX)
 	{
 		tmpObj = null;
 		tmpObj = QuickPool.ObjectsPool.Spawn(Ground);
@@ -484,7 +484,7 @@ public class GeneratorScript : MonoBehaviour
 		}
 		tmpObj.transform.parent = groundConteiner.transform;
 		
-		tmpVector.x = farhtestGroundEndX + groundWidth*0.5f;
+		tmpVector.x = farthestGroundEndX + groundWidth*0.5f;
 		// This ground height matches the one used for ground bubbles. Both depend on the 4:3
 		// screen flag.
 		if(SpecialEffectsHelper.is43Screen)
@@ -595,20 +595,20 @@ public class GeneratorScript : MonoBehaviour
 	
 	void GenerateBackgroundIfRequred()
 	{
-		// In this method farLEFT holds the right bound and farRIGHT holds the left bound. The
-		// loops below use them in that sense.
-		float farLEFT = cameraTransform.position.x + teslaScreenWidthInPoints*0.6f;
-		float farRIGHT = cameraTransform.position.x - screenWidthInPoints*0.6f;
+		// Unlike the shore, the wider tesla width sets the right bound here and the current width
+		// the left one.
+		float farRIGHT = cameraTransform.position.x + teslaScreenWidthInPoints*0.6f;
+		float farLEFT = cameraTransform.position.x - screenWidthInPoints*0.6f;
 		
-		float farthestEndX = farRIGHT;
-		float nearestBeginX = farLEFT;
+		float farthestEndX = farLEFT;
+		float nearestBeginX = farRIGHT;
 		
 		for (i = 0; i < currentBackgroundBlocks.Count; ++i)
 		{
 			float backgroundBeginX = currentBackgroundBlocks[i].transform.position.x - backgroundWidth * 0.5f;
 			float backgroundEndX = currentBackgroundBlocks[i].transform.position.x + backgroundWidth * 0.5f;
 			
-			if (backgroundEndX < farRIGHT || backgroundBeginX > farLEFT)
+			if (backgroundEndX < farLEFT || backgroundBeginX > farRIGHT)
 			{
 				objectsToRemove.Add(currentBackgroundBlocks[i]);
 			}
@@ -618,13 +618,13 @@ public class GeneratorScript : MonoBehaviour
 				nearestBeginX = Mathf.Min(nearestBeginX, backgroundBeginX);
 			}
 		}
-		while (farthestEndX < farLEFT)
+		while (farthestEndX < farRIGHT)
 		{
 			AddBackground(farthestEndX);
 			nearestBeginX = Mathf.Min(nearestBeginX, farthestEndX);
 			farthestEndX += backgroundWidth;
 		}
-		while (nearestBeginX > farRIGHT)
+		while (nearestBeginX > farLEFT)
 		{
 			AddBackground(nearestBeginX - backgroundWidth);
 			nearestBeginX -= backgroundWidth;
@@ -670,20 +670,20 @@ public class GeneratorScript : MonoBehaviour
 
     void GenerateCloudsIfRequred()
     {
-        // As in the background method, farLEFT is the right bound here and farRIGHT is the left
-        // bound.
-        float farLEFT = cameraTransform.position.x + teslaScreenWidthInPoints * 0.6f;
-        float farRIGHT = cameraTransform.position.x - screenWidthInPoints * 0.6f;
+        // As in the background method, the tesla width sets the right bound and the current width
+        // the left one.
+        float farRIGHT = cameraTransform.position.x + teslaScreenWidthInPoints * 0.6f;
+        float farLEFT = cameraTransform.position.x - screenWidthInPoints * 0.6f;
         
-        float farthestEndX = farRIGHT;
-        float nearestBeginX = farLEFT;
+        float farthestEndX = farLEFT;
+        float nearestBeginX = farRIGHT;
         
         for (i = 0; i < currentClouds.Count; ++i)
         {
             float cloudBeginX = currentClouds[i].transform.position.x - cloudWidth * 0.5f;
             float cloudEndX = cloudBeginX + cloudWidth;
             
-            if (cloudEndX < farRIGHT || cloudBeginX > farLEFT)
+            if (cloudEndX < farLEFT || cloudBeginX > farRIGHT)
             {
                 objectsToRemove.Add(currentClouds[i]);
             }
@@ -693,13 +693,13 @@ public class GeneratorScript : MonoBehaviour
                 nearestBeginX = Mathf.Min(nearestBeginX, cloudBeginX);
             }
         }
-        while (farthestEndX < farLEFT)
+        while (farthestEndX < farRIGHT)
         {
             AddCloud(farthestEndX);
             nearestBeginX = Mathf.Min(nearestBeginX, farthestEndX);
             farthestEndX += cloudWidth;
         }
-        while (nearestBeginX > farRIGHT)
+        while (nearestBeginX > farLEFT)
         {
             AddCloud(nearestBeginX - cloudWidth);
             nearestBeginX -= cloudWidth;
