@@ -30,9 +30,9 @@ public class FPSScript : MonoBehaviour
 			int last = Time.frameCount;
 			float lastTime = Time.realtimeSinceStartup;
 			yield return new WaitForSeconds(frequency);
-			float num = Time.realtimeSinceStartup - lastTime;
-			int fPS = Time.frameCount - last;
-			label.text = Mathf.RoundToInt((float)fPS / num).ToString();
+			float elapsed = Time.realtimeSinceStartup - lastTime;
+			int frames = Time.frameCount - last;
+			label.text = Mathf.RoundToInt((float)frames / elapsed).ToString();
 		}
 	}
 }

@@ -22,17 +22,17 @@ public class FatBossScript : BossScript
 		// before onScreen turns true, so Update starts counting once SetOnScreen runs.
 		set
 		{
-			int num = 0;
+			int avatarLevel = 0;
 			if (SecPlayerPrefs.SecurePlayerPrefs.HasKey("current_avatar_lvl"))
 			{
-				num = SecPlayerPrefs.SecurePlayerPrefs.GetInt("current_avatar_lvl");
+				avatarLevel = SecPlayerPrefs.SecurePlayerPrefs.GetInt("current_avatar_lvl");
 			}
 			if (weapons.Length > 1)
 			{
 				weaponSwitchTimer = TimeBetweenWeaponChange;
 			}
 			// Rocket volleys are armed only at avatar level 0 or at 21 and above.
-			if (num == 0 || num >= 21)
+			if (avatarLevel == 0 || avatarLevel >= 21)
 			{
 				rocketAttackTimer = RocketAttackInterval;
 			}

@@ -46,12 +46,12 @@ public class MusicControllerScript : MonoBehaviour
 		menuMusic.ignoreListenerVolume = true;
 		// Mode 0, which is also the value when the key is absent, means music plays. Any other
 		// stored value starts both tracks muted.
-		int num = 0;
+		int musicMode = 0;
 		if (SecPlayerPrefs.SecurePlayerPrefs.HasKey("current_sfx_music_mode"))
 		{
-			num = SecPlayerPrefs.SecurePlayerPrefs.GetInt("current_sfx_music_mode");
+			musicMode = SecPlayerPrefs.SecurePlayerPrefs.GetInt("current_sfx_music_mode");
 		}
-		if (num == 0)
+		if (musicMode == 0)
 		{
 			menuMusic.mute = false;
 			levelMusic.mute = false;

@@ -31,12 +31,12 @@ public class ParallaxScroll : MonoBehaviour
 	private void Awake()
 	{
 		// A missing avatar level counts as 1 for loading level data, which sets zoneIdx.
-		int num = 1;
+		int avatarLevel = 1;
 		if (SecurePlayerPrefs.HasKey("current_avatar_lvl"))
 		{
-			num = SecurePlayerPrefs.GetInt("current_avatar_lvl");
+			avatarLevel = SecurePlayerPrefs.GetInt("current_avatar_lvl");
 		}
-		LevelsLibrary.LoadLevelData(num);
+		LevelsLibrary.LoadLevelData(avatarLevel);
 		if (Time.timeScale < 1f)
 		{
 			SpecialEffectsHelper.SlowMotion(1f);
