@@ -14,21 +14,21 @@ public class ExplosiveBarrelScript : BaseWeaponScript
 			return false;
 		}
 		AchievementHandler.OnShot();
-		GameObject gameObject = ObjectsPool.Spawn(bulletPrefab, base.transform.position, base.transform.rotation);
-		PlayerShotScript componentInChildren = gameObject.GetComponentInChildren<PlayerShotScript>();
-		if (componentInChildren != null)
+		GameObject barrel = ObjectsPool.Spawn(bulletPrefab, base.transform.position, base.transform.rotation);
+		PlayerShotScript shot = barrel.GetComponentInChildren<PlayerShotScript>();
+		if (shot != null)
 		{
-			componentInChildren.damage = damage;
-			componentInChildren.isBreakThrough = IsBreakThrough;
+			shot.damage = damage;
+			shot.isBreakThrough = IsBreakThrough;
 			// Enemy barrels go on the EnemyBullet layer and player barrels on Bullet, so
 			// collisions pick the right side.
-			componentInChildren.gameObject.layer = LayerMask.NameToLayer((!IsEnemy) ? "Bullet" : "EnemyBullet");
-			componentInChildren.isFreeze = IsFreeze;
-			componentInChildren.isElectric = IsElectric;
-			componentInChildren.InitShot(this);
+			shot.gameObject.layer = LayerMask.NameToLayer((!IsEnemy) ? "Bullet" : "EnemyBullet");
+			shot.isFreeze = IsFreeze;
+			shot.isElectric = IsElectric;
+			shot.InitShot(this);
 			// The cast assumes the bullet prefab's move script is a MoveExplosiveBarellScript; any
 			// other type throws here.
-			MoveExplosiveBarellScript moveExplosiveBarellScript = (MoveExplosiveBarellScript)componentInChildren.MoveScript;
+			MoveExplosiveBarellScript moveExplosiveBarellScript = (MoveExplosiveBarellScript)shot.MoveScript;
 			moveExplosiveBarellScript.isEnemy = IsEnemy;
 			moveExplosiveBarellScript.StartMovement();
 		}

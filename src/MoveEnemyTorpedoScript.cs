@@ -18,7 +18,7 @@ public class MoveEnemyTorpedoScript : MoveProjectileScript {
 	private float Vy;
 	private float elapse_time;
 	private float rotationSpeed;
-	private float tmp;
+	private float rotationOffset;
 	
 	public float firingAngle = 45f;        	//Calculation needed Parameters
 	public float gravity = 9.8f;
@@ -81,18 +81,18 @@ public class MoveEnemyTorpedoScript : MoveProjectileScript {
 
 		// Offset of the current rotation from 180; eulerAngles.z is never negative, so only the
 		// else branch runs.
-		tmp = Projectile.eulerAngles.z;
-		if(tmp < 0)
+		rotationOffset = Projectile.eulerAngles.z;
+		if(rotationOffset < 0)
 		{
-			tmp = 180f - tmp;
+			rotationOffset = 180f - rotationOffset;
 		}
 		else
 		{
-			tmp -= 180f;
+			rotationOffset -= 180f;
 		}
 
 		// Spreads the turn over the estimated flight time, target_Distance divided by Vx.
-		rotationSpeed = (firingAngle + tmp) / (target_Distance / Vx); 
+		rotationSpeed = (firingAngle + rotationOffset) / (target_Distance / Vx); 
 
 		while (true) 
 		{

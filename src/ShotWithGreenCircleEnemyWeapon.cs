@@ -22,13 +22,13 @@ public class ShotWithGreenCircleEnemyWeapon : WeaponScript
 
         base.Attack(isEnemy);
 
-        GameObject tmpShotObj = ObjectsPool.Spawn(shotPrefab, transform.position, transform.rotation);
+        GameObject shotObj = ObjectsPool.Spawn(shotPrefab, transform.position, transform.rotation);
         // The pool returns null when empty; the shot is then skipped, though base.Attack has
         // already run.
-        if (ReferenceEquals(tmpShotObj, null)) // if there are no more bullets to spawn
+        if (ReferenceEquals(shotObj, null)) // if there are no more bullets to spawn
             return;
 
-        GreenCircleEnemyScript shot = tmpShotObj.GetComponent<GreenCircleEnemyScript>();
+        GreenCircleEnemyScript shot = shotObj.GetComponent<GreenCircleEnemyScript>();
 
         shot.ResetEnemy(0);
         // Keeps this weapon's x but picks a random height within the first spawn range.
