@@ -10,8 +10,7 @@ public class EnemyMissedCollider : MonoBehaviour
     {
         if(otherCollider.CompareTag("Enemy") || otherCollider.CompareTag("GreenCircleEnemy"))
         {
-            EnemyScript e = otherCollider.GetComponentInParent<EnemyScript>();
-            e.Die();
+            otherCollider.GetComponentInParent<EnemyScript>().Die();
         }
     }
 }

@@ -528,9 +528,9 @@ public class EnemyScript : MonoBehaviour
         float Vy = Mathf.Sqrt(projectile_Velocity) * Mathf.Sin(firingAngle * Mathf.Deg2Rad);
  
         // Calculate flight time.
-        float flyghtTime = target_Distance / Vx;
+        float flightTime = target_Distance / Vx;
         
-        while (throw_elapse_time < flyghtTime)
+        while (throw_elapse_time < flightTime)
         {
             // Vertical speed drops by gravity each frame, so the enemy rises then falls back to
             // its start height.
@@ -588,7 +588,7 @@ public class EnemyScript : MonoBehaviour
         GameObject aimTriangle = QuickPool.ObjectsPool.Spawn("AimTriangle", Vector3.zero, Quaternion.identity);
         if(!object.ReferenceEquals(aimTriangle, null))
         {
-            aimMarker = (AimMarkerScript)aimTriangle.GetComponent<AimMarkerScript>();
+            aimMarker = aimTriangle.GetComponent<AimMarkerScript>();
             if(!object.ReferenceEquals(aimMarker, null))
             {
                 aimMarker.transform.parent = bodyTransform;
@@ -619,7 +619,7 @@ public class EnemyScript : MonoBehaviour
         GameObject wrongAimTriangle = QuickPool.ObjectsPool.Spawn("WrongTriangle", Vector3.zero, Quaternion.identity);
         if(!object.ReferenceEquals(wrongAimTriangle, null))
         {
-            wrongAimMarker = (AimMarkerScript)wrongAimTriangle.GetComponent<AimMarkerScript>();
+            wrongAimMarker = wrongAimTriangle.GetComponent<AimMarkerScript>();
             if(!object.ReferenceEquals(wrongAimMarker, null))
             {
                 wrongAimMarker.transform.parent = bodyTransform;

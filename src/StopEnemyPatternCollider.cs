@@ -10,8 +10,7 @@ public class StopEnemyPatternCollider : MonoBehaviour
 	{
 		if(otherCollider.CompareTag("Enemy"))
 		{
-		    EnemyScript eScript = otherCollider.GetComponentInParent<EnemyScript>();
-            eScript.AppearOnOrigSizeScreen();
+		    otherCollider.GetComponentInParent<EnemyScript>().AppearOnOrigSizeScreen();
 		}
 	}
 }
