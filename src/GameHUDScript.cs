@@ -32,7 +32,7 @@ public class GameHUDScript : BaseUIMenu {
 	[SerializeField] private Text mpOpponentNick;
 	[SerializeField] private Text mpOpponentLvl;
 	[SerializeField] private RectTransform abilityDeck;
-	private List<GameObject> mpOppAbilitoes;
+	private List<GameObject> mpOppAbilities;
 	private bool hasConsumable = false;
 	
 	
@@ -78,11 +78,11 @@ public class GameHUDScript : BaseUIMenu {
 		Invoke("DisableMpOpponentAnouncement",0.5f);
 	}
 	private void DisableMpOpponentAnouncement(){
-		if(mpOppAbilitoes != null){
-			for (int i = 0; i < mpOppAbilitoes.Count; i++) {
-				QuickPool.ObjectsPool.Despawn(mpOppAbilitoes[i]);
+		if(mpOppAbilities != null){
+			for (int i = 0; i < mpOppAbilities.Count; i++) {
+				QuickPool.ObjectsPool.Despawn(mpOppAbilities[i]);
 			}
-			mpOppAbilitoes.Clear();
+			mpOppAbilities.Clear();
 		}
 		mpOppAnaunceAnimator.gameObject.SetActive(false);
 	}
@@ -198,14 +198,14 @@ public class GameHUDScript : BaseUIMenu {
 
     private void RemoveLogStr()
     {
-        string temp = screenLog.text;
-        int index = temp.IndexOf("\n");
+        string logText = screenLog.text;
+        int index = logText.IndexOf("\n");
         // A first line that is empty (text starting with a newline) gives index 0 and is not
         // removed.
         if(index > 0)
         {
-            temp = temp.Substring(index + 1);
-            screenLog.text = temp;
+            logText = logText.Substring(index + 1);
+            screenLog.text = logText;
         }
     }
 }

@@ -30,7 +30,7 @@ public class PauseMenuScript : BaseUIMenu
     private MissionsControllerScript.MissionData closestMission;
     private int closestMissionKey;
     private int level;
-    private float looseStartTimer;
+    private float loseStarTimer;
     private bool leaving;
     private float timerToLoadingStart;
 
@@ -147,21 +147,21 @@ public class PauseMenuScript : BaseUIMenu
 			
 			//Прибавляем награду
 			if (closestMission.isPremiumCurrency) {
-				int mCurrnet = 0;
+				int balance = 0;
 				if (SecurePlayerPrefs.HasKey ("ruby"))
-					mCurrnet = (int)SecurePlayerPrefs.GetFloat ("ruby");
+					balance = (int)SecurePlayerPrefs.GetFloat ("ruby");
 				
-				mCurrnet += Constants.MissionReward;
+				balance += Constants.MissionReward;
 
-				SecurePlayerPrefs.SetFloat ("ruby", mCurrnet);
+				SecurePlayerPrefs.SetFloat ("ruby", balance);
 			} else {
-				int mCurrnet = 0;
+				int balance = 0;
 				if (SecurePlayerPrefs.HasKey ("money"))
-					mCurrnet = (int)SecurePlayerPrefs.GetFloat ("money");
+					balance = (int)SecurePlayerPrefs.GetFloat ("money");
 
-				mCurrnet += Constants.MissionReward;
+				balance += Constants.MissionReward;
 
-				SecurePlayerPrefs.SetFloat ("money", mCurrnet);
+				SecurePlayerPrefs.SetFloat ("money", balance);
 			}
 			
 			// Claiming the mission and saving it right after keeps the reward from being paid
@@ -203,7 +203,7 @@ public class PauseMenuScript : BaseUIMenu
 
             escHandler.topPanel.BreakStar();
 
-            looseStartTimer = 2.6f;
+            loseStarTimer = 2.6f;
             StartCoroutine(LooseStarAnimationComplete());
 
             // No countdown runs in Update until the coroutine sets it to 1 once the animation ends.
@@ -232,7 +232,7 @@ public class PauseMenuScript : BaseUIMenu
 
             escHandler.topPanel.BreakStar();
 
-            looseStartTimer = 2.6f;
+            loseStarTimer = 2.6f;
             StartCoroutine(LooseStarAnimationComplete());
         }
         else
@@ -254,11 +254,11 @@ public class PauseMenuScript : BaseUIMenu
 
     protected IEnumerator LooseStarAnimationComplete()
     {
-        while (looseStartTimer > 0)
+        while (loseStarTimer > 0)
         {
             // Unscaled time keeps the countdown running while the game is paused with a time scale
             // of 0.
-            looseStartTimer -= Time.unscaledDeltaTime;
+            loseStarTimer -= Time.unscaledDeltaTime;
 
             yield return null;
         }
