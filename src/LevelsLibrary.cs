@@ -24,7 +24,7 @@ public class LevelsLibrary {
 
     public static float piastresAmount = 0f;
 
-    static bool availiblePatternsLoaded = false;
+    static bool availablePatternsLoaded = false;
 
     public LevelsLibrary () {}
 
@@ -35,8 +35,7 @@ public class LevelsLibrary {
         XmlDocument xml = new XmlDocument();
         // Disables external entity resolution while parsing the bundled level data.
         xml.XmlResolver = null;
-        string text = Resources.Load<TextAsset>("Levels").text;
-        xml.LoadXml(text);
+        xml.LoadXml(Resources.Load<TextAsset>("Levels").text);
 
         XmlNodeList levels = xml.GetElementsByTagName("level");
 
@@ -72,7 +71,7 @@ public class LevelsLibrary {
 
     public static void LoadAvailiblePatterns()
     {
-        if (availiblePatternsLoaded)
+        if (availablePatternsLoaded)
             return;
 
         unlockedPatterns = new HashSet<string>();
@@ -118,7 +117,7 @@ public class LevelsLibrary {
             
         }
 
-        availiblePatternsLoaded = true;
+        availablePatternsLoaded = true;
     }
 
     public static void ClearUnlockedPatterns()
@@ -128,6 +127,6 @@ public class LevelsLibrary {
             unlockedPatterns.Clear();
         }
         // Resets the flag so the next LoadAvailiblePatterns call rebuilds the set from saved data.
-        availiblePatternsLoaded = false;
+        availablePatternsLoaded = false;
     }
 }
