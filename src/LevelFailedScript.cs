@@ -32,7 +32,7 @@ public class LevelFailedScript : BaseUIMenu {
     public static bool adsRessurectUsed;
     float timerToCompleteShow;
     float timerToLoadingStart;
-    int continuePrice = 7;
+    int continuePrice = Constants.RessurectPrice;
 
     float timerToAdsRessurect = -1;
     IRewardedVideoAdListener _rewardedVideoAdListenerImplementation;

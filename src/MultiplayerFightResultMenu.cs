@@ -36,7 +36,7 @@ public class MultiplayerFightResultMenu : BaseUIMenu
 		base.Show();
 		
 		// A trophy count above zero counts as a win; zero or less is a loss.
-		fightResult.text = trophies > 0 ? "YOU WIN!" : fightResult.text = "YOU LOST!";
+		fightResult.text = trophies > 0 ? "YOU WIN!" : "YOU LOST!";
 		
 		trophiesCount.text = trophies + string.Empty;
 
