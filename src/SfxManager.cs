@@ -677,83 +677,67 @@ public class SfxManager : MonoSingleton<SfxManager>
         int i = 0;
         for (i = 0; i < LittleShipDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = LittleShipDeathFromShotAudio[i];
-            a.pitch = pitch;
+            LittleShipDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < SharkDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = SharkDeathFromShotAudio[i];
-            a.pitch = pitch;
+            SharkDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < OctopusDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = OctopusDeathFromShotAudio[i];
-            a.pitch = pitch;
+            OctopusDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < DynamicDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = DynamicDeathFromShotAudio[i];
-            a.pitch = pitch;
+            DynamicDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < CrowDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = CrowDeathFromShotAudio[i];
-            a.pitch = pitch;
+            CrowDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < AirshipDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = AirshipDeathFromShotAudio[i];
-            a.pitch = pitch;
+            AirshipDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < GullDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = GullDeathFromShotAudio[i];
-            a.pitch = pitch;
+            GullDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < MarlinDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = MarlinDeathFromShotAudio[i];
-            a.pitch = pitch;
+            MarlinDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < LobsterDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = LobsterDeathFromShotAudio[i];
-            a.pitch = pitch;
+            LobsterDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < CthulhuDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = CthulhuDeathFromShotAudio[i];
-            a.pitch = pitch;
+            CthulhuDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < SteamerDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = SteamerDeathFromShotAudio[i];
-            a.pitch = pitch;
+            SteamerDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < MineDeathFromShotAudio.Length; i++)
         {
-            AudioSource a = MineDeathFromShotAudio[i];
-            a.pitch = pitch;
+            MineDeathFromShotAudio[i].pitch = pitch;
         }
         for (i = 0; i < ShipShotAudioSources.Length; i++)
         {
-            AudioSource a = ShipShotAudioSources[i];
-            a.pitch = pitch;
+            ShipShotAudioSources[i].pitch = pitch;
         }
         for (i = 0; i < ShipBulletHitAudio.Length; i++)
         {
-            AudioSource a = ShipBulletHitAudio[i];
-            a.pitch = pitch;
+            ShipBulletHitAudio[i].pitch = pitch;
         }
         for (i = 0; i < BossBulletHitAudio.Length; i++)
         {
-            AudioSource a = BossBulletHitAudio[i];
-            a.pitch = pitch;
+            BossBulletHitAudio[i].pitch = pitch;
         }
         for (i = 0; i < BossAppearAudio.Length; i++)
         {
-            AudioSource a = BossAppearAudio[i];
-            a.pitch = pitch;
+            BossAppearAudio[i].pitch = pitch;
         }
         waterSplashAudio.pitch = pitch;
         waterSplashAudio2.pitch = pitch;
@@ -768,29 +752,24 @@ public class SfxManager : MonoSingleton<SfxManager>
         piratShipStart.pitch = pitch;
         for (i = 0; i < piastrePickupAudio.Length; i++)
         {
-            AudioSource a = piastrePickupAudio[i];
-            a.pitch = pitch;
+            piastrePickupAudio[i].pitch = pitch;
         }
         for (i = 0; i < ThunderStrikeAudioSources.Length; i++)
         {
-            AudioSource a = ThunderStrikeAudioSources[i];
-            a.pitch = pitch;
+            ThunderStrikeAudioSources[i].pitch = pitch;
         }
         enemyDieFromTesla.pitch = pitch;
         for (i = 0; i < piratShouts.Length; i++)
         {
-            AudioSource a = piratShouts[i];
-            a.pitch = pitch;
+            piratShouts[i].pitch = pitch;
         }
         for (i = 0; i < winShouts.Length; i++)
         {
-            AudioSource a = winShouts[i];
-            a.pitch = pitch;
+            winShouts[i].pitch = pitch;
         }
         for (i = 0; i < waterSplashes.Length; i++)
         {
-            AudioSource a = waterSplashes[i];
-            a.pitch = pitch;
+            waterSplashes[i].pitch = pitch;
         }
     }
 
@@ -1285,9 +1264,9 @@ public class SfxManager : MonoSingleton<SfxManager>
     /// true while it already plays restarts it from the beginning, because AudioSource.Play
     /// restarts a playing source.
     /// </summary>
-    public void SetCounterSoundPlaying(bool p)
+    public void SetCounterSoundPlaying(bool playing)
     {
-        if (p)
+        if (playing)
         {
             counterSound.Play();
         }
