@@ -21,14 +21,14 @@ public class NotificationHandler : MonoBehaviour
 	{
 		if (pause)
 		{
-			bool value = true;
+			bool notificationsOn = true;
 			if (SecurePlayerPrefs.HasKey("current_notification_mode"))
 			{
-				value = SecurePlayerPrefs.GetBool("current_notification_mode");
+				notificationsOn = SecurePlayerPrefs.GetBool("current_notification_mode");
 			}
 			// Nothing is scheduled while the player has turned notifications off; achievement
 			// progress is still saved.
-			if (!value)
+			if (!notificationsOn)
 			{
 				AchievementHandler.SaveAchivementProgress();
 				return;
@@ -65,23 +65,23 @@ public class NotificationHandler : MonoBehaviour
 	/// </summary>
 	private void AddLifeRegeneratedNotification()
 	{
-		int num = 5;
+		int lifeCount = 5;
 		if (SecurePlayerPrefs.HasKey("life_count"))
 		{
-			num = SecurePlayerPrefs.GetInt("life_count");
+			lifeCount = SecurePlayerPrefs.GetInt("life_count");
 		}
-		if (num > 0)
+		if (lifeCount > 0)
 		{
 			return;
 		}
-		DateTime now = DateTime.Now;
+		DateTime regenStart = DateTime.Now;
 		// The start time is stored as DateTime.ToBinary text. The five lives are full again five
 		// 40-minute periods after it; without the key, the elapsed time is zero.
 		if (SecurePlayerPrefs.HasKey("life_regeneration_start_time"))
 		{
-			now = DateTime.FromBinary(Convert.ToInt64(SecurePlayerPrefs.GetString("life_regeneration_start_time")));
+			regenStart = DateTime.FromBinary(Convert.ToInt64(SecurePlayerPrefs.GetString("life_regeneration_start_time")));
 		}
-		AddNotificationMin(5 * 40.0 - (DateTime.Now - now).TotalMinutes + 1.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_FullRom"));
+		AddNotificationMin(5 * 40.0 - (DateTime.Now - regenStart).TotalMinutes + 1.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_FullRom"));
 	}
 
 	/// <summary>
@@ -90,14 +90,14 @@ public class NotificationHandler : MonoBehaviour
 	/// </summary>
 	private void AddUpgradeEndNotification()
 	{
-		string[] array = new string[4]
+		string[] sets = new string[4]
 		{
 			"classic",
 			"rome",
 			"viking",
 			"china"
 		};
-		string[] array2 = new string[7]
+		string[] parts = new string[7]
 		{
 			"ship_",
 			"cannon_",
@@ -107,16 +107,14 @@ public class NotificationHandler : MonoBehaviour
 			"harpoon_",
 			"barrel_"
 		};
-		string[] array3 = array;
-		foreach (string str in array3)
+		foreach (string set in sets)
 		{
-			string[] array4 = array2;
-			foreach (string str2 in array4)
+			foreach (string part in parts)
 			{
-				if (SecurePlayerPrefs.HasKey(str2 + str + "upgrade_started_at"))
+				if (SecurePlayerPrefs.HasKey(part + set + "upgrade_started_at"))
 				{
-					DateTime value = DateTime.FromBinary(Convert.ToInt64(SecurePlayerPrefs.GetString(str2 + str + "upgrade_started_at")));
-					AddNotificationMin((DateTime.Now - value).TotalMinutes + 1.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_UpgradeComplete"));
+					DateTime startedAt = DateTime.FromBinary(Convert.ToInt64(SecurePlayerPrefs.GetString(part + set + "upgrade_started_at")));
+					AddNotificationMin((DateTime.Now - startedAt).TotalMinutes + 1.0, LanguageManager.Instance.GetTextValue("Game_Name"), LanguageManager.Instance.GetTextValue("LocalNotification_UpgradeComplete"));
 					return;
 				}
 			}
@@ -127,14 +125,14 @@ public class NotificationHandler : MonoBehaviour
 	/// min is measured from now, and TimeSpan.FromMinutes turns it into the delay before the
 	/// reminder fires.
 	/// </summary>
-	private static void AddNotificationMin(double min, string title, string descryption)
+	private static void AddNotificationMin(double min, string title, string description)
 	{
-		NotificationManager.SendWithAppIcon(TimeSpan.FromMinutes(min), title, descryption, new Color(0f, 0.6f, 1f), NotificationIcon.Star);
+		NotificationManager.SendWithAppIcon(TimeSpan.FromMinutes(min), title, description, new Color(0f, 0.6f, 1f), NotificationIcon.Star);
 	}
 
-	private static void AddNotification(double hours, string title, string descryption)
+	private static void AddNotification(double hours, string title, string description)
 	{
-		NotificationManager.SendWithAppIcon(TimeSpan.FromHours(hours), title, descryption, new Color(0f, 0.6f, 1f), NotificationIcon.Star);
+		NotificationManager.SendWithAppIcon(TimeSpan.FromHours(hours), title, description, new Color(0f, 0.6f, 1f), NotificationIcon.Star);
 	}
 
 	private static void ClearNotifications()
