@@ -37,7 +37,7 @@ public class LeagueTableMenu : BaseUIMenu
 	[SerializeField]
 	private Button fightButton;
 	private List<GameObject> currentDeckElements;
-	private List<LeagueTableEntry> currentEntires;
+	private List<LeagueTableEntry> currentEntries;
 	private LeagueTableEntry tempEntry;
 	[SerializeField]
 	private Animator sceneTableStuffAnimator;
@@ -155,38 +155,38 @@ public class LeagueTableMenu : BaseUIMenu
 			escHandler.TutorBlackout.SetCutoutOverUiObj(fightButton.GetComponent<RectTransform>().position, 650);
 			escHandler.TutorBlackout.Show();
 		}
-		if (currentEntires == null)
+		if (currentEntries == null)
 		{
-			currentEntires = new List<LeagueTableEntry>();
+			currentEntries = new List<LeagueTableEntry>();
 		}
-		for (int i = 0; i < currentEntires.Count; i++)
+		for (int i = 0; i < currentEntries.Count; i++)
 		{
-			ObjectsPool.Despawn(currentEntires[i].gameObject);
+			ObjectsPool.Despawn(currentEntries[i].gameObject);
 		}
-		currentEntires.Clear();
+		currentEntries.Clear();
 		// starsToLvlUp is indexed from zero while avatar levels start at 1.
 		leagueTrophieGoal.text = Constants.starsToLvlUp[currentAvatarLevel - 1] + string.Empty;
-		string text = "--";
+		string playerPlace = "--";
 		string deviceId = BackendCommunicationHandler.GetDeviceId();
-		string text2 = "YOU";
+		string playerNick = "YOU";
 		if (SecurePlayerPrefs.HasKey("nickname"))
 		{
-			text2 = SecurePlayerPrefs.GetString("nickname");
+			playerNick = SecurePlayerPrefs.GetString("nickname");
 		}
-		int num = 0;
+		int playerStars = 0;
 		if (SecurePlayerPrefs.HasKey("current_stars_count"))
 		{
-			num = SecurePlayerPrefs.GetInt("current_stars_count");
+			playerStars = SecurePlayerPrefs.GetInt("current_stars_count");
 		}
 		for (int j = 0; j < BackendCommunicationHandler.instance.LeagueHighscorePlayers.Count; j++)
 		{
 			// Entries come from the pool. Each one is reparented and has its scale reset, because
 			// a pooled object can carry an old parent's scale.
-			GameObject gameObject = ObjectsPool.Spawn("LeagueTableEntry", Vector2.zero, Quaternion.identity);
-			RectTransform component = gameObject.GetComponent<RectTransform>();
-			component.SetParent(tableContent);
-			component.localScale = Vector3.one;
-			tempEntry = component.GetComponent<LeagueTableEntry>();
+			GameObject entryObj = ObjectsPool.Spawn("LeagueTableEntry", Vector2.zero, Quaternion.identity);
+			RectTransform entryRect = entryObj.GetComponent<RectTransform>();
+			entryRect.SetParent(tableContent);
+			entryRect.localScale = Vector3.one;
+			tempEntry = entryRect.GetComponent<LeagueTableEntry>();
 			tempEntry.Idx = j;
 			tempEntry.PlaceAndNick.text = j + 1 + "  " + BackendCommunicationHandler.instance.LeagueHighscorePlayers[j].NickName;
 			tempEntry.TrophiesCount.text = BackendCommunicationHandler.instance.LeagueHighscorePlayers[j].Trophies + string.Empty;
@@ -212,31 +212,31 @@ public class LeagueTableMenu : BaseUIMenu
 			// Striping starts after the top three, since those rows already use the gold, silver
 			// and bronze highlight.
 			tempEntry.SetEven(j % 2 == 0 && j > 2);
-			currentEntires.Add(tempEntry);
+			currentEntries.Add(tempEntry);
 			// The player's own row is found by device id, not by nickname.
 			if (BackendCommunicationHandler.instance.LeagueHighscorePlayers[j].DeviceId.Equals(deviceId))
 			{
-				text = j + 1 + string.Empty;
+				playerPlace = j + 1 + string.Empty;
 				// The next opponent is the row just above the player's own row, or the one just
 				// below when the player leads the table.
 				nextOpponentIdx = j > 0 ? j - 1 : j + 1;
 			}
 		}
-		RectTransform component2 = tableContent.GetComponent<RectTransform>();
+		RectTransform contentRect = tableContent.GetComponent<RectTransform>();
 		if (nextOpponentIdx > 6)
 		{
 			// This uses the same formula as the roulette scroll, so the opponent row is already in
 			// view. Rows 0 to 6 fit at the default -880.
-			component2.anchoredPosition = new Vector2(component2.anchoredPosition.x, -1400f + (float)((nextOpponentIdx + 1) * 100));
+			contentRect.anchoredPosition = new Vector2(contentRect.anchoredPosition.x, -1400f + (nextOpponentIdx + 1) * 100);
 		}
 		else
 		{
-			component2.anchoredPosition = new Vector2(component2.anchoredPosition.x, -880f);
+			contentRect.anchoredPosition = new Vector2(contentRect.anchoredPosition.x, -880f);
 		}
-		playerPlaceAndNickname.text = text + "  " + text2;
-		playerTrophies.text = num + string.Empty;
+		playerPlaceAndNickname.text = playerPlace + "  " + playerNick;
+		playerTrophies.text = playerStars + string.Empty;
 		HighlightPlayerByIdx(nextOpponentIdx);
-		currentEntires[nextOpponentIdx].SetSelected(true);
+		currentEntries[nextOpponentIdx].SetSelected(true);
 		InvokeRepeating("UpdateLeagueTimer", 0f, 1f);
 	}
 
@@ -248,14 +248,14 @@ public class LeagueTableMenu : BaseUIMenu
 		{
 			if (highlightOpponentBeforeFight)
 			{
-				currentEntires[idx].SetSelected(true, highlightOpponentBeforeFight);
+				currentEntries[idx].SetSelected(true, highlightOpponentBeforeFight);
 			}
 			return;
 		}
 		visibleShipIdx = idx;
-		for (int i = 0; i < currentEntires.Count; i++)
+		for (int i = 0; i < currentEntries.Count; i++)
 		{
-			currentEntires[i].SetSelected(visibleShipIdx == i, visibleShipIdx == i && highlightOpponentBeforeFight);
+			currentEntries[i].SetSelected(visibleShipIdx == i, visibleShipIdx == i && highlightOpponentBeforeFight);
 		}
 		if (currentVisibleShip != null)
 		{
@@ -296,15 +296,15 @@ public class LeagueTableMenu : BaseUIMenu
 		// A retry is ignored while a load is running or after one has succeeded.
 		if (!BackendCommunicationHandler.instance.IsLeagueHighscoreLoading && !BackendCommunicationHandler.instance.LeagueHighscoreLoadedOk)
 		{
-			if (currentEntires == null)
+			if (currentEntries == null)
 			{
-				currentEntires = new List<LeagueTableEntry>();
+				currentEntries = new List<LeagueTableEntry>();
 			}
-			for (int i = 0; i < currentEntires.Count; i++)
+			for (int i = 0; i < currentEntries.Count; i++)
 			{
-				ObjectsPool.Despawn(currentEntires[i].gameObject);
+				ObjectsPool.Despawn(currentEntries[i].gameObject);
 			}
-			currentEntires.Clear();
+			currentEntries.Clear();
 			BackendCommunicationHandler.instance.LoadLeagueHighscores();
 			mAnimator.SetBool("loading_visible", true);
 			mAnimator.SetBool("loading_error_visible", false);
@@ -325,10 +325,10 @@ public class LeagueTableMenu : BaseUIMenu
 			SecurePlayerPrefs.SetBool("start_lvl_tutorial_complete", true);
 			EscHandlerMainMenu.InStartLeagueTutor = false;
 		}
-		for (int i = 0; i < currentEntires.Count; i++)
+		for (int i = 0; i < currentEntries.Count; i++)
 		{
 			// During the roulette, only the opponent's row stays clickable.
-			currentEntires[i].RowButton.interactable = i == nextOpponentIdx;
+			currentEntries[i].RowButton.interactable = i == nextOpponentIdx;
 		}
 		if (visibleShipIdx != nextOpponentIdx)
 		{
@@ -382,7 +382,7 @@ public class LeagueTableMenu : BaseUIMenu
 			// down the table still lasts about 4 seconds. For example, nextOpponentIdx 10 gives
 			// 0.4 s per tick and 4 s in total; nextOpponentIdx 4 gives 1.0, which is capped to
 			// 0.5, so 2 s in total.
-			rulletTickTime = 4f / (float)nextOpponentIdx;
+			rulletTickTime = 4f / nextOpponentIdx;
 		}
 		if (rulletTickTime > 0.5f)
 		{
@@ -395,7 +395,7 @@ public class LeagueTableMenu : BaseUIMenu
 			// The scroll target follows the opponent row. For example, nextOpponentIdx 10 gives
 			// -1400 + 11 * 100 = -300. It is clamped to 865 so the table cannot scroll past that
 			// point.
-			float y = -1400f + (float)((nextOpponentIdx + 1) * 100);
+			float y = -1400f + (nextOpponentIdx + 1) * 100;
 			if (y > 865f)
 			{
 				y = 865f;
@@ -405,7 +405,7 @@ public class LeagueTableMenu : BaseUIMenu
 				// The scroll lasts as long as all the ticks together, so the table and the
 				// highlight arrive at the opponent row at the same moment.
 				scrollRect.anchoredPosition = x;
-			}, new Vector2(scrollRect.anchoredPosition.x, y), rulletTickTime * (float)nextOpponentIdx).SetEase(Ease.InOutQuad)
+			}, new Vector2(scrollRect.anchoredPosition.x, y), rulletTickTime * nextOpponentIdx).SetEase(Ease.InOutQuad)
 				.SetUpdate(isIndependentUpdate: true)
 				.Play();
 		}
@@ -481,12 +481,12 @@ public class LeagueTableMenu : BaseUIMenu
 					ObjectsPool.Despawn(currentDeckElements[i]);
 				}
 			}
-			if (currentEntires != null)
+			if (currentEntries != null)
 			{
-				for (int j = 0; j < currentEntires.Count; j++)
+				for (int j = 0; j < currentEntries.Count; j++)
 				{
-					currentEntires[j].SetSelected(false);
-					currentEntires[j].SetEven(false);
+					currentEntries[j].SetSelected(false);
+					currentEntries[j].SetEven(false);
 				}
 			}
 			((EscHandlerMainMenu)escHandler).harborScript.UpdateShip();
@@ -501,17 +501,17 @@ public class LeagueTableMenu : BaseUIMenu
 		{
 			sceneTableStuffAnimator.gameObject.SetActive(false);
 		}
-		if (currentEntires == null)
+		if (currentEntries == null)
 		{
-			currentEntires = new List<LeagueTableEntry>();
+			currentEntries = new List<LeagueTableEntry>();
 		}
 		// Despawning entries here lets the next ShowLoadedLeaderboard rebuild the table from
 		// scratch.
-		for (int i = 0; i < currentEntires.Count; i++)
+		for (int i = 0; i < currentEntries.Count; i++)
 		{
-			ObjectsPool.Despawn(currentEntires[i].gameObject);
+			ObjectsPool.Despawn(currentEntries[i].gameObject);
 		}
-		currentEntires.Clear();
+		currentEntries.Clear();
 	}
 
 	private void UpdateLeagueTimer()
