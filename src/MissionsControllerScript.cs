@@ -185,7 +185,7 @@ public class MissionsControllerScript : MonoBehaviour {
                 if (missionData.allowedFromLvl <= currentLvl && !activeMissions.ContainsKey(missionNum))
                 {
                     //jab only once
-                    if (missionNum != 20)
+                    if (missionNum != ConditionType.FightShare)
                         missionData.target = (int)Mathf.Floor(missionData.target * (1 + currentLvl / 10.0f));
                     missionData.progress = 0;
                     activeMissions.Add(missionNum, missionData);
