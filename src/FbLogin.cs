@@ -29,11 +29,11 @@ public class FbLogin : MonoBehaviour
 				"email",
 				"user_friends"
 			};
-			FB.LogInWithReadPermissions(perms, FBInitCallback);
+			FB.LogInWithReadPermissions(perms, FBLogInCallback);
 		}
 	}
 
-	private void FBInitCallback(ILoginResult res)
+	private void FBLogInCallback(ILoginResult res)
 	{
 		if (FB.IsLoggedIn)
 		{
@@ -64,10 +64,10 @@ public class FbLogin : MonoBehaviour
 		SecPlayerPrefs.SecurePlayerPrefs.SetBool("shield_underwater_exposed_learned", true);
 		// The avatar level is raised to 98 only while the drops are made. Afterwards the saved
 		// level, or 1 if none, is put back.
-		int num = 1;
+		int savedLvl = 1;
 		if (SecPlayerPrefs.SecurePlayerPrefs.HasKey("current_avatar_lvl"))
 		{
-			num = SecPlayerPrefs.SecurePlayerPrefs.GetInt("current_avatar_lvl");
+			savedLvl = SecPlayerPrefs.SecurePlayerPrefs.GetInt("current_avatar_lvl");
 		}
 		SecPlayerPrefs.SecurePlayerPrefs.SetInt("current_avatar_lvl", 98);
 		SecPlayerPrefs.SecurePlayerPrefs.SetFloat("money", 99999f);
@@ -82,7 +82,7 @@ public class FbLogin : MonoBehaviour
 		SecPlayerPrefs.SecurePlayerPrefs.SetBool("used_cheat", true);
 		SecPlayerPrefs.SecurePlayerPrefs.SetBool("upgrade_tutorial_complete", true);
 		SecPlayerPrefs.SecurePlayerPrefs.SetBool("first_sniper_dropped", true);
-		SecPlayerPrefs.SecurePlayerPrefs.SetInt("current_avatar_lvl", num);
+		SecPlayerPrefs.SecurePlayerPrefs.SetInt("current_avatar_lvl", savedLvl);
 		Singletons.UnregisterAllSingletons();
 		SceneManager.LoadScene("map");
 	}
