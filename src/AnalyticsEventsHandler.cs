@@ -36,9 +36,9 @@ public class AnalyticsEventsHandler
 			ToPascalCase(weapon.name));
 	}
 
-	public static void TrackCurrencyReceive(string currencyName, int amount, string recieveCategory, string receiveFrom)
+	public static void TrackCurrencyReceive(string currencyName, int amount, string receiveCategory, string receiveFrom)
 	{
-		GameAnalytics.NewResourceEvent(GAResourceFlowType.Source, currencyName, amount, recieveCategory, receiveFrom);
+		GameAnalytics.NewResourceEvent(GAResourceFlowType.Source, currencyName, amount, receiveCategory, receiveFrom);
 	}
 
 	public static void TrackCurrencySpent(string currencyName, int amount, string spentCategory, string spentOn)

@@ -38,9 +38,9 @@ public class LifeRefillDialog : BaseUIMenu {
 		if (!visible) {
 			return;
 		}
-		bool adsAvaliable = Appodeal.isLoaded(Appodeal.REWARDED_VIDEO);
-		refilForForAds.interactable = lifeHandler.LifeCount != 5 && adsAvaliable;
-		mAnimator.SetBool ("ads_refill_enabled",lifeHandler.LifeCount != 5 && adsAvaliable);
+		bool adsAvailable = Appodeal.isLoaded(Appodeal.REWARDED_VIDEO);
+		refilForForAds.interactable = lifeHandler.LifeCount != 5 && adsAvailable;
+		mAnimator.SetBool ("ads_refill_enabled",lifeHandler.LifeCount != 5 && adsAvailable);
 		refillAllButton.interactable = lifeHandler.LifeCount != 5;
 
 		newLifeInText.SetActive (lifeHandler.LifeCount != 5);

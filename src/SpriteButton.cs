@@ -18,7 +18,7 @@ public class SpriteButton : MonoBehaviour
     [SerializeField]
     private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-    private Animator mAnimatior;
+    private Animator mAnimator;
     private Collider2D mCollider;
 
     [SerializeField] private LayerMask collidLayerMask;
@@ -44,7 +44,7 @@ public class SpriteButton : MonoBehaviour
         {
             return;
         }
-        mAnimatior = GetComponent<Animator>();
+        mAnimator = GetComponent<Animator>();
         mCollider = GetComponent<Collider2D>();
         inited = true;
     }
@@ -61,9 +61,9 @@ public class SpriteButton : MonoBehaviour
             active = false;
         }
 
-        if (!e && mAnimatior != null)
+        if (!e && mAnimator != null)
         {
-            mAnimatior.SetTrigger("Disabled");
+            mAnimator.SetTrigger("Disabled");
         }
     }
 
@@ -122,9 +122,9 @@ public class SpriteButton : MonoBehaviour
                         touchStartPositon = Input.GetTouch(0).position;
                         active = true;
 
-                        if (mAnimatior != null)
+                        if (mAnimator != null)
                         {
-                            mAnimatior.SetTrigger("Pressed");
+                            mAnimator.SetTrigger("Pressed");
                         }
                     }
                 }
