@@ -61,19 +61,19 @@ public class UiTopPanel : MonoBehaviour {
 
 	private Queue<RectTransform> starsToAddToCounter;
 
-	private int tmpStarsCount;
+	private int shownStarsCount;
 
 	/// <summary>
-	/// The star count and level are read only on gameplay panels. tmpStarsCount seeds the counter
+	/// The star count and level are read only on gameplay panels. shownStarsCount seeds the counter
 	/// that TravelNextStarToCounter increments.
 	/// </summary>
 	private void Awake() {
 		mAnimator = GetComponent<Animator>();
 
 		if (gameplay) {
-			tmpStarsCount = 0;
+			shownStarsCount = 0;
 			if (SecurePlayerPrefs.HasKey("current_stars_count")) {
-				tmpStarsCount = SecurePlayerPrefs.GetInt("current_stars_count");
+				shownStarsCount = SecurePlayerPrefs.GetInt("current_stars_count");
 			}
 			RefreshStarsCount();
 			int lvl = 1;
@@ -253,8 +253,8 @@ public class UiTopPanel : MonoBehaviour {
 			firstCallOfStarTravelToCounter = false;
 		}
 		else {
-			tmpStarsCount++;
-			RefreshStarsCount(tmpStarsCount);
+			shownStarsCount++;
+			RefreshStarsCount(shownStarsCount);
 			Singletons.Get<SfxManager>().PlayAddStarToCounterSound();
 		}
 
