@@ -173,20 +173,19 @@ public class GameMapScript : MonoBehaviour {
 		XmlDocument doc = new XmlDocument();
 		// No resolver, so external entities in the XML are not fetched.
 		doc.XmlResolver = null;
-		string file_text = Resources.Load<TextAsset>(libraryName).text;
-		doc.LoadXml(file_text);
+		doc.LoadXml(Resources.Load<TextAsset>(libraryName).text);
 
 
 		XmlNodeList nodes = doc.GetElementsByTagName("chest");
-		foreach (XmlNode chestAttribute in nodes) {
+		foreach (XmlNode chestNode in nodes) {
 			ChestData chest = ChestData.DefaultValue ();
 			// Every chest element must carry all five attributes with integer values where parsed,
 			// otherwise this throws; a repeated after_lvl makes Add throw.
-			chest.afterlevel = int.Parse (chestAttribute.Attributes.GetNamedItem ("after_lvl").Value);
-			chest.piastreReward = int.Parse (chestAttribute.Attributes.GetNamedItem ("piastre_reward").Value);
-			chest.rubyReward = int.Parse (chestAttribute.Attributes.GetNamedItem ("ruby_reward").Value);
-			chest.lifeReward = int.Parse (chestAttribute.Attributes.GetNamedItem ("life_reward").Value);
-			chest.weaponReward = chestAttribute.Attributes.GetNamedItem ("weapon_reward").Value;
+			chest.afterlevel = int.Parse (chestNode.Attributes.GetNamedItem ("after_lvl").Value);
+			chest.piastreReward = int.Parse (chestNode.Attributes.GetNamedItem ("piastre_reward").Value);
+			chest.rubyReward = int.Parse (chestNode.Attributes.GetNamedItem ("ruby_reward").Value);
+			chest.lifeReward = int.Parse (chestNode.Attributes.GetNamedItem ("life_reward").Value);
+			chest.weaponReward = chestNode.Attributes.GetNamedItem ("weapon_reward").Value;
 			chestData.Add (chest.afterlevel, chest);
 		}
 
