@@ -112,8 +112,7 @@ public class MapSceneManager : MonoBehaviour
 	/// </summary>
 	private void CalculateCurrentDailyRewardDay () {
 		DateTime now = DateTime.Now;
-		TimeSpan t = new TimeSpan (0, 0, 0);
-		now = now.Date + t;
+		now = now.Date + new TimeSpan (0, 0, 0);
 		string format = "yyyy-MM-dd HH:mm";
 
 		dailyRewardDay = -1;
