@@ -113,8 +113,8 @@ public class HarborScript : MonoBehaviour
     private Vector3 harborShipLocalPos;
 
     //////////Fuse tooltip data
-    private int drugFusePoints;
-    private int drugedItemIdx;
+    private int draggedFusePoints;
+    private int draggedItemIdx;
     private bool willLvlUpOnFuse;
 
     /// <summary>
@@ -773,7 +773,7 @@ public class HarborScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Fuses the dragged item (drugedItemIdx) into the selected one. It charges drugFusePoints *
+    /// Fuses the dragged item (draggedItemIdx) into the selected one. It charges draggedFusePoints *
     /// FusePointsToUpgradePriceMult, applies the tier gains, removes the dragged item, saves and
     /// starts the fill animation. It relies on the preview state from ItemDragStart.
     /// </summary>
@@ -787,7 +787,7 @@ public class HarborScript : MonoBehaviour
             // back below.
             tmpMoney = (int)SecPlayerPrefs.SecurePlayerPrefs.GetFloat("money");
         }
-        if (tmpMoney < (int)(drugFusePoints * Constants.FusePointsToUpgradePriceMult))
+        if (tmpMoney < (int)(draggedFusePoints * Constants.FusePointsToUpgradePriceMult))
         {
             if (selectedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1)
             {
@@ -811,7 +811,7 @@ public class HarborScript : MonoBehaviour
             // reset to it.
             tmpHull2 = tmpHull;
 
-            tmpHull.fuzePoints += drugFusePoints;
+            tmpHull.fuzePoints += draggedFusePoints;
             int totalActiveSlots = 0;
             for (int i = 0; i < tmpHull.activeSlots.Length; i++)
             {
@@ -844,7 +844,7 @@ public class HarborScript : MonoBehaviour
             tmpWeapon = InventoryScript.weaponInventory.weaponList[selectedItemIdx - InventoryScript.hullsInventory.hullsList.Count];
             tmpWeapon2 = tmpWeapon;
 
-            tmpWeapon.fuzePoints += drugFusePoints;
+            tmpWeapon.fuzePoints += draggedFusePoints;
             tmpS = $"<sprite=\"button_icons\" index={8 + InventoryScript.weaponsData[tmpWeapon.name].type}>{(int)(InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].dmg * tmpWeapon.dmgFromNominal + InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].extraDmg * tmpWeapon.extraDmgFromNominal) * InventoryScript.weaponsData[tmpWeapon.name].multishot} <sprite=\"button_icons\" index=12>{(InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].reload * tmpWeapon.realodFromNominal).ToString("F2")} SEC <sprite=\"button_icons\" index=13>{(InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].critChance * tmpWeapon.critChanceFromNominal).ToString("F2")}%";
 
             while (tmpWeapon.fuzePoints >= Constants.fuzePontsForLvlUp[tmpWeapon.currentTier] && tmpWeapon.currentTier < InventoryScript.weaponsData[tmpWeapon.name].tiers.Count - 1)
@@ -866,14 +866,14 @@ public class HarborScript : MonoBehaviour
 
         // The dragged item is removed after the selected one is written. Its index still addresses
         // the old list here.
-        if (drugedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1)
+        if (draggedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1)
         {
-            tmpHull = InventoryScript.hullsInventory.hullsList[drugedItemIdx];
+            tmpHull = InventoryScript.hullsInventory.hullsList[draggedItemIdx];
 
-            AnalyticsEventsHandler.TrackItemWaste(InventoryScript.hullsInventory.hullsList[drugedItemIdx], "Fuse");
-            AnalyticsEventsHandler.TrackCurrencySpent("Piastre", (int)(drugFusePoints * Constants.FusePointsToUpgradePriceMult), "Fuse", InventoryScript.hullsInventory.hullsList[drugedItemIdx].name);
+            AnalyticsEventsHandler.TrackItemWaste(InventoryScript.hullsInventory.hullsList[draggedItemIdx], "Fuse");
+            AnalyticsEventsHandler.TrackCurrencySpent("Piastre", (int)(draggedFusePoints * Constants.FusePointsToUpgradePriceMult), "Fuse", InventoryScript.hullsInventory.hullsList[draggedItemIdx].name);
 
-            InventoryScript.hullsInventory.hullsList.RemoveAt(drugedItemIdx);
+            InventoryScript.hullsInventory.hullsList.RemoveAt(draggedItemIdx);
             // Fusing away the hull on display moves the selection to the first hull left;
             // ItemDragStart refuses hull drags when fewer than two hulls remain.
             if (tmpHull.selected)
@@ -886,14 +886,14 @@ public class HarborScript : MonoBehaviour
         }
         else
         {
-            tmpWeapon = InventoryScript.weaponInventory.weaponList[drugedItemIdx - InventoryScript.hullsInventory.hullsList.Count];
+            tmpWeapon = InventoryScript.weaponInventory.weaponList[draggedItemIdx - InventoryScript.hullsInventory.hullsList.Count];
             // Read before RemoveAt, since the entry is gone afterwards.
             bool updateShipILater = tmpWeapon.installedSlotIdx >= 0;
 
-            AnalyticsEventsHandler.TrackItemWaste(InventoryScript.weaponInventory.weaponList[drugedItemIdx - InventoryScript.hullsInventory.hullsList.Count], "Fuse");
-            AnalyticsEventsHandler.TrackCurrencySpent("Piastre", (int)(drugFusePoints * Constants.FusePointsToUpgradePriceMult), "Fuse", InventoryScript.weaponInventory.weaponList[drugedItemIdx - InventoryScript.hullsInventory.hullsList.Count].name);
+            AnalyticsEventsHandler.TrackItemWaste(InventoryScript.weaponInventory.weaponList[draggedItemIdx - InventoryScript.hullsInventory.hullsList.Count], "Fuse");
+            AnalyticsEventsHandler.TrackCurrencySpent("Piastre", (int)(draggedFusePoints * Constants.FusePointsToUpgradePriceMult), "Fuse", InventoryScript.weaponInventory.weaponList[draggedItemIdx - InventoryScript.hullsInventory.hullsList.Count].name);
 
-            InventoryScript.weaponInventory.weaponList.RemoveAt(drugedItemIdx - InventoryScript.hullsInventory.hullsList.Count);
+            InventoryScript.weaponInventory.weaponList.RemoveAt(draggedItemIdx - InventoryScript.hullsInventory.hullsList.Count);
             if (updateShipILater)
             {
                 UpdateShip();
@@ -901,16 +901,16 @@ public class HarborScript : MonoBehaviour
         }
         // Removing an earlier item shifts the selection down one place in the combined index
         // space.
-        if (drugedItemIdx < selectedItemIdx)
+        if (draggedItemIdx < selectedItemIdx)
         {
             selectedItemIdx--;
         }
-        ImplodeSpaceForWastedItem(drugedItemIdx);
+        ImplodeSpaceForWastedItem(draggedItemIdx);
         // Weapon list indexes shifted, so the slots are re-synced even when the ship was not
         // rebuilt.
         UpdateWeaponIndexesOnShip();
 
-        tmpMoney -= (int)(drugFusePoints * Constants.FusePointsToUpgradePriceMult);
+        tmpMoney -= (int)(draggedFusePoints * Constants.FusePointsToUpgradePriceMult);
         SecPlayerPrefs.SecurePlayerPrefs.SetFloat("money", tmpMoney);
         escHandler.topPanel.RefreshCurrency();
 
@@ -961,7 +961,7 @@ public class HarborScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Animates the fuse bar after a 1 s pause, adding drugFusePoints * unscaledDeltaTime *
+    /// Animates the fuse bar after a 1 s pause, adding draggedFusePoints * unscaledDeltaTime *
     /// fillSpeed each frame. At fillSpeed 1 the whole amount takes about one second.
     /// </summary>
     private IEnumerator ShowFuseSequence()
@@ -972,7 +972,7 @@ public class HarborScript : MonoBehaviour
             Singletons.Get<SfxManager>().PlayBreedSound();
         }
         Singletons.Get<SfxManager>().SetCounterSoundPlaying(true);
-        float fusePointsToAdd = drugFusePoints;
+        float fusePointsToAdd = draggedFusePoints;
         bool upgradingHull = selectedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1;
         float itemFuse = upgradingHull ? tmpHull2.fuzePoints : tmpWeapon2.fuzePoints;
         float fillSpeed = 1;
@@ -1005,7 +1005,7 @@ public class HarborScript : MonoBehaviour
         Debug.Log("fill speed: " + fillSpeed);
         while (fusePointsToAdd > 0)
         {
-            float tmpF = drugFusePoints * Time.unscaledDeltaTime * fillSpeed;
+            float tmpF = draggedFusePoints * Time.unscaledDeltaTime * fillSpeed;
             fusePointsToAdd -= tmpF;
             // On overshoot the last step adds only the remaining part.
             if (fusePointsToAdd < 0)
@@ -1176,7 +1176,7 @@ public class HarborScript : MonoBehaviour
     public void ItemDragStart(int idx)
     {
         isBreed = willLvlUpOnFuse = false;
-        drugedItemIdx = idx;
+        draggedItemIdx = idx;
         //calculate fuzePoints
 
         int gainedPiasters = 0;
@@ -1193,26 +1193,26 @@ public class HarborScript : MonoBehaviour
             tmpWeapon2 = InventoryScript.weaponInventory.weaponList[selectedItemIdx - InventoryScript.hullsInventory.hullsList.Count];
         }
         // -1 marks "no fuse possible". The fuse tooltip appears only for a positive value.
-        drugFusePoints = -1;
-        if (drugedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1)
+        draggedFusePoints = -1;
+        if (draggedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1)
         {
-            tmpHull = InventoryScript.hullsInventory.hullsList[drugedItemIdx];
+            tmpHull = InventoryScript.hullsInventory.hullsList[draggedItemIdx];
             // With a single hull nothing is offered: it cannot be fused or sold, so at least one
             // hull always remains.
             if(InventoryScript.hullsInventory.hullsList.Count < 2)
             {
                 return;
             }
-            // A max-tier selection or a drag of the selected item itself leaves drugFusePoints at
+            // A max-tier selection or a drag of the selected item itself leaves draggedFusePoints at
             // -1.
             if (!selectedItemHaveMaxTier)
             {
-                if (drugedItemIdx != selectedItemIdx)
+                if (draggedItemIdx != selectedItemIdx)
                 {
-                    drugFusePoints = CalcFusePointsFromItem(tmpHull);
+                    draggedFusePoints = CalcFusePointsFromItem(tmpHull);
                     if (selectedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1)
                     {
-                        tmpHull2.fuzePoints += drugFusePoints;
+                        tmpHull2.fuzePoints += draggedFusePoints;
                         // Same multi-tier carry as Fuse. willLvlUpOnFuse is set if at least one
                         // tier is crossed.
                         while (tmpHull2.fuzePoints >= Constants.fuzePontsForLvlUp[tmpHull2.currentTier] && tmpHull2.currentTier < InventoryScript.hullsData[tmpHull2.name].tiers.Count - 1)
@@ -1224,7 +1224,7 @@ public class HarborScript : MonoBehaviour
                     }
                     else
                     {
-                        tmpWeapon2.fuzePoints += drugFusePoints;
+                        tmpWeapon2.fuzePoints += draggedFusePoints;
                         while (tmpWeapon2.fuzePoints >= Constants.fuzePontsForLvlUp[tmpWeapon2.currentTier] && tmpWeapon2.currentTier < InventoryScript.weaponsData[tmpWeapon2.name].tiers.Count - 1)
                         {
                             tmpWeapon2.fuzePoints -= Constants.fuzePontsForLvlUp[tmpWeapon2.currentTier];
@@ -1247,18 +1247,18 @@ public class HarborScript : MonoBehaviour
         }
         else
         {
-            tmpWeapon = InventoryScript.weaponInventory.weaponList[drugedItemIdx - InventoryScript.hullsInventory.hullsList.Count];
+            tmpWeapon = InventoryScript.weaponInventory.weaponList[draggedItemIdx - InventoryScript.hullsInventory.hullsList.Count];
            
             if (!selectedItemHaveMaxTier)
             {
-                if (drugedItemIdx != selectedItemIdx)
+                if (draggedItemIdx != selectedItemIdx)
                 {
                     // Weapon into weapon counts as breeding. Weapon into hull does not.
                     isBreed = selectedItemIdx > InventoryScript.hullsInventory.hullsList.Count - 1;
-                    drugFusePoints = CalcFusePointsFromItem(tmpWeapon);
+                    draggedFusePoints = CalcFusePointsFromItem(tmpWeapon);
                     if (selectedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1)
                     {
-                        tmpHull2.fuzePoints += drugFusePoints;
+                        tmpHull2.fuzePoints += draggedFusePoints;
                         while (tmpHull2.fuzePoints >= Constants.fuzePontsForLvlUp[tmpHull2.currentTier] && tmpHull2.currentTier < InventoryScript.hullsData[tmpHull2.name].tiers.Count - 1)
                         {
                             tmpHull2.fuzePoints -= Constants.fuzePontsForLvlUp[tmpHull2.currentTier];
@@ -1268,7 +1268,7 @@ public class HarborScript : MonoBehaviour
                     }
                     else
                     {
-                        tmpWeapon2.fuzePoints += drugFusePoints;
+                        tmpWeapon2.fuzePoints += draggedFusePoints;
                         while (tmpWeapon2.fuzePoints >= Constants.fuzePontsForLvlUp[tmpWeapon2.currentTier] && tmpWeapon2.currentTier < InventoryScript.weaponsData[tmpWeapon2.name].tiers.Count - 1)
                         {
                             tmpWeapon2.fuzePoints -= Constants.fuzePontsForLvlUp[tmpWeapon2.currentTier];
@@ -1290,9 +1290,9 @@ public class HarborScript : MonoBehaviour
         }
 
         // The tutorial hides both the fuse and sell zones so only installing is possible.
-        if (!selectedItemHaveMaxTier && drugFusePoints > 0 && !EscHandlerMainMenu.InSetupItemTutorial)
+        if (!selectedItemHaveMaxTier && draggedFusePoints > 0 && !EscHandlerMainMenu.InSetupItemTutorial)
         {
-            fusePriceTxt.text = $"<sprite=\"button_icons\" index=\"0\">" + (int)(drugFusePoints * Constants.FusePointsToUpgradePriceMult);
+            fusePriceTxt.text = $"<sprite=\"button_icons\" index=\"0\">" + (int)(draggedFusePoints * Constants.FusePointsToUpgradePriceMult);
             escHandler.ShipyardUI.SetFuseTooltipVisibility(true);
         }
         
@@ -1341,7 +1341,7 @@ public class HarborScript : MonoBehaviour
             }
             else
             {
-                addFuzeProgress.fillAmount = (float)(drugFusePoints + tmpHull.fuzePoints) / (float)Constants.fuzePontsForLvlUp[tmpHull.currentTier];
+                addFuzeProgress.fillAmount = (float)(draggedFusePoints + tmpHull.fuzePoints) / (float)Constants.fuzePontsForLvlUp[tmpHull.currentTier];
             }
         }
         else
@@ -1410,7 +1410,7 @@ public class HarborScript : MonoBehaviour
             }
             else
             {
-                addFuzeProgress.fillAmount = (float)(drugFusePoints + tmpWeapon.fuzePoints) / (float)Constants.fuzePontsForLvlUp[tmpWeapon.currentTier];
+                addFuzeProgress.fillAmount = (float)(draggedFusePoints + tmpWeapon.fuzePoints) / (float)Constants.fuzePontsForLvlUp[tmpWeapon.currentTier];
             }
         }
 
