@@ -252,9 +252,9 @@ public class HarborScript : MonoBehaviour
         installedItems.Clear();
         // Every total starts from the built-in classic cannon at the avatar-level tier, clamped to
         // the last tier. For example, level 7 with 5 tiers uses tier index 4.
-        int dmgFromClassicCannon = (int)InventoryScript.weaponsData["classic_cannon"].tiers[Mathf.Min(tmpLvl, InventoryScript.weaponsData["classic_cannon"].tiers.Count - 1)].dmg;
-        int waterDmgFromClassicCannon = (int)InventoryScript.weaponsData["classic_cannon"].tiers[Mathf.Min(tmpLvl, InventoryScript.weaponsData["classic_cannon"].tiers.Count - 1)].dmg;
-        int airDmgFromClassicCannon = (int)InventoryScript.weaponsData["classic_cannon"].tiers[Mathf.Min(tmpLvl, InventoryScript.weaponsData["classic_cannon"].tiers.Count - 1)].dmg;
+        int submarineDmg = (int)InventoryScript.weaponsData["classic_cannon"].tiers[Mathf.Min(tmpLvl, InventoryScript.weaponsData["classic_cannon"].tiers.Count - 1)].dmg;
+        int waterDmg = (int)InventoryScript.weaponsData["classic_cannon"].tiers[Mathf.Min(tmpLvl, InventoryScript.weaponsData["classic_cannon"].tiers.Count - 1)].dmg;
+        int airDmg = (int)InventoryScript.weaponsData["classic_cannon"].tiers[Mathf.Min(tmpLvl, InventoryScript.weaponsData["classic_cannon"].tiers.Count - 1)].dmg;
         // Weapon damage is (dmg*dmgFromNominal + extraDmg*extraDmgFromNominal) * multishot. Type 0
         // adds to the total shown as submarine, 1 to water and 2 to air. Any other type adds its
         // base dmg part, without extraDmg, to all three.
@@ -268,7 +268,7 @@ public class HarborScript : MonoBehaviour
                 {
                     // The cast truncates each weapon before summing. For example, (10*1.15 +
                     // 3*1.1)*2 = 29.6, which adds 29.
-                    dmgFromClassicCannon += (int)(
+                    submarineDmg += (int)(
                     (InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal
                     +
                     InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].extraDmg * InventoryScript.weaponInventory.weaponList[i].extraDmgFromNominal) *
@@ -276,29 +276,29 @@ public class HarborScript : MonoBehaviour
                 }
                 else if(type == 1)
                 {
-                    waterDmgFromClassicCannon += (int)((InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal
+                    waterDmg += (int)((InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal
                     +
                     InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].extraDmg * InventoryScript.weaponInventory.weaponList[i].extraDmgFromNominal) * 
                     InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].multishot);
                 }
                 else if(type == 2)
                 {
-                    airDmgFromClassicCannon += (int)((InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal
+                    airDmg += (int)((InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal
                     +
                     InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].extraDmg * InventoryScript.weaponInventory.weaponList[i].extraDmgFromNominal) * 
                     InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].multishot);
                 }
                 else
                 {
-                    dmgFromClassicCannon += (int)((InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal) * InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].multishot);
-                    waterDmgFromClassicCannon += (int)((InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal) * InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].multishot);
-                    airDmgFromClassicCannon += (int)((InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal) * InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].multishot);
+                    submarineDmg += (int)((InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal) * InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].multishot);
+                    waterDmg += (int)((InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal) * InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].multishot);
+                    airDmg += (int)((InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].tiers[InventoryScript.weaponInventory.weaponList[i].currentTier].dmg * InventoryScript.weaponInventory.weaponList[i].dmgFromNominal) * InventoryScript.weaponsData[InventoryScript.weaponInventory.weaponList[i].name].multishot);
                 }
             }
         }
-        totalSubmarineDmg.text = $"{dmgFromClassicCannon}";
-        totalWaterDmg.text = $"{waterDmgFromClassicCannon}";
-        totalAirDmg.text = $"{airDmgFromClassicCannon}";
+        totalSubmarineDmg.text = $"{submarineDmg}";
+        totalWaterDmg.text = $"{waterDmg}";
+        totalAirDmg.text = $"{airDmg}";
 
         BackendCommunicationHandler.ShipSetupData tmpShipSetup = BackendCommunicationHandler.ShipSetupData.DefaultValue();
         tmpShipSetup.ShipName = mostSuitableHull.name;
@@ -802,7 +802,7 @@ public class HarborScript : MonoBehaviour
         }
         inFuseProcess = true;
 
-        string tmpS = string.Empty;
+        string preFuseStats = string.Empty;
         
         if (selectedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1)
         {
@@ -819,7 +819,7 @@ public class HarborScript : MonoBehaviour
             }
             // Stats text is built from the pre-fuse tier and applied after the removal, so the
             // numbers count up during the animation.
-            tmpS = $"<sprite=\"button_icons\" index=6>{(int)(InventoryScript.hullsData[tmpHull.name].tiers[tmpHull.currentTier].hp * tmpHull.hpFromNominal)} <sprite=\"button_icons\" index=7>{totalActiveSlots}";
+            preFuseStats = $"<sprite=\"button_icons\" index=6>{(int)(InventoryScript.hullsData[tmpHull.name].tiers[tmpHull.currentTier].hp * tmpHull.hpFromNominal)} <sprite=\"button_icons\" index=7>{totalActiveSlots}";
 
             // Carries overflow through several tiers and stops at the last tier, where extra
             // points stay stored. For example, 130 points with thresholds 50 and 100 reach tier +1
@@ -845,7 +845,7 @@ public class HarborScript : MonoBehaviour
             tmpWeapon2 = tmpWeapon;
 
             tmpWeapon.fuzePoints += draggedFusePoints;
-            tmpS = $"<sprite=\"button_icons\" index={8 + InventoryScript.weaponsData[tmpWeapon.name].type}>{(int)(InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].dmg * tmpWeapon.dmgFromNominal + InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].extraDmg * tmpWeapon.extraDmgFromNominal) * InventoryScript.weaponsData[tmpWeapon.name].multishot} <sprite=\"button_icons\" index=12>{(InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].reload * tmpWeapon.realodFromNominal).ToString("F2")} SEC <sprite=\"button_icons\" index=13>{(InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].critChance * tmpWeapon.critChanceFromNominal).ToString("F2")}%";
+            preFuseStats = $"<sprite=\"button_icons\" index={8 + InventoryScript.weaponsData[tmpWeapon.name].type}>{(int)(InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].dmg * tmpWeapon.dmgFromNominal + InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].extraDmg * tmpWeapon.extraDmgFromNominal) * InventoryScript.weaponsData[tmpWeapon.name].multishot} <sprite=\"button_icons\" index=12>{(InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].reload * tmpWeapon.realodFromNominal).ToString("F2")} SEC <sprite=\"button_icons\" index=13>{(InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].critChance * tmpWeapon.critChanceFromNominal).ToString("F2")}%";
 
             while (tmpWeapon.fuzePoints >= Constants.fuzePontsForLvlUp[tmpWeapon.currentTier] && tmpWeapon.currentTier < InventoryScript.weaponsData[tmpWeapon.name].tiers.Count - 1)
             {
@@ -888,13 +888,13 @@ public class HarborScript : MonoBehaviour
         {
             tmpWeapon = InventoryScript.weaponInventory.weaponList[draggedItemIdx - InventoryScript.hullsInventory.hullsList.Count];
             // Read before RemoveAt, since the entry is gone afterwards.
-            bool updateShipILater = tmpWeapon.installedSlotIdx >= 0;
+            bool updateShipLater = tmpWeapon.installedSlotIdx >= 0;
 
             AnalyticsEventsHandler.TrackItemWaste(InventoryScript.weaponInventory.weaponList[draggedItemIdx - InventoryScript.hullsInventory.hullsList.Count], "Fuse");
             AnalyticsEventsHandler.TrackCurrencySpent("Piastre", (int)(draggedFusePoints * Constants.FusePointsToUpgradePriceMult), "Fuse", InventoryScript.weaponInventory.weaponList[draggedItemIdx - InventoryScript.hullsInventory.hullsList.Count].name);
 
             InventoryScript.weaponInventory.weaponList.RemoveAt(draggedItemIdx - InventoryScript.hullsInventory.hullsList.Count);
-            if (updateShipILater)
+            if (updateShipLater)
             {
                 UpdateShip();
             }
@@ -924,7 +924,7 @@ public class HarborScript : MonoBehaviour
         // them after the animation.
         if (willLvlUpOnFuse)
         {
-            itemStats.text = tmpS;
+            itemStats.text = preFuseStats;
             addFuzeProgress.enabled = false;
             currentFuzeProgress.enabled = true;
             if (selectedItemIdx <= InventoryScript.hullsInventory.hullsList.Count - 1)
@@ -1005,15 +1005,15 @@ public class HarborScript : MonoBehaviour
         Debug.Log("fill speed: " + fillSpeed);
         while (fusePointsToAdd > 0)
         {
-            float tmpF = draggedFusePoints * Time.unscaledDeltaTime * fillSpeed;
-            fusePointsToAdd -= tmpF;
+            float pointsStep = draggedFusePoints * Time.unscaledDeltaTime * fillSpeed;
+            fusePointsToAdd -= pointsStep;
             // On overshoot the last step adds only the remaining part.
             if (fusePointsToAdd < 0)
             {
-                tmpF += fusePointsToAdd;
+                pointsStep += fusePointsToAdd;
             }
 
-            itemFuse += tmpF;
+            itemFuse += pointsStep;
             if (upgradingHull)
             {
                 tmpHull2.fuzePoints = (int)itemFuse;
@@ -1368,7 +1368,7 @@ public class HarborScript : MonoBehaviour
                 // Differences use the selected weapon's nominal multipliers, with the same formula
                 // as the stat line.
                 int dmgDif = (int)(((InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon2.currentTier].dmg - InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].dmg) * tmpWeapon.dmgFromNominal + (InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon2.currentTier].extraDmg - InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].extraDmg) * tmpWeapon.extraDmgFromNominal) * InventoryScript.weaponsData[tmpWeapon.name].multishot);
-                float relodDif = (InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon2.currentTier].reload - InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].reload) * tmpWeapon.realodFromNominal;
+                float reloadDif = (InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon2.currentTier].reload - InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].reload) * tmpWeapon.realodFromNominal;
                 float critChanceDif = (InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon2.currentTier].critChance - InventoryScript.weaponsData[tmpWeapon.name].tiers[tmpWeapon.currentTier].critChance) * tmpWeapon.critChanceFromNominal;
                 stringBuilder.Append("<sprite=\"button_icons\" index=");
                 stringBuilder.Append(8 + InventoryScript.weaponsData[tmpWeapon.name].type);
@@ -1384,10 +1384,10 @@ public class HarborScript : MonoBehaviour
                 stringBuilder.Append(dmgDif).Append(" <sprite=\"button_icons\" index=12>");
                 // A lower reload is better, so zero or negative shows green and positive red with
                 // an explicit "+".
-                if (relodDif <= 0)
+                if (reloadDif <= 0)
                 {
                     stringBuilder.Append(textColorGreenHex);
-                    if(relodDif > -0.001f)
+                    if(reloadDif > -0.001f)
                     {
                         stringBuilder.Append("-");
                     }
@@ -1396,7 +1396,7 @@ public class HarborScript : MonoBehaviour
                 {
                     stringBuilder.Append(textColorRedHex).Append("+");
                 }
-                stringBuilder.Append(relodDif.ToString("F2")).Append(" SEC <sprite=\"button_icons\" index=13>");
+                stringBuilder.Append(reloadDif.ToString("F2")).Append(" SEC <sprite=\"button_icons\" index=13>");
                 if (critChanceDif >= 0)
                 {
                     stringBuilder.Append(textColorGreenHex).Append("+");
