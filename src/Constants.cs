@@ -210,8 +210,7 @@ public static class Constants
 	public const float fuseWorseBy2MatMult = 0.5f;
 
 	/// <summary>
-	/// Piastres per fuse point: the fuse costs points * upgrade mult, a sale pays points * sell mult
-	/// (HarborScript.SellItemByIdx pays half the points, so the shown price is half too).
+	/// Piastres per fuse point: the fuse costs points * upgrade mult, a sale pays points * sell mult.
 	/// </summary>
 	public const float FusePointsToUpgradePriceMult = 3f;
 	public const float FusePointsToSellPriceMult = 0.5f;

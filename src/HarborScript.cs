@@ -464,7 +464,7 @@ public class HarborScript : MonoBehaviour
             tmpItem = tmpObj.GetComponent<InventoryUIItem>();
             tmpItem.Setup(
                 InventoryScript.hullsInventory.hullsList[i].name,
-                5,
+                (int)inventoryItemType.Catipult,
                 InventoryScript.hullsInventory.hullsList[i].currentTier,
                 false,
                 InventoryScript.hullsInventory.hullsList[i].activeSlots,
@@ -1096,7 +1096,7 @@ public class HarborScript : MonoBehaviour
             {
                 gainedPiasters += Constants.fuzePontsForLvlUp[i];
             }
-            gainedPiasters = (int)(gainedPiasters * 0.5f);
+            gainedPiasters = (int)(gainedPiasters * Constants.FusePointsToSellPriceMult);
 
             bool idxIsSelected = InventoryScript.hullsInventory.hullsList[idx].selected;
 
@@ -1127,7 +1127,7 @@ public class HarborScript : MonoBehaviour
             {
                 gainedPiasters += Constants.fuzePontsForLvlUp[i];
             }
-            gainedPiasters = (int)(gainedPiasters * 0.5f);
+            gainedPiasters = (int)(gainedPiasters * Constants.FusePointsToSellPriceMult);
 
             bool updateShipAfter = InventoryScript.weaponInventory.weaponList[idx].installedSlotIdx >= 0;
 
