@@ -336,7 +336,7 @@ public class CatSlotScript : MonoBehaviour
 		int weaponIdx = inventoryIdx;
 		harborWeapon.SetActive(true);
 
-		if (item.CurrectDrag)
+		if (item.CorrectDrag)
 		{
 			if (item.DraggedSlotIdx == -1)
 			{

@@ -179,7 +179,7 @@ public class InventoryUIItem : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 		if (itemWorldObj != null) {
 			// Drop results apply only when the copy ended over a valid slot: -1 merges, -2 sells,
 			// any other index installs.
-			if (itemWorldObj.CurrectDrag) {
+			if (itemWorldObj.CorrectDrag) {
 				if (itemWorldObj.DraggedSlotIdx == -1) { //catipult merge
 					harbor.Fuse(itemWorldObj.transform.position);
 				} else if (itemWorldObj.DraggedSlotIdx == -2) { //sell item

@@ -8,8 +8,8 @@ public class InventoryWorldItem : MonoBehaviour {
 	public int ItemType { get { return itemType; } }
 	int draggedSlotIdx;
 	public int DraggedSlotIdx { get { return draggedSlotIdx; } }
-	bool currectDrag;
-	public bool CurrectDrag { get { return currectDrag; } }
+	bool correctDrag;
+	public bool CorrectDrag { get { return correctDrag; } }
 	bool draggedUpgrade;
 	public bool DraggedUpgrade { get { return draggedUpgrade; } }
 	bool draggedSell;
@@ -24,9 +24,9 @@ public class InventoryWorldItem : MonoBehaviour {
 
 	public void Init (int itemType, bool[] activeSlots, int tier = -1) {
 		this.itemType = itemType;
-		// -1 together with currectDrag false means no slot is hovered.
+		// -1 together with correctDrag false means no slot is hovered.
 		draggedSlotIdx = -1;
-		currectDrag = false;
+		correctDrag = false;
 
 		// activeSlots must be at least as long as slots. Null keeps the current slot visibility.
 		if (activeSlots != null) {
@@ -44,12 +44,12 @@ public class InventoryWorldItem : MonoBehaviour {
 		}
 	}
 
-	public void CollideWithSlot (int slotIdx, bool currect) {
+	public void CollideWithSlot (int slotIdx, bool correct) {
 		draggedSlotIdx = slotIdx;
-		currectDrag = currect;
+		correctDrag = correct;
 
-		mAnimator.SetBool("correctDrag", currect);
-		mAnimator.SetBool("incorrectDrag", !currect);
+		mAnimator.SetBool("correctDrag", correct);
+		mAnimator.SetBool("incorrectDrag", !correct);
 	}
 
 	public void LeftSlot (int idx) {
@@ -58,7 +58,7 @@ public class InventoryWorldItem : MonoBehaviour {
 		if (idx != draggedSlotIdx) return;
 
 		draggedSlotIdx = -1;
-		currectDrag = false;
+		correctDrag = false;
 
 		mAnimator.SetBool("correctDrag", false);
 		mAnimator.SetBool("incorrectDrag", false);
