@@ -401,7 +401,7 @@ public class InventoryScript
 		tmpInventoryHullData.name = hullsData.Keys.ToList()[0];
 		tmpInventoryHullData.currentTier = 0;
 		tmpInventoryHullData.activeSlots[0] = true;
-		tmpInventoryHullData.hpFromNominal = tmpInventoryHullData.hpFromNominal = 1f + UnityEngine.Random.Range(Constants.HullHpMultMinRand, Constants.HullHpMultMaxRand);
+		tmpInventoryHullData.hpFromNominal = 1f + UnityEngine.Random.Range(Constants.HullHpMultMinRand, Constants.HullHpMultMaxRand);
 		AnalyticsEventsHandler.TrackItemDrop(tmpInventoryHullData, "FirstHull");		
 		return tmpInventoryHullData;
 	}
@@ -577,20 +577,20 @@ public class InventoryScript
 	{
 		LevelsLibrary.LoadAvailiblePatterns();
 		// The comma-separated list is not trimmed, so names must match with no surrounding spaces.
-		string[] patternMass = patterns.Split(',');
-		for (int i = 0; i < patternMass.Length; i++)
+		string[] patternNames = patterns.Split(',');
+		for (int i = 0; i < patternNames.Length; i++)
 		{
 			// LoadAvailiblePatterns is called first so the set is populated before being edited.
-			LevelsLibrary.unlockedPatterns.Add(patternMass[i]);
+			LevelsLibrary.unlockedPatterns.Add(patternNames[i]);
 		}
 	}
 	private static void LockPatterns(string patterns)
 	{
 		LevelsLibrary.LoadAvailiblePatterns();
-		string[] patternMass = patterns.Split(',');
-		for (int i = 0; i < patternMass.Length; i++)
+		string[] patternNames = patterns.Split(',');
+		for (int i = 0; i < patternNames.Length; i++)
 		{
-			LevelsLibrary.unlockedPatterns.Remove(patternMass[i]);
+			LevelsLibrary.unlockedPatterns.Remove(patternNames[i]);
 		}
 	}
 
