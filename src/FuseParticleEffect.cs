@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class FuseParticleEffect : ReturnParticleSysToPool
 {
-	private Vector3 targetPositon;
+	private Vector3 targetPosition;
 
 	private ParticleSystem particleSystem;
 
@@ -13,7 +13,7 @@ public class FuseParticleEffect : ReturnParticleSysToPool
 	{
 		// The wait length is the unscaled frame time at init, so each step lasts about one frame.
 		waitTime = new WaitForSecondsRealtime(Time.unscaledDeltaTime);
-		targetPositon = targetPos;
+		targetPosition = targetPos;
 		particleSystem = GetComponent<ParticleSystem>();
 		InitEffect();
 		StartCoroutine(Implode());
@@ -34,7 +34,7 @@ public class FuseParticleEffect : ReturnParticleSysToPool
 			{
 				// The lerp factor grows each step from the already moved position, so particles
 				// close in faster toward the end.
-				particles[i].position = Vector3.Lerp(particles[i].position, targetPositon, elapsed);
+				particles[i].position = Vector3.Lerp(particles[i].position, targetPosition, elapsed);
 			}
 			particleSystem.SetParticles(particles, count);
 			elapsed += Time.unscaledDeltaTime;

@@ -94,13 +94,13 @@ public class HarborPreviewCameraControl : MonoBehaviour
         {
             // This is the fraction of inertiaDuration since the finger lifted. Speed lerps down to
             // zero over that span: 0.15 s into a 0.3 s inertia leaves half the speed.
-            float timeSinceTouchPhaseEnded = (Time.time - timeTouchPhaseEnded) / inertiaDuration;
+            float inertiaProgress = (Time.time - timeTouchPhaseEnded) / inertiaDuration;
 
-            float perc = Mathf.Lerp(scrollVelocity, 0, timeSinceTouchPhaseEnded);
+            float inertiaSpeed = Mathf.Lerp(scrollVelocity, 0, inertiaProgress);
 
-            _camera.transform.position += -(Vector3)(scrollDirection.normalized * (perc * 0.05f) * Time.deltaTime);
+            _camera.transform.position += -(Vector3)(scrollDirection.normalized * (inertiaSpeed * 0.05f) * Time.deltaTime);
 
-            if (timeSinceTouchPhaseEnded >= 1)
+            if (inertiaProgress >= 1)
             {
                 scrollVelocity = 0f;
             }

@@ -16,7 +16,7 @@ public class ShipWeaponClick : MonoBehaviour
     Collider2D mCollider;
 
     bool active = false;
-    Vector2 touchStartPositon;
+    Vector2 touchStartPosition;
 
     void Awake()
     {
@@ -40,7 +40,7 @@ public class ShipWeaponClick : MonoBehaviour
                 {
                     if (CheckTouch(Input.GetTouch(0).position))
                     {
-                        touchStartPositon = Input.GetTouch(0).position;
+                        touchStartPosition = Input.GetTouch(0).position;
                         active = true;
                     }
                 }
@@ -57,7 +57,7 @@ public class ShipWeaponClick : MonoBehaviour
                     {
                         // Movement of 24 pixels or more between start and end is treated as a
                         // drag, not a tap.
-                        if (Vector2.Distance(touchStartPositon, Input.GetTouch(0).position) < 24f)
+                        if (Vector2.Distance(touchStartPosition, Input.GetTouch(0).position) < 24f)
                         {
                             Trigger();
                         }
