@@ -48,13 +48,13 @@ public class OpenLootboxMenuScript : BaseUIMenu
 		mAnimator.SetBool("pulse", true);
 	}
 
-	public void SetLootboxIdx(int idx, bool b = false)
+	public void SetLootboxIdx(int idx, bool showStuffAfterGameplay = false)
 	{
 		for (int i = 0; i < lootboxIcons.Length; i++)
 		{
 			lootboxIcons[i].SetActive(i == 0);
 		}
-		mustShowStuffAfterGameplay = b;
+		mustShowStuffAfterGameplay = showStuffAfterGameplay;
 		lootboxIdx = idx;
 	}
 
@@ -87,15 +87,15 @@ public class OpenLootboxMenuScript : BaseUIMenu
 		// and anything else gives a weapon.
 		for (int i = 0; i < mLootbox.randItemsCount; i++)
 		{
-			GameObject val = ObjectsPool.Spawn("DropPreviewItem", Vector3.zero, Quaternion.identity);
-			DropPreviewItem component = val.GetComponent<DropPreviewItem>();
+			GameObject previewObj = ObjectsPool.Spawn("DropPreviewItem", Vector3.zero, Quaternion.identity);
+			DropPreviewItem previewItem = previewObj.GetComponent<DropPreviewItem>();
 			if (Random.Range(0, 101) < Constants.HullDropProbability)
 			{
 				InventoryScript.InventoryHullData inventoryHullData = InventoryScript.DropHull();
 				InventoryScript.AddToInventory(inventoryHullData);
 				InventoryScript.SaveInventory();
 				AnalyticsEventsHandler.TrackItemDrop(inventoryHullData, (lootboxIdx >= 0) ? "Lootbox" : "Shop");
-				component.UpdateView(inventoryHullData);
+				previewItem.UpdateView(inventoryHullData);
 			}
 			else
 			{
@@ -103,72 +103,72 @@ public class OpenLootboxMenuScript : BaseUIMenu
 				InventoryScript.AddToInventory(inventoryWeaponData);
 				InventoryScript.SaveInventory();
 				AnalyticsEventsHandler.TrackItemDrop(inventoryWeaponData, (lootboxIdx >= 0) ? "Lootbox" : "Shop");
-				component.UpdateView(inventoryWeaponData);
+				previewItem.UpdateView(inventoryWeaponData);
 			}
-			((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(component);
+			((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(previewItem);
 		}
 		// Guaranteed items are a comma-separated id list. Bought boxes sort them by the "hull_" or
 		// "cat_" prefix, or by a random roll for other ids. Stored boxes treat any id not found in
 		// weaponsData as a hull.
 		if (mLootbox.garanteedItems.Length > 0)
 		{
-			string[] array = mLootbox.garanteedItems.Split(',');
-			for (int i = 0; i < array.Length; i++)
+			string[] itemIds = mLootbox.garanteedItems.Split(',');
+			for (int i = 0; i < itemIds.Length; i++)
 			{
-				GameObject val2 = ObjectsPool.Spawn("DropPreviewItem", Vector3.zero, Quaternion.identity);
-				DropPreviewItem component2 = val2.GetComponent<DropPreviewItem>();
+				GameObject previewObj = ObjectsPool.Spawn("DropPreviewItem", Vector3.zero, Quaternion.identity);
+				DropPreviewItem previewItem = previewObj.GetComponent<DropPreviewItem>();
 				if (lootboxIdx < 0)
 				{
-					if (array[i].StartsWith("hull_"))
+					if (itemIds[i].StartsWith("hull_"))
 					{
-						InventoryScript.InventoryHullData inventoryHullData2 = InventoryScript.DropHull(array[i]);
-						InventoryScript.AddToInventory(inventoryHullData2);
-						AnalyticsEventsHandler.TrackItemDrop(inventoryHullData2, "Shop");
-						component2.UpdateView(inventoryHullData2);
-						((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(component2);
+						InventoryScript.InventoryHullData inventoryHullData = InventoryScript.DropHull(itemIds[i]);
+						InventoryScript.AddToInventory(inventoryHullData);
+						AnalyticsEventsHandler.TrackItemDrop(inventoryHullData, "Shop");
+						previewItem.UpdateView(inventoryHullData);
+						((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(previewItem);
 					}
-					else if (array[i].StartsWith("cat_"))
+					else if (itemIds[i].StartsWith("cat_"))
 					{
-						InventoryScript.InventoryWeaponData inventoryWeaponData2 = InventoryScript.DropWeapon(array[i]);
-						InventoryScript.AddToInventory(inventoryWeaponData2);
-						component2.UpdateView(inventoryWeaponData2);
-						AnalyticsEventsHandler.TrackItemDrop(inventoryWeaponData2, "Shop");
-						((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(component2);
+						InventoryScript.InventoryWeaponData inventoryWeaponData = InventoryScript.DropWeapon(itemIds[i]);
+						InventoryScript.AddToInventory(inventoryWeaponData);
+						previewItem.UpdateView(inventoryWeaponData);
+						AnalyticsEventsHandler.TrackItemDrop(inventoryWeaponData, "Shop");
+						((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(previewItem);
 					}
 					else if (Random.Range(0, 101) < Constants.HullDropProbability)
 					{
-						InventoryScript.InventoryHullData inventoryHullData3 = InventoryScript.DropHull(array[i]);
-						InventoryScript.AddToInventory(inventoryHullData3);
-						AnalyticsEventsHandler.TrackItemDrop(inventoryHullData3, "Shop");
-						((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(component2);
-						component2.UpdateView(inventoryHullData3);
+						InventoryScript.InventoryHullData inventoryHullData = InventoryScript.DropHull(itemIds[i]);
+						InventoryScript.AddToInventory(inventoryHullData);
+						AnalyticsEventsHandler.TrackItemDrop(inventoryHullData, "Shop");
+						((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(previewItem);
+						previewItem.UpdateView(inventoryHullData);
 					}
 					else
 					{
-						InventoryScript.InventoryWeaponData inventoryWeaponData3 = InventoryScript.DropWeapon(array[i]);
-						InventoryScript.AddToInventory(inventoryWeaponData3);
-						AnalyticsEventsHandler.TrackItemDrop(inventoryWeaponData3, "Shop");
-						((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(component2);
-						component2.UpdateView(inventoryWeaponData3);
+						InventoryScript.InventoryWeaponData inventoryWeaponData = InventoryScript.DropWeapon(itemIds[i]);
+						InventoryScript.AddToInventory(inventoryWeaponData);
+						AnalyticsEventsHandler.TrackItemDrop(inventoryWeaponData, "Shop");
+						((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(previewItem);
+						previewItem.UpdateView(inventoryWeaponData);
 					}
 				}
 				else
 				{
-					if (InventoryScript.weaponsData.ContainsKey(array[i]))
+					if (InventoryScript.weaponsData.ContainsKey(itemIds[i]))
 					{
-						InventoryScript.InventoryWeaponData inventoryWeaponData4 = InventoryScript.DropWeapon(array[i]);
-						InventoryScript.AddToInventory(inventoryWeaponData4);
-						AnalyticsEventsHandler.TrackItemDrop(inventoryWeaponData4, "Lootbox");
-						component2.UpdateView(inventoryWeaponData4);
+						InventoryScript.InventoryWeaponData inventoryWeaponData = InventoryScript.DropWeapon(itemIds[i]);
+						InventoryScript.AddToInventory(inventoryWeaponData);
+						AnalyticsEventsHandler.TrackItemDrop(inventoryWeaponData, "Lootbox");
+						previewItem.UpdateView(inventoryWeaponData);
 					}
 					else
 					{
-						InventoryScript.InventoryHullData inventoryHullData4 = InventoryScript.DropHull(array[i]);
-						InventoryScript.AddToInventory(inventoryHullData4);
-						AnalyticsEventsHandler.TrackItemDrop(inventoryHullData4, "Lootbox");
-						component2.UpdateView(inventoryHullData4);
+						InventoryScript.InventoryHullData inventoryHullData = InventoryScript.DropHull(itemIds[i]);
+						InventoryScript.AddToInventory(inventoryHullData);
+						AnalyticsEventsHandler.TrackItemDrop(inventoryHullData, "Lootbox");
+						previewItem.UpdateView(inventoryHullData);
 					}
-					((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(component2);
+					((EscHandlerMainMenu)escHandler).DropPreviewMenu.AddItem(previewItem);
 				}
 			}
 		}
