@@ -54,8 +54,7 @@ public class PaartShopSelectSetMenu : BaseUIMenu
 			disableTutorAfterHide = true;
 			selectClassicSetTutorHand.gameObject.SetActive(false);
 			backButton.interactable = true;
-			Button[] array = setsButtons;
-			foreach (Button button in array)
+			foreach (Button button in setsButtons)
 			{
 				button.interactable = false;
 			}
@@ -64,10 +63,9 @@ public class PaartShopSelectSetMenu : BaseUIMenu
 		}
 		else
 		{
-			Button[] array2 = setsButtons;
-			foreach (Button button2 in array2)
+			foreach (Button button in setsButtons)
 			{
-				button2.interactable = true;
+				button.interactable = true;
 			}
 		}
 	}
@@ -81,8 +79,7 @@ public class PaartShopSelectSetMenu : BaseUIMenu
 		base.Hide();
 		if (inPartFixTutorial)
 		{
-			Button[] array = setsButtons;
-			foreach (Button button in array)
+			foreach (Button button in setsButtons)
 			{
 				button.interactable = true;
 			}

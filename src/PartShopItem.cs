@@ -197,8 +197,7 @@ public class PartShopItem : ItemWithDescription
 		inFixTutorial = true;
 		// The hand becomes a child of the fix button, so it moves with the button. Scale is reset
 		// because SetParent keeps the world scale.
-		RectTransform component = fixBtn.GetComponent<RectTransform>();
-		handTransform.SetParent(component);
+		handTransform.SetParent(fixBtn.GetComponent<RectTransform>());
 		handTransform.localScale = Vector3.one;
 		handTransform.localPosition = new Vector2(250f, -100f);
 	}

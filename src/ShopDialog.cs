@@ -174,7 +174,7 @@ public class ShopDialog : BaseUIMenu
 
                 DOTween.To(() => contentRect.anchoredPosition, x => contentRect.anchoredPosition = x, contentPos, 1f)
                     .SetEase(Ease.InOutQuad)
-                    .OnComplete(OnScroollMovedToSelectedType)
+                    .OnComplete(OnScrollMovedToSelectedType)
                     .Play();
                 break;
             }
@@ -186,7 +186,7 @@ public class ShopDialog : BaseUIMenu
         }
     }
 
-    void OnScroollMovedToSelectedType()
+    void OnScrollMovedToSelectedType()
     {
         scroll.enabled = true;
     }
